@@ -1,0 +1,191 @@
+/*
+ * Adapts the base gatherer to the portal's older blog layout, with its own keyed selectors,
+ * address templates and an encoding named by key. GatherInitFirstUrls queues numbered list pages
+ * for m_strTaskName in the same way as the newer variant but from a different template.
+ * CheckLastAdsComment does nothing here, so ads detection rests only on CheckAdsComment, which
+ * inspects one block of the article content. GetTitle fetches the article as GB2312, reads the
+ * title through an XPath query and strips an embedded time and another keyed marker from it.
+ */
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using HtmlAgilityPack;
+using wojilu;
+
+using AU.HTML2TXT.Model;
+
+namespace BlogGather
+{
+    /// <summary>
+    /// 凤凰
+    /// </summary>
+    internal class BlogGatherIfeng : BlogGatherBase
+    {
+        /// <summary>
+        /// 获取网址列表页面链接样式
+        /// </summary>
+        /// <returns></returns>
+        protected override string GetUrlCss()
+        {
+            string sCss = DG_UiPath.CP("CM");
+            return sCss;
+        }
+
+        /// <summary>
+        /// Left empty, so this variant never sets the ads flag after a run.
+        /// </summary>
+        protected override void CheckLastAdsComment()
+        {
+            
+        }
+
+        /// <summary>
+        /// 检查内容是否包含广告信息
+        /// </summary>
+        /// <returns></returns>
+        protected override bool CheckAdsComment(string sContent, string sAdsComment)
+        {
+            // The non-greedy pattern with Singleline spans line breaks and stops at the first
+            // closing div after the artical_sth opening tag.
+            string pattern = "<div id=\"artical_sth\">(.*?)</div>";
+            MatchCollection Matches = Regex.Matches(sContent, pattern, RegexOptions.Singleline);
+            string MatchString = "";
+            // Only the first match is used; with no match MatchString stays empty, and the test
+            // below still compares against the m_strAdsComment field, not sAdsComment.
+            if (Matches.Count > 0)
+            {
+                string sMatch = Matches[0].Groups[0].Value.ToString();
+                sMatch = sMatch.Substring(0, sMatch.Length - 1);
+                MatchString = GetPageDefaultGB2312(sMatch);
+            }
+            bool bResult = false;
+            if (MatchString.Contains(m_strAdsComment))
+            {
+                bResult = true;
+            }
+            return bResult;
+        }
+
+        protected override string GetSiteEngName()
+        {
+            return DG_UiPath.CP("CN");
+        }
+
+        public BlogGatherIfeng()
+        {
+
+        }
+
+        public BlogGatherIfeng(string strTaskName, string strTaskStartTime, string strTaskEndTime, FormDelegate.TaskDelegate updateProgress, FormDelegate.TaskDelegate updateLog, BackgroundWorker bkgw, string strAdsComment)
+            : base(strTaskName, strTaskStartTime, strTaskEndTime, updateProgress, updateLog, bkgw, strAdsComment)
+        {
+
+        }
+
+        /// <summary>
+        /// 获取页面发布时间列
+        /// </summary>
+        /// <returns></returns>
+        protected override string GetCategoryCss()
+        {
+            return DG_UiPath.CP("CG");
+        }
+
+        protected override string GetDateCss()
+        {
+            // Unlike the newer variant, category and date come from different selectors.
+            return DG_UiPath.CP("CJ");
+        }
+
+        /// <summary>
+        /// 获取URL过滤规则
+        /// </summary>
+        /// <returns></returns>
+        protected override string GetUrlFilterRule()
+        {
+            return DG_UiPath.CP("CO");
+        }
+
+        protected override void GatherInitFirstUrls(int iCount)
+        {
+            string strBaseUrl = DG_UiPath.CP("CX");
+            string strSubUrl = DG_UiPath.CP("CY");
+            string strTemp = strBaseUrl + this.m_strTaskName + strSubUrl;
+
+            // Same countdown as the newer variant: pages 500 down to iCount inclusive, and none
+            // when iCount exceeds 500.
+            for (int Index = 500; Index >= iCount; Index--)
+            {
+                string strUrl = string.Format(strTemp, Index);
+                this.m_wd.AddUrlQueue(strUrl, GetReferer(), "");
+            }
+        }
+
+        protected override System.Text.Encoding GetBlogEncoding()
+        {
+            // The encoding is looked up by the name the key returns; GetEncoding throws if that
+            // name is unknown.
+            return System.Text.Encoding.GetEncoding(DG_UiPath.CP("CP"));
+        }
+
+        public override string GetUrlTip(string blogTitle)
+        {
+            string blogUrl = DG_UiPath.CP("CX") + blogTitle + DG_UiPath.CP("CQ");
+            return blogUrl;
+        }
+
+        public override string GetTip(string blogTitle)
+        {
+            string blogTip = DG_UiPath.CP("CZ");
+            return blogTip + blogTitle;
+        }
+        /// <summary>
+        /// 获取标题
+        /// </summary>
+        /// <param name="blogUrl"></param>
+        /// <returns></returns>
+        public override string GetTitle(string blogUrl)
+        {
+            // Same address pattern as GetUrlTip, so blogUrl is an identifier placed inside the
+            // template.
+            string blogUrlTemp = DG_UiPath.CP("CX") + blogUrl + DG_UiPath.CP("CQ");
+            string result = GetPageDefaultGB2312(blogUrlTemp);
+            HtmlAgilityPack.HtmlDocument document = new HtmlAgilityPack.HtmlDocument();
+            document.OptionAddDebuggingAttributes = false;
+            document.OptionAutoCloseOnEnd = true;
+            document.OptionFixNestedTags = true;
+            document.OptionReadEncoding = true;
+            HtmlAgilityPack.HtmlDocument doc = document;
+            doc.LoadHtml(result);
+            string blogTitle = "";
+            HtmlNodeCollection TitleNodes = doc.DocumentNode.SelectNodes(DG_UiPath.CP("CR"));
+            // HtmlAgilityPack's SelectNodes returns null rather than an empty collection when
+            // nothing matches, so the title then stays empty.
+            if (!object.Equals(TitleNodes, null))
+            {
+                string strjoin = DG_UiPath.CP("CS");
+                // All matched nodes are joined with the keyed separator, so a query that matches
+                // several parts yields them all.
+                blogTitle = string.Join(strjoin, TitleNodes.Select(o => o.InnerText).ToArray()).Trim();
+            }
+            //首页标题有自带的时间,去掉时间  
+            int indexoftime = blogTitle.IndexOf(DG_UiPath.CP("CT"));
+            // Only a marker after position 0 cuts the title; one at the very start is left in
+            // place, since cutting there would empty it.
+            if (indexoftime > 0)
+            {
+                blogTitle = blogTitle.Substring(0, indexoftime);
+            }
+
+            blogTitle = blogTitle.Replace(DG_UiPath.CP("CU"), "");
+            blogTitle = Regex.Replace(blogTitle, @"(?is)<[^>]*>", "").ToString();
+            blogTitle = Regex.Replace(blogTitle, @"[\s]{2,}", "").ToString();
+            // Only trailing whitespace is trimmed here, unlike the newer variant's Trim, so
+            // leading spaces stay.
+            blogTitle = blogTitle.TrimEnd();
+            return blogTitle;
+        }
+    }
+}
