@@ -1,0 +1,100 @@
+/*
+ * Adapts the shared blog gatherer to the chinasj blog site (www.chinasj.com); the task name is a blog member id.
+ * List pages are queued from page 500 down to the start page, links found inside the first
+ * div.blog-list element that match GetUrlFilterRule are saved as articles, and category and date are
+ * read with CSS selectors. The article body selector is the base one, read from the GatherConfig
+ * data under "chinaSj".
+ */
+using FormDelegate;
+using System.ComponentModel;
+using System.Text;
+
+namespace BlogGather
+{
+    public class BlogGatherBackSj : BlogGatherBase
+    {
+        protected override string GetUrlCss()
+        {
+            return "div.blog-list";
+        }
+
+        protected override void CheckLastAdsComment()
+        {
+            // The task's own page is searched for the ads comment text.
+            string strPage = GetPageDefaultUTF8(GetUrlTip(m_strTaskName));
+            if (strPage.Contains(m_strAdsComment))
+            {
+                m_bHaveAdsCommemt = true;
+                UpdateAdsComment();
+            }
+        }
+
+        protected override string GetSiteEngName()
+        {
+            return "chinaSj";
+        }
+
+        public BlogGatherBackSj()
+        {
+        }
+
+        public BlogGatherBackSj(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker sender, string strAdsComment) :
+             base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, sender, strAdsComment)
+        {
+        }
+
+        protected override string GetCategoryCss()
+        {
+            return "div.blog-cate";
+        }
+
+        protected override string GetDateCss()
+        {
+            return "span.blog-date";
+        }
+
+        protected override string GetUrlFilterRule()
+        {
+            return @"http://www\.chinasj\.com/blog/" + m_strTaskName + @"/article/\d+\.html";
+        }
+
+        protected override void GatherInitFirstUrls(int nMinPage)
+        {
+            string strUrlFirst = "http://www.chinasj.com/blog/" + m_strTaskName + "/page/{0}";
+            for (int i = 500; i >= nMinPage; i--)
+            {
+                string strUrl = string.Format(strUrlFirst, i);
+                this.m_wd.AddUrlQueue(strUrl, GetReferer(), "");
+            }
+        }
+
+        protected override Encoding GetBlogEncoding()
+        {
+            return Encoding.UTF8;
+        }
+
+        public override string GetUrlTip(string strUrl)
+        {
+            return "http://www.chinasj.com/blog/" + strUrl;
+        }
+
+        public override string GetTip(string strResult)
+        {
+            return "分析博客站点完毕" + strResult;
+        }
+
+        public override string GetTitle(string url)
+        {
+            // The title of the task's own page, cut at the first "_".
+            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(url)));
+            HtmlAgilityPack.HtmlNode node = doc.DocumentNode.SelectSingleNode("//title");
+            string strTitle = node == null ? "" : node.InnerText.Trim();
+            int nIndex = strTitle.IndexOf("_");
+            if (nIndex > 0)
+            {
+                strTitle = strTitle.Substring(0, nIndex);
+            }
+            return strTitle.Trim();
+        }
+    }
+}

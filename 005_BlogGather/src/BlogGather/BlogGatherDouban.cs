@@ -1,0 +1,101 @@
+/*
+ * Adapts the shared blog gatherer to douban notes (www.douban.com); the task name is a user id.
+ * List pages are queued from page 500 down to the start page, links found inside the first
+ * div.article element that match GetUrlFilterRule are saved as articles, and category and date are
+ * read with CSS selectors. The article body selector is the base one, read from the GatherConfig
+ * data under "douban".
+ * The list address takes an item offset, ten notes a page, so page 1 is start=0.
+ */
+using FormDelegate;
+using System.ComponentModel;
+using System.Text;
+
+namespace BlogGather
+{
+    public class BlogGatherDouban : BlogGatherBase
+    {
+        protected override string GetUrlCss()
+        {
+            return "div.article";
+        }
+
+        protected override void CheckLastAdsComment()
+        {
+            // The task's own page is searched for the ads comment text.
+            string strPage = GetPageDefaultUTF8(GetUrlTip(m_strTaskName));
+            if (strPage.Contains(m_strAdsComment))
+            {
+                m_bHaveAdsCommemt = true;
+                UpdateAdsComment();
+            }
+        }
+
+        protected override string GetSiteEngName()
+        {
+            return "douban";
+        }
+
+        public BlogGatherDouban()
+        {
+        }
+
+        public BlogGatherDouban(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker sender, string strAdsComment) :
+             base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, sender, strAdsComment)
+        {
+        }
+
+        protected override string GetCategoryCss()
+        {
+            return "div.note-header";
+        }
+
+        protected override string GetDateCss()
+        {
+            return "span.pub-date";
+        }
+
+        protected override string GetUrlFilterRule()
+        {
+            return @"http://www\.douban\.com/note/\d+/";
+        }
+
+        protected override void GatherInitFirstUrls(int nMinPage)
+        {
+            string strUrlFirst = "http://www.douban.com/people/" + m_strTaskName + "/notes?start={0}";
+            for (int i = 500; i >= nMinPage; i--)
+            {
+                string strUrl = string.Format(strUrlFirst, (i - 1) * 10);
+                this.m_wd.AddUrlQueue(strUrl, GetReferer(), "");
+            }
+        }
+
+        protected override Encoding GetBlogEncoding()
+        {
+            return Encoding.UTF8;
+        }
+
+        public override string GetUrlTip(string strUrl)
+        {
+            return "http://www.douban.com/people/" + strUrl + "/notes";
+        }
+
+        public override string GetTip(string strResult)
+        {
+            return "分析豆瓣用户日记完毕" + strResult;
+        }
+
+        public override string GetTitle(string url)
+        {
+            // The title of the task's own page, cut at the first "的日记".
+            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(url)));
+            HtmlAgilityPack.HtmlNode node = doc.DocumentNode.SelectSingleNode("//title");
+            string strTitle = node == null ? "" : node.InnerText.Trim();
+            int nIndex = strTitle.IndexOf("的日记");
+            if (nIndex > 0)
+            {
+                strTitle = strTitle.Substring(0, nIndex);
+            }
+            return strTitle.Trim();
+        }
+    }
+}
