@@ -9,7 +9,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using AU_HTML2TXT.Model;
 using AU_HTML2TXT.BLL;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
@@ -19,7 +18,6 @@ using Fizzler.Systems.HtmlAgilityPack;
 using System.Web;
 using mshtml;
 using Newtonsoft.Json;
-using SHDocVw;   // Need Com Lib Microsoft Internet Controls
 using Microsoft.VisualBasic.Devices;
 using Microsoft.VisualBasic;
 using FormDelegate;

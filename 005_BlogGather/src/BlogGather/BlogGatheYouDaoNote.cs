@@ -17,7 +17,6 @@ using System.Web;
 using System.Net;
 using System.IO;
 using AU_HTML2TXT.BLL;
-using AU_HTML2TXT.Model;
 
 using System.ComponentModel;
 using Newtonsoft.Json;
@@ -35,6 +34,8 @@ namespace BlogGather
         string m_strReferer ;
 
         int m_nArticleIdIndex=0 ;
+        string szSiteEngName = "youdaonote";
+        string m_strDefaultTime = DateTime.Now.ToString("yyyy-MM-dd");
 
         protected override void CheckLastAdsComment()
         {

@@ -16,18 +16,13 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using FormDelegate;
 using HtmlAgilityPack;
-using QU.IO;
 
 using Fizzler.Systems.HtmlAgilityPack;
-using AU_HTML2TXT.Model;
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
 using BlogGather;
-using JsonHelper_Newtonsoft;
-using ArticleUtility;
 using System.Runtime.CompilerServices;
 using AU_HTML2TXT.BLL;
-using wojilu.Drawing;
 
 
 namespace  BlogGather

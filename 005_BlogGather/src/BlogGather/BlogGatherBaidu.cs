@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using Fizzler.Systems.HtmlAgilityPack;
 
 using AU_HTML2TXT.BLL;
-using AU_HTML2TXT.Model;
 using FormDelegate;
 
 namespace BlogGather

@@ -570,7 +570,7 @@ namespace BlogGather
                 // The record that gets updated is the parent named in AU_ParentID, not the row
                 // matched by AU_ID.
                 int layerNodeId = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_ParentID"].ToString(), 10);
-                AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, layerNodeId);
+                JALVORIA.Model.AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, layerNodeId);
                 model.AU_IsVisit = 1;
                 model.AU_ReserveNStr1 = "原创";
                 model.AU_ReserveDateTime1 = blogdate;

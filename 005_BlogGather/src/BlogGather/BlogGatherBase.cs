@@ -75,6 +75,11 @@ namespace BlogGather
         protected JALVORIA.BLL.AU_LayerNode m_bllAU_LayerNode;
         protected Queue<string> m_queueCheckUrls;
         public static bool m_bVip = false;
+        protected const string SITENAME_TUID = "qqzone";
+        protected const string ENCODING_NAME_GB2312 = "gb2312";
+        protected const string HTML_DIV_TAG_BEGIN_ESCAPE = "&lt;div&gt;";
+        protected const string SCRIPT_TAG_TAG_BEGIN_ESCAPE = "&lt;script&gt;";
+        protected string m_strPicturesDirShort = "Pictures\\";
 
         #region "Update AU_Reserver field"
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;

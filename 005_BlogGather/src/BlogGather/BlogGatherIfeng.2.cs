@@ -2,8 +2,7 @@
  * Adapts the shared blog gatherer to the ifeng blog site by supplying its marker text, selectors,
  * encoding, link pattern and seed pages to the BlogGatherBase overrides. Seeding queues numbered
  * pages of the site's JSON search endpoint for the task keyword. Category and date are read
- * through two id selectors. GetTitle fetches the search page for a keyword and cleans its title
- * text.
+ * through two id selectors.
  */
 using System.Linq;
 using System.Text;
@@ -15,7 +14,6 @@ using System.Data;
 using Fizzler.Systems.HtmlAgilityPack;
 using System;
 using System.Windows.Forms;
-using AU_HTML2TXT.Model;
 using System.ComponentModel;
 using System.Web;
 using System.Security.Cryptography;
@@ -24,13 +22,8 @@ using wojilu;
 namespace BlogGather
 {
     //凤凰BloG
-    public class BlogGatherIfeng : BlogGatherBase
+    public partial class BlogGatherIfeng : BlogGatherBase
     {
-        protected override string GetUrlCss()
-        {
-            string strUrlCss = @"<strong>存为待抓取站点";
-            return strUrlCss;
-        }
         //http://search.ifeng.com/so/result.jsp?searchword=%E8%A8%80%E6%83%85%E5%B0%8F%E8%AF%B4&btnFlag=undefined&ch=undefined
         //http://search.ifeng.com/search/jsp/query_bolg.jsp?word=%E8%A8%80%E6%83%85%E5%B0%8F%E8%AF%B4&pageno=4
         //http://search.ifeng.com/search/jsp/query_bolg.jsp?word=%E8%A8%80%E6%83%85%E5%B0%8F%E8%AF%B4&pageno=2
@@ -107,34 +100,6 @@ namespace BlogGather
         {
             String strTip = @"来自凤凰BLOG正文：\n" + strUrl;
             return strTip;
-        }
-        public override String GetTitle(String strUrl)
-        {
-            // The argument is used as the search keyword, not as a page address, and the request
-            // always leaves pageno empty.
-            String strUrlTip = @"http://search.ifeng.com/so/searchall_json.jsp?searchword=" + strUrl + "&ch=undefined&pageno=";//1
-            String strContent = GetPageDefaultUTF8(strUrlTip);
-            HtmlDocument doc = new HtmlDocument();
-            doc.OptionAddDebuggingAttributes = false;
-            doc.OptionAutoCloseOnEnd = true;
-            doc.OptionFixNestedTags = true;
-            doc.OptionReadEncoding = true;
-            doc.LoadHtml(strContent);
-            String strFinal = "";
-            var nodes = doc.DocumentNode.SelectNodes(@"//title");
-            if (!object.Equals(nodes, null))
-            {
-                // The text of every title element is joined with a backslash and trimmed; with no
-                // title the result stays empty and the clean-up below returns an empty string.
-                strFinal = string.Join(@"\", nodes.Select(n => n.InnerText).ToArray()).Trim();
-            }
-            strFinal = strFinal.Replace("_凤凰博报", "");
-            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"<.*?>", "").ToString();
-            // Removes each listed punctuation character wherever it appears; the star also lets
-            // the pattern match empty spans, which are replaced with nothing.
-            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"[!@<>,;\(\)——…=]*", "").ToString();
-            strFinal = strFinal.TrimEnd();
-            return strFinal;
         }
     }
 }

@@ -1,9 +1,7 @@
 /*
- * Adapts the base gatherer to the portal's older blog layout, with its own keyed selectors,
- * address templates and an encoding named by key. GatherInitFirstUrls queues numbered list pages
- * for m_strTaskName in the same way as the newer variant but from a different template.
- * CheckLastAdsComment does nothing here, so ads detection rests only on CheckAdsComment, which
- * inspects one block of the article content. GetTitle fetches the article as GB2312, reads the
+ * The keyed part of the ifeng gatherer (the other part is BlogGatherIfeng.2.cs): the list-link
+ * selector and the title come from the portal's older blog layout by key. CheckAdsComment inspects
+ * one block of the article content. GetTitle fetches the article as GB2312, reads the
  * title through an XPath query and strips an embedded time and another keyed marker from it.
  */
 using System;
@@ -14,14 +12,12 @@ using System.Text.RegularExpressions;
 using HtmlAgilityPack;
 using wojilu;
 
-using AU.HTML2TXT.Model;
-
 namespace BlogGather
 {
     /// <summary>
     /// 凤凰
     /// </summary>
-    internal class BlogGatherIfeng : BlogGatherBase
+    public partial class BlogGatherIfeng : BlogGatherBase
     {
         /// <summary>
         /// 获取网址列表页面链接样式
@@ -31,14 +27,6 @@ namespace BlogGather
         {
             string sCss = DG_UiPath.CP("CM");
             return sCss;
-        }
-
-        /// <summary>
-        /// Left empty, so this variant never sets the ads flag after a run.
-        /// </summary>
-        protected override void CheckLastAdsComment()
-        {
-            
         }
 
         /// <summary>
@@ -68,79 +56,6 @@ namespace BlogGather
             return bResult;
         }
 
-        protected override string GetSiteEngName()
-        {
-            return DG_UiPath.CP("CN");
-        }
-
-        public BlogGatherIfeng()
-        {
-
-        }
-
-        public BlogGatherIfeng(string strTaskName, string strTaskStartTime, string strTaskEndTime, FormDelegate.TaskDelegate updateProgress, FormDelegate.TaskDelegate updateLog, BackgroundWorker bkgw, string strAdsComment)
-            : base(strTaskName, strTaskStartTime, strTaskEndTime, updateProgress, updateLog, bkgw, strAdsComment)
-        {
-
-        }
-
-        /// <summary>
-        /// 获取页面发布时间列
-        /// </summary>
-        /// <returns></returns>
-        protected override string GetCategoryCss()
-        {
-            return DG_UiPath.CP("CG");
-        }
-
-        protected override string GetDateCss()
-        {
-            // Unlike the newer variant, category and date come from different selectors.
-            return DG_UiPath.CP("CJ");
-        }
-
-        /// <summary>
-        /// 获取URL过滤规则
-        /// </summary>
-        /// <returns></returns>
-        protected override string GetUrlFilterRule()
-        {
-            return DG_UiPath.CP("CO");
-        }
-
-        protected override void GatherInitFirstUrls(int iCount)
-        {
-            string strBaseUrl = DG_UiPath.CP("CX");
-            string strSubUrl = DG_UiPath.CP("CY");
-            string strTemp = strBaseUrl + this.m_strTaskName + strSubUrl;
-
-            // Same countdown as the newer variant: pages 500 down to iCount inclusive, and none
-            // when iCount exceeds 500.
-            for (int Index = 500; Index >= iCount; Index--)
-            {
-                string strUrl = string.Format(strTemp, Index);
-                this.m_wd.AddUrlQueue(strUrl, GetReferer(), "");
-            }
-        }
-
-        protected override System.Text.Encoding GetBlogEncoding()
-        {
-            // The encoding is looked up by the name the key returns; GetEncoding throws if that
-            // name is unknown.
-            return System.Text.Encoding.GetEncoding(DG_UiPath.CP("CP"));
-        }
-
-        public override string GetUrlTip(string blogTitle)
-        {
-            string blogUrl = DG_UiPath.CP("CX") + blogTitle + DG_UiPath.CP("CQ");
-            return blogUrl;
-        }
-
-        public override string GetTip(string blogTitle)
-        {
-            string blogTip = DG_UiPath.CP("CZ");
-            return blogTip + blogTitle;
-        }
         /// <summary>
         /// 获取标题
         /// </summary>

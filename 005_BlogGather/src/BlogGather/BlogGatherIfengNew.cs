@@ -16,7 +16,6 @@ using HtmlAgilityPack;
 using wojilu;
 using Fizzler.Systems.HtmlAgilityPack;
 
-using AU.HTML2TXT.Model;
 
 namespace BlogGather
 {

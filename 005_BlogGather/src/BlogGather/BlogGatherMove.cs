@@ -15,10 +15,10 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Forms;
 using AU_HTML2TXT.BLL;
-using AU_HTML2TXT.Model;
 using Fizzler.Systems.HtmlAgilityPack;
 using FormDelegate;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using wojilu;
 
 
@@ -203,11 +203,11 @@ namespace BlogGather
                 string strFinal = "";
                 if (nodesFinalInfo.Count() > 0)
                 {
-                    // Only the first #blog_main element is used, and its raw inner HTML is both
-                    // passed back through m_strTopicForMatch and saved.
+                    // Only the first #blog_main element is used; its raw inner HTML is passed
+                    // back through m_strTopicForMatch and saved after filtering.
                     String strInfoContent = nodesFinalInfo.ToArray()[0].InnerHtml;
                     m_strTopicForMatch = strInfoContent;
-                    Filter.FilterAll(strInfoContent);
+                    strInfoContent = Filter.FilterAll(strInfoContent);
                     // Category and date are read from the whole document through the rules passed
                     // in, not from the body block.
                     strCategory = GetCategoryContent(doc, m_strCategoryFormRule);

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Text;
 using HtmlAgilityPack;
 using System.ComponentModel;
-using RENVILIN.Common;
 using System.Threading;
 using System.Net;
 using FormDelegate;

@@ -29,6 +29,25 @@ namespace BlogGather
             // href-based ones.
             return new DocumentWithLinks(o,true);
         }
+        /// <summary>
+        /// The texts of the page's script elements, in page order.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static IEnumerable<string> GetUrlTips(string strHtml)
+        {
+            HtmlDocument doc = new HtmlDocument();
+            doc.LoadHtml(strHtml);
+            return doc.DocumentNode.Descendants("script").Select(o => o.InnerText).ToArray();
+        }
+        /// <summary>
+        /// The object literal in a script: from its first '{' to its last '}'.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetJSTips(string strScript)
+        {
+            int nBegin = strScript.IndexOf('{');
+            return strScript.Substring(nBegin, strScript.LastIndexOf('}') - nBegin + 1);
+        }
     }
 
     public class DocumentWithLinks

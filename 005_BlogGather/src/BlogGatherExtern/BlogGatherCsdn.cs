@@ -17,17 +17,12 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using HtmlAgilityPack;
 using FormDelegate;
-using AU_HTML2TXT.Model;
 using Fizzler.Systems.HtmlAgilityPack;
 using Newtonsoft.Json.Linq;
 
 using BlogGather;
-using JsonHelper_Newtonsoft;
-using ArticleUtility;
-using wojilu.Drawing;
 using AU_HTML2TXT.BLL;
 using System.Runtime.CompilerServices;
-using QU.IO;
 
 
 

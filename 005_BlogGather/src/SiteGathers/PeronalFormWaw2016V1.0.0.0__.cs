@@ -22,7 +22,6 @@ using System.Data.SqlClient;
 using System.Collections;
 using System.Web;
 using mshtml;
-using SHDocVw;
 using HtmlAgilityPack;
 using Microsoft;
 using Fizzler.Systems.HtmlAgilityPack;
@@ -140,7 +139,7 @@ namespace SiteGathers
                 string sSourcePageContent = content;
                 // The caller gets the raw inner HTML, before any filtering.
                 sCategoryHtml = sSourcePageContent;
-                BlogGather.Filter.FilterAll(content);
+                content = BlogGather.Filter.FilterAll(content);
                 // The category argument is passed where the override expects a URL; this class's
                 // GetCategoryContent ignores it anyway.
                 string category = this.GetCategoryContent(htmlDoc, sHeaderCategoryReg);

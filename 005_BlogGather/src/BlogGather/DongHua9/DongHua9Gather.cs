@@ -17,7 +17,6 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using AU_HTML2TXT.BLL;
-using AU_HTML2TXT.Model;
 using HtmlAgilityPack;
 using Fizzler.Systems.HtmlAgilityPack;
 using System.ComponentModel;
@@ -45,6 +44,7 @@ namespace BlogGather.DongHua9
         /// cookies are already held.
         /// </summary>
         CookieContainer m_cookieContainer = new CookieContainer();
+        string m_strHOME = "http://bbs.dongman9.com/";
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override String GetUrlCss()

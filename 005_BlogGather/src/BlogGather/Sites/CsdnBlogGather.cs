@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using System.ComponentModel;
 using HtmlAgilityPack;
 using Newtonsoft.Json.Linq;
-using AU_HTML2TXT.Model;
 
 
 namespace BlogGather.Sites

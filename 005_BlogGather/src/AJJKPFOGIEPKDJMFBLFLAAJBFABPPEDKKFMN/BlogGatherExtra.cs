@@ -17,13 +17,13 @@ using FormDelegate;
 using JALVORIA.Model;
 using Protection;
 
-namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
+namespace BlogGather
 {
     /// <summary>
     /// Every rule field starts empty and is filled the first time its getter is called, because the
     /// getters use "empty" to mean "not loaded yet".
     /// </summary>
-    class MLIOBGFENAMICGKDAEIMKGEAKILMDMMPCNIJ : BlogGatherBase
+    class BlogGatherExtra : BlogGatherBase
     {
         /// <summary>
         /// The constructors must set these fields to empty rather than leave them null: null != ""
@@ -56,7 +56,7 @@ namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public MLIOBGFENAMICGKDAEIMKGEAKILMDMMPCNIJ()
+        public BlogGatherExtra()
         {
             RuntimeInit.Run();
             this.CategoryCss = "";
@@ -75,7 +75,7 @@ namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
         /// fields are then reset to empty just as in the parameterless form.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public MLIOBGFENAMICGKDAEIMKGEAKILMDMMPCNIJ(string startUrl, string saveFolder, string sqliteName, TaskDelegate taskDelegateI, TaskDelegate taskDelegateProgressBarI, BackgroundWorker backgroundWorkerI, string wholeDbNameI)
+        public BlogGatherExtra(string startUrl, string saveFolder, string sqliteName, TaskDelegate taskDelegateI, TaskDelegate taskDelegateProgressBarI, BackgroundWorker backgroundWorkerI, string wholeDbNameI)
             : base(startUrl, saveFolder, sqliteName, taskDelegateI, taskDelegateProgressBarI, backgroundWorkerI, wholeDbNameI)
         {
             RuntimeInit.Run();

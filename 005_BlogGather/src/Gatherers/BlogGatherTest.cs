@@ -10,9 +10,9 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-namespace Gatherers
+namespace BlogGather
 {
-	internal class PlaceholderBlogGather : BlogGatherBase
+	internal class BlogGatherTest : BlogGatherBase
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void CheckLastAdsComment()
@@ -26,13 +26,13 @@ namespace Gatherers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public PlaceholderBlogGather()
+		public BlogGatherTest()
 		{
 			Protection.RuntimeGuard.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public PlaceholderBlogGather(string blogUrl, string blogName, string savePath, TaskDelegate onProgress, TaskDelegate onComplete, BackgroundWorker worker, string option) : base(blogUrl, blogName, savePath, onProgress, onComplete, worker, option)
+		public BlogGatherTest(string blogUrl, string blogName, string savePath, TaskDelegate onProgress, TaskDelegate onComplete, BackgroundWorker worker, string option) : base(blogUrl, blogName, savePath, onProgress, onComplete, worker, option)
 		{
 			// This runs only after all seven arguments have been passed unchanged to the base
 			// constructor.
