@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using FormDelegate;
+using Maticsoft.DBUtility;
+using Net.Common;
+using Xunit;
+
+namespace BlogGather.Tests
+{
+    // Gather runs as the window starts them, against the stand-in sites under sites/ served in-process by stubs/SiteServer.
+    public class GatherRunTests : IClassFixture<GatherRunTests.Site>, IDisposable
+    {
+        public class Site : IDisposable
+        {
+            private readonly SiteServer.Server m_server = new SiteServer.Server(18121, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sites"));
+
+            public Site()
+            {
+                m_server.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:18121");
+                Config.setting.strCnBlogsUrl = "http://www.cnblogs.com/";
+                List<GatherConfigModel> lst = ModelFactory.Create<List<GatherConfigModel>>(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GatherConfig.json")));
+                BlogGatherBase.FillSiteName2MainContentDic(lst.ToDictionary(m => m.strSiteName, m => m.strMainContent));
+            }
+
+            public void Dispose()
+            {
+                m_server.Stop();
+            }
+        }
+
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly List<DelegatePara> m_lstLog = new List<DelegatePara>();
+        private readonly List<DelegatePara> m_lstReport = new List<DelegatePara>();
+        private readonly JALVORIA.BLL.AU_LayerNode m_bll = new JALVORIA.BLL.AU_LayerNode();
+        private string m_strConn;
+
+        public void Dispose()
+        {
+            Directory.Delete(m_strDir, true);
+        }
+
+        // A new project database as the window makes it, and the gatherer for the key.
+        private BlogGatherBase NewGather(string strKey, string strTask)
+        {
+            Directory.CreateDirectory(m_strDir);
+            m_strConn = "Data Source=" + Path.Combine(m_strDir, "proj.db");
+            DbHelperSQLite.ExecuteSql(m_strConn, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")));
+            m_bll.Add(m_strConn, new JALVORIA.Model.AU_LayerNode { AU_LayerNodeID = 1, AU_UrlLayer = 1, AU_TaskName = strTask, AU_IsVisit = 0 });
+            return new BlogGatherFactory().GetBlogGatherEx(m_strConn, strKey, "", new TaskDelegate(p => m_lstLog.Add(p)), new TaskDelegate(p => m_lstReport.Add(p)), new BackgroundWorker(), "");
+        }
+
+        private DataRow Article(string strTitle)
+        {
+            return Assert.Single(m_bll.GetList(m_strConn, " AU_UrlLayer=2").Tables[0].Rows.Cast<DataRow>(), r => (string)r["AU_UrlTitle"] == strTitle);
+        }
+
+        [Theory]
+        [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "Java", "2015-03-01", "Cnblog body 1")]
+        [InlineData("19lou", "tom", "十九楼一", "十九楼二", "旅游", "2015-05-01", "十九楼正文1")]
+        [InlineData("tianya", "123", "Tianyaone", "Tianyatwo", "未分类", "2015-06-01", "Tianya body 1")]
+        [InlineData("iteye", "tom", "Iteyeone", "Iteyetwo", "Java", "2015-07-01", "Iteye body 1")]
+        public void GatherBlogSavesPageOneAndStopsAtPageTwo(string strKey, string strTask, string strTitle1, string strTitle2, string strCate, string strDate, string strBody)
+        {
+            DoWorkEventArgs e = new DoWorkEventArgs(null);
+            NewGather(strKey, strTask).GatherBlog(e);
+
+            DataRow row = Article(strTitle1);
+            Assert.Equal(1, row["AU_IsVisit"]);
+            Assert.Equal(strCate, row["AU_ReserveNStr1"]);
+            Assert.Equal(DateTime.Parse(strDate), row["AU_ReserveDateTime1"]);
+            Assert.Contains(strBody, (string)row["AU_UrlContent"]);
+            Assert.Equal(1, Article(strTitle2)["AU_IsVisit"]);
+            Assert.Equal(new[] { strTitle2, strTitle1 }, m_lstReport.Select(p => p.strTitle));
+            Assert.Contains(m_lstLog, p => p.strLog == "1) " + strTitle2);
+            Assert.True(e.Cancel);
+            Assert.Equal(1, m_lstLog.Last().nIsAdsComment);
+        }
+
+        [Fact]
+        public void GatherOneBlogSavesThatArticle()
+        {
+            DoWorkEventArgs e = new DoWorkEventArgs(null) { Result = "http://www.iteye.com/blog/tom/402" };
+            NewGather("iteye", "tom").GatherOneBlog(e);
+            DelegatePara para = Assert.Single(m_lstReport);
+            Assert.Equal("Java", para.strCate);
+            Assert.Contains("Iteye body 2", para.strContent);
+        }
+
+        [Fact]
+        public void ExportWritesArticleFolderWithPictureAndIndexPages()
+        {
+            BlogGatherBase bg = NewGather("cnblog", "tom");
+            bg.DownloadPic("http://www.cnblogs.com/tom/p/101.html", "<p>Cnblog body 1</p><img src=\"/tom/pic.gif\">", "Cnblogone", new DoWorkEventArgs(null), new BackgroundWorker(), "Java");
+            bg.SetUpStaticWebSite(new Dictionary<string, List<string>> { { "Java", new List<string> { "Cnblogone" } } });
+
+            string strArticle = Path.Combine(m_strDir, "proj", "Java", "Cnblogone");
+            string strPic = Assert.Single(Directory.GetFiles(strArticle, "*.gif"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sites", "www.cnblogs.com", "tom", "pic.gif")), File.ReadAllBytes(strPic));
+            Assert.Contains(Path.GetFileName(strPic), File.ReadAllText(Path.Combine(strArticle, "_0_directory.html")));
+            Assert.Contains("Cnblogone", File.ReadAllText(Path.Combine(m_strDir, "proj", "Java", "_0_total.html")));
+            Assert.Contains("Java", File.ReadAllText(Path.Combine(m_strDir, "proj_sum_total.html")));
+        }
+    }
+}
