@@ -101,7 +101,7 @@ return "div.newstitleAll";
  [MethodImpl(MethodImplOptions.NoInlining)]
 protected override string GetUrlFilterRule()
 {
-// This matches only numbered list pages of this task, the same shape GatherInitFirstUrls builds.
+// This matches the task's article pages, <task>/id/<number>/f (list pages are <task>/index_<page>.htm).
 // The task name is inserted without regex escaping.
 return "http://www.forum-data.example/data/(" + m_strTaskName + "/)id/[0-9]*/f";
 }
@@ -111,9 +111,9 @@ protected override void GatherInitFirstUrls(int nStartPage)
 {
 string strPrefix = "http://www.forum-data.example/data/";
 
-// {0} receives the page number, so page 7 gives <task>/id/7/f. The task name becomes part of the
+// {0} receives the page number, so page 7 gives <task>/index_7.htm. The task name becomes part of the
 // format string, so a brace in it makes string.Format throw.
-string strSuffix = "/id/{0}/f";
+string strSuffix = "/index_{0}.htm";
 
 string strFormat = strPrefix + m_strTaskName + strSuffix;
 

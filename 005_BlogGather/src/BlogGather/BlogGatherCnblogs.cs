@@ -35,12 +35,12 @@ namespace BlogGather
         #region 22
 
         /// <summary>
-        /// Selector handed to the base class for post links: anchors inside h3 headings of post
-        /// items.
+        /// Selector handed to the base class for the region that holds the post links: the main
+        /// content with its post items.
         /// </summary>
         protected override string GetUrlCss()
         {
-            string strCss = ".post-item h3 a";
+            string strCss = "#mainContent";
             return strCss;
         }
 
@@ -86,9 +86,9 @@ namespace BlogGather
         private string GetBlogGuid(string strPageContent, string strRegexValueStart)
         {
             string RegexValue = "";
-            // Only the first match is used, and its whole text (group 0) is what gets searched
-            // below.
-            string strTempStart = strRegexValueStart + "(?<" + "match" + ">.*?)";
+            // Only the first match is used, and its whole text (group 0), prefix='value', is what
+            // gets searched below.
+            string strTempStart = strRegexValueStart + "='(?<" + "match" + ">.*?)'";
             MatchCollection matchs = System.Text.RegularExpressions.Regex.Matches(strPageContent, strTempStart, RegexOptions.Singleline);
             if (matchs.Count > 0)
             {
@@ -302,7 +302,7 @@ namespace BlogGather
                 // blogApp comes from the task name rather than cb_blogApp, and the trailing _
                 // parameter is left empty.
                 string postData = "blogId=" + blogerInfo.cb_blogId + "&postId=" + blogerInfo.cb_entryId + "&blogApp=" + m_strTaskName + "&blogUserGuid=" + blogerInfo.cb_blogUserGuid + "&_=";
-                string strResultContent = SendHttpRequest(url, strHost, postData);
+                string strResultContent = SendHttpRequest(m_strTaskName, blogerInfo.cb_blogUserGuid, postData);
                 strResultCateGory = GetCategoryValueCate(strResultContent);
                 // Falls back to the pid scan only when the cid scan finds nothing.
                 if (strResultCateGory == "")

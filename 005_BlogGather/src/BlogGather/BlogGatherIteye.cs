@@ -20,8 +20,8 @@ namespace BlogGather
     {
         protected override string GetUrlCss()
         {
-            // XPath that picks the href attribute of anchors placed directly inside list items.
-            string strCss = "//ul/li/a/@href";
+            // The list that holds the post links (li > a).
+            string strCss = "ul";
             return strCss;
         }
 
@@ -61,12 +61,12 @@ namespace BlogGather
         {
             // Category and date return the same selector, so both read the same elements with
             // class "title".
-            return "//*[@class=\"title\"]";
+            return ".title";
         }
 
         protected override string GetDateCss()
         {
-            return "//*[@class=\"title\"]";
+            return ".title";
         }
 
         protected override string GetUrlFilterRule()
@@ -77,7 +77,7 @@ namespace BlogGather
 
         protected override void GatherInitFirstUrls(int nMinPage)
         {
-            string strUrlFirst = "/blog/" + this.m_strTaskName + "_{0}";
+            string strUrlFirst = "http://www.iteye.com/blog/" + this.m_strTaskName + "_{0}";
             // Counts down from a fixed page 500 to nMinPage inclusive: nMinPage = 498 queues _500,
             // _499 and _498, and an nMinPage above 500 queues nothing.
             for (int i = 500; i >= nMinPage; i--)

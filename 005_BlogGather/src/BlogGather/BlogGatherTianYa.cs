@@ -92,7 +92,7 @@ namespace BlogGather
         protected override void GatherInitFirstUrls(int nGatherInitFirstUrls)
         {
             string strUrl_part1 = "http://bbs.tianya.cn/blog/Title.asp?stritemid=101105433&&messageid=";
-            string strUrl_part2 = "&Talkshow=on&Posttime=yes&HitShow=on&replyshow=on&catalogshow=on&page=1";
+            string strUrl_part2 = "&Talkshow=on&Posttime=yes&HitShow=on&replyshow=on&catalogshow=on&page={0}";
             string strUrl = strUrl_part1 + m_strTaskName + strUrl_part2;
 
             // Queues one entry per value of i from 500 down to nGatherInitFirstUrls, each with the
