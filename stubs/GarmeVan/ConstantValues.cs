@@ -9,6 +9,6 @@ namespace GarmeVan.Logic
         // blank runs: two or more whitespace characters
         public const string ReEmpty = @"\s{2,}";
         // empty <br> runs: <br>, <br/>, <br /> with the blanks around them
-        public const string ReBrEmpty = @"(\s*<br\s*/?>\s*)+";
+        public const string ReBrEmpty = @"(?i)(\s*<br\s*/?>\s*)+";
     }
 }
