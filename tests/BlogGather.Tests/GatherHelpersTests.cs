@@ -41,7 +41,7 @@ namespace BlogGather.Tests
             Assert.Contains("a.html", links.Links);
             Assert.Contains("Next%20Page", links.Links);
             Assert.Equal(new[] { "Next%20Page" }, links.References);
-            Assert.True(links.m_dicLink2Text.ContainsKey("next page"));
+            Assert.Equal("A", links.m_dicLink2Text["a.html"]);
             DocumentWithLinks srcs = doc.GetSrcLinks();
             Assert.Equal(new[] { "p.png" }, srcs.Links.Where(o => o != null));
         }

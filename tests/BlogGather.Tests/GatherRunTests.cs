@@ -61,7 +61,7 @@ namespace BlogGather.Tests
         }
 
         [Theory]
-        [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "Java", "2015-03-01", "Cnblog body 1")]
+        [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "cid=42", "2015-03-01", "Cnblog body 1")]
         [InlineData("19lou", "tom", "十九楼一", "十九楼二", "旅游", "2015-05-01", "十九楼正文1")]
         [InlineData("tianya", "123", "Tianyaone", "Tianyatwo", "未分类", "2015-06-01", "Tianya body 1")]
         [InlineData("iteye", "tom", "Iteyeone", "Iteyetwo", "Java", "2015-07-01", "Iteye body 1")]

@@ -1,7 +1,7 @@
 /*
  * Adapts the shared gathering base class to one blog host by supplying its CSS selectors,
  * post-link filter, encoding and site name, and by queuing numbered listing pages from high to
- * low. For each post link, SaveFinalPageContent loads the page, takes the title element and the
+ * low. For each post link, SaveFinalPageContent loads the page, takes the date element and the
  * body matched by the caller's selector, gets a category through GetCategoryContent, and hands
  * title, body, category and date to the base for saving. The category lookup chains GetBlogGuid
  * for quoted script values, SendHttpRequest for the POST, and two text scanners that read the
@@ -141,12 +141,11 @@ namespace BlogGather
             {
                 return "Page NULL";
             }
-            //Title Value
-            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll("#cb_post_title_url");
+            //Date Value
+            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
             if (Enumerable.Count(NodesCate) > 0)
             {
-                // Despite its name, strFinalContent holds the inner HTML of the first
-                // cb_post_title_url element, that is, the title.
+                // strFinalContent holds the inner HTML of the first date element (GetDateCss).
                 strFinalContent = Enumerable.ToArray(NodesCate)[0].InnerHtml;
             }
             //Post Content
@@ -158,8 +157,8 @@ namespace BlogGather
                 strFinalCateContent = Enumerable.ToArray(NodesPost)[0].InnerHtml;
             }
 
-            // Date text defaults to today's short date; when a body was found it becomes the title
-            // HTML with any copy of the body removed.
+            // Date text defaults to today's short date; when a body was found it becomes the date
+            // element's HTML with any copy of the body removed.
             string strFinalLayerDateValue =  DateTime.Now.Date.ToShortDateString();
             if (!string.IsNullOrEmpty(strFinalCateContent))
             {
@@ -207,7 +206,7 @@ namespace BlogGather
                 // third is the form body, sent as UTF-8 bytes with a matching Content-Length.
                 string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strPageId, postData);
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(Url);
-                byte[] bytes = System.Text.Encoding.GetEncoding("UTF8").GetBytes(post);
+                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(post);
                 request.Headers.Add("Accept-Language", "en-us");
                 request.Method = "POST";
                 request.ContentLength = bytes.Length;

@@ -1,6 +1,6 @@
 /*
  * Turns a parsed HtmlAgilityPack document into flat collections of attribute values: link-like
- * values, rel values, and a map from rel value to inner HTML. Two extension methods on
+ * values, rel values, and a map from href value to inner HTML. Two extension methods on
  * HtmlDocument choose between the two constructors. The one-argument constructor fills Links,
  * References and m_dicLink2Text in that order from the same document. The two-argument constructor
  * fills only Links, from src-bearing elements, and leaves References null and the map empty.
@@ -54,7 +54,7 @@ namespace BlogGather
     {
         private readonly HtmlDocument m_doc;
         /// <summary>
-        /// Filled only by ExtractHtmlInnerText: keys are lowercased, URL-decoded rel values and
+        /// Filled only by ExtractHtmlInnerText: keys are lowercased, URL-decoded href values and
         /// values are HTML-decoded inner HTML.
         /// </summary>
         public Dictionary<string, string> m_dicLink2Text;
@@ -161,24 +161,24 @@ namespace BlogGather
         {
             try
             {
-                // Clearing first means the map reflects only this document's rel elements.
+                // Clearing first means the map reflects only this document's href elements.
                 m_dicLink2Text.Clear();
-                var Dic = this.m_doc.DocumentNode.SelectNodes("//@rel");
+                var Dic = this.m_doc.DocumentNode.SelectNodes("//@href");
                 if (Equals(Dic, null)) { return; }
                 foreach (var item in Dic)
                 {
-                    HttpUtility.UrlDecode(item.Attributes["rel"].Value.ToString().ToLower());
+                    HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower());
                     HttpUtility.HtmlDecode(item.InnerHtml);
                     // The first occurrence wins: a key already present is skipped, and so is any
                     // entry whose decoded inner HTML contains an img, table or iframe tag. For
-                    // example, rel "Next%20Page" is lowercased to "next%20page" and then decoded
-                    // to the key "next page".
-                    if (!m_dicLink2Text.Keys.Contains(HttpUtility.UrlDecode(item.Attributes["rel"].Value.ToString().ToLower()))
+                    // example, href "A%20B.html" is lowercased to "a%20b.html" and then decoded
+                    // to the key "a b.html".
+                    if (!m_dicLink2Text.Keys.Contains(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower()))
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<img")
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<table")
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<iframe"))
                     {
-                        m_dicLink2Text.Add(HttpUtility.UrlDecode(item.Attributes["rel"].Value.ToString().ToLower()),
+                        m_dicLink2Text.Add(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower()),
                                            HttpUtility.HtmlDecode(item.InnerHtml));
                     }
                 }
