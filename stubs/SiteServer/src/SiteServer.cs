@@ -2,6 +2,8 @@
 // proxy-style requests ("GET http://host/path?query HTTP/1.1"), plain ones (by their Host header) and
 // CONNECT host:443 (TLS under siteserver.pfx, then the same) from the files <folder>/<host>/<path>,
 // the query kept in the file name as it stands; a path ending in "/" reads index.html; 404 for a missing file.
+// siteserver.pfx (key and certificate, empty password) and siteserver.crt: self-signed, CN=SiteServer stand-in, for
+// *.qzone.qq.com and localhost, made with openssl req -x509 and openssl pkcs12 -export (SHA1-3DES, which Mono reads).
 using System;
 using System.IO;
 using System.Net;
