@@ -1,7 +1,7 @@
 /*
  * Adapts the shared gathering base class to one blog host by supplying its CSS selectors,
  * post-link filter, encoding and site name, and by queuing numbered listing pages from high to
- * low. For each post link, SaveFinalPageContent loads the page, takes the title element and the
+ * low. For each post link, SaveFinalPageContent loads the page, takes the date element and the
  * body matched by the caller's selector, gets a category through GetCategoryContent, and hands
  * title, body, category and date to the base for saving. The category lookup chains GetBlogGuid
  * for quoted script values, SendHttpRequest for the POST, and two text scanners that read the
@@ -13,6 +13,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -34,12 +35,12 @@ namespace BlogGather
         #region 22
 
         /// <summary>
-        /// Selector handed to the base class for post links: anchors inside h3 headings of post
-        /// items.
+        /// Selector handed to the base class for the region that holds the post links: the main
+        /// content with its post items.
         /// </summary>
         protected override string GetUrlCss()
         {
-            string strCss = ".post-item h3 a";
+            string strCss = "#mainContent";
             return strCss;
         }
 
@@ -85,9 +86,9 @@ namespace BlogGather
         private string GetBlogGuid(string strPageContent, string strRegexValueStart)
         {
             string RegexValue = "";
-            // Only the first match is used, and its whole text (group 0) is what gets searched
-            // below.
-            string strTempStart = strRegexValueStart + "(?<" + "match" + ">.*?)";
+            // Only the first match is used, and its whole text (group 0), prefix='value', is what
+            // gets searched below.
+            string strTempStart = strRegexValueStart + "='(?<" + "match" + ">.*?)'";
             MatchCollection matchs = System.Text.RegularExpressions.Regex.Matches(strPageContent, strTempStart, RegexOptions.Singleline);
             if (matchs.Count > 0)
             {
@@ -140,12 +141,11 @@ namespace BlogGather
             {
                 return "Page NULL";
             }
-            //Title Value
-            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll("#cb_post_title_url");
+            //Date Value
+            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
             if (Enumerable.Count(NodesCate) > 0)
             {
-                // Despite its name, strFinalContent holds the inner HTML of the first
-                // cb_post_title_url element, that is, the title.
+                // strFinalContent holds the inner HTML of the first date element (GetDateCss).
                 strFinalContent = Enumerable.ToArray(NodesCate)[0].InnerHtml;
             }
             //Post Content
@@ -157,8 +157,8 @@ namespace BlogGather
                 strFinalCateContent = Enumerable.ToArray(NodesPost)[0].InnerHtml;
             }
 
-            // Date text defaults to today's short date; when a body was found it becomes the title
-            // HTML with any copy of the body removed.
+            // Date text defaults to today's short date; when a body was found it becomes the date
+            // element's HTML with any copy of the body removed.
             string strFinalLayerDateValue =  DateTime.Now.Date.ToShortDateString();
             if (!string.IsNullOrEmpty(strFinalCateContent))
             {
@@ -206,7 +206,7 @@ namespace BlogGather
                 // third is the form body, sent as UTF-8 bytes with a matching Content-Length.
                 string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strPageId, postData);
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(Url);
-                byte[] bytes = System.Text.Encoding.GetEncoding("UTF8").GetBytes(post);
+                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(post);
                 request.Headers.Add("Accept-Language", "en-us");
                 request.Method = "POST";
                 request.ContentLength = bytes.Length;
@@ -301,7 +301,7 @@ namespace BlogGather
                 // blogApp comes from the task name rather than cb_blogApp, and the trailing _
                 // parameter is left empty.
                 string postData = "blogId=" + blogerInfo.cb_blogId + "&postId=" + blogerInfo.cb_entryId + "&blogApp=" + m_strTaskName + "&blogUserGuid=" + blogerInfo.cb_blogUserGuid + "&_=";
-                string strResultContent = SendHttpRequest(url, strHost, postData);
+                string strResultContent = SendHttpRequest(m_strTaskName, blogerInfo.cb_blogUserGuid, postData);
                 strResultCateGory = GetCategoryValueCate(strResultContent);
                 // Falls back to the pid scan only when the cid scan finds nothing.
                 if (strResultCateGory == "")
