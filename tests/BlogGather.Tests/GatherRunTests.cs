@@ -12,54 +12,9 @@ using Xunit;
 
 namespace BlogGather.Tests
 {
-    // Gather runs as the window starts them, against the stand-in sites under sites/ served in-process by stubs/SiteServer.
-    public class GatherRunTests : IClassFixture<GatherRunTests.Site>, IDisposable
+    [Collection("Sites")]
+    public class GatherRunTests : GatherRun
     {
-        public class Site : IDisposable
-        {
-            private readonly SiteServer.Server m_server = new SiteServer.Server(18121, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sites"));
-
-            public Site()
-            {
-                m_server.Start();
-                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:18121");
-                Config.setting.strCnBlogsUrl = "http://www.cnblogs.com/";
-                List<GatherConfigModel> lst = ModelFactory.Create<List<GatherConfigModel>>(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GatherConfig.json")));
-                BlogGatherBase.FillSiteName2MainContentDic(lst.ToDictionary(m => m.strSiteName, m => m.strMainContent));
-            }
-
-            public void Dispose()
-            {
-                m_server.Stop();
-            }
-        }
-
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly List<DelegatePara> m_lstLog = new List<DelegatePara>();
-        private readonly List<DelegatePara> m_lstReport = new List<DelegatePara>();
-        private readonly JALVORIA.BLL.AU_LayerNode m_bll = new JALVORIA.BLL.AU_LayerNode();
-        private string m_strConn;
-
-        public void Dispose()
-        {
-            Directory.Delete(m_strDir, true);
-        }
-
-        // A new project database as the window makes it, and the gatherer for the key.
-        private BlogGatherBase NewGather(string strKey, string strTask)
-        {
-            Directory.CreateDirectory(m_strDir);
-            m_strConn = "Data Source=" + Path.Combine(m_strDir, "proj.db");
-            DbHelperSQLite.ExecuteSql(m_strConn, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")));
-            m_bll.Add(m_strConn, new JALVORIA.Model.AU_LayerNode { AU_LayerNodeID = 1, AU_UrlLayer = 1, AU_TaskName = strTask, AU_IsVisit = 0 });
-            return new BlogGatherFactory().GetBlogGatherEx(m_strConn, strKey, "", new TaskDelegate(p => m_lstLog.Add(p)), new TaskDelegate(p => m_lstReport.Add(p)), new BackgroundWorker(), "");
-        }
-
-        private DataRow Article(string strTitle)
-        {
-            return Assert.Single(m_bll.GetList(m_strConn, " AU_UrlLayer=2").Tables[0].Rows.Cast<DataRow>(), r => (string)r["AU_UrlTitle"] == strTitle);
-        }
-
         [Theory]
         [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "cid=42", "2015-03-01", "Cnblog body 1")]
         [InlineData("19lou", "tom", "十九楼一", "十九楼二", "旅游", "2015-05-01", "十九楼正文1")]
