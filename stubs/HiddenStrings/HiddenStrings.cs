@@ -2,7 +2,7 @@
  * Stand-in for the hidden-string tables the gatherers read their site names, addresses and selectors
  * from (sina, jianshu, babytree, ifengNew and the other gatherers built on them). The tables' data is
  * not part of the project: the init calls do nothing and every string getter throws
- * NotSupportedException naming the hidden string, so a run on such a site logs that instead of crashing.
+ * NotSupportedException naming the hidden string, so a run on such a site stops with that message, which the window writes to its log.
  */
 using System;
 
