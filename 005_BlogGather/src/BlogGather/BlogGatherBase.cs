@@ -508,7 +508,7 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected string GetHtmlSavedPathBlogUserTitle(string strTitle, string strCate)
+        public string GetHtmlSavedPathBlogUserTitle(string strTitle, string strCate)
         {
             string strCurrentPath = GetProjectName("BlogGather") + "\\";
             if (!Directory.Exists(strCurrentPath))
