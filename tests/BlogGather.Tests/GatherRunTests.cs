@@ -20,6 +20,19 @@ namespace BlogGather.Tests
         [InlineData("19lou", "tom", "十九楼一", "十九楼二", "旅游", "2015-05-01", "十九楼正文1")]
         [InlineData("tianya", "123", "Tianyaone", "Tianyatwo", "未分类", "2015-06-01", "Tianya body 1")]
         [InlineData("iteye", "tom", "Iteyeone", "Iteyetwo", "Java", "2015-07-01", "Iteye body 1")]
+        [InlineData("aiweibo", "tom", "Aiweiboone", "Aiweibotwo", "Fun", "2015-08-01", "Aiweibo body 1")]
+        [InlineData("xwenhao", "tom", "Xwenhaoone", "Xwenhaotwo", "Love", "2015-09-01", "Xwenhao body 1")]
+        [InlineData("zhihu", "tom", "Zhihuone", "Zhihutwo", "Tech", "2015-10-01", "Zhihu body 1")]
+        [InlineData("douban", "tom", "Doubanone", "Doubantwo", "Poem", "2015-11-01", "Douban body 1")]
+        [InlineData("hupu", "tom", "Hupuone", "Huputwo", "NBA", "2015-12-01", "Hupu body 1")]
+        [InlineData("padd", "tom", "Paddone", "Paddtwo", "Pad", "2016-01-01", "Padd body 1")]
+        [InlineData("lofter", "tom", "Lofterone", "Loftertwo", "Photo", "2016-02-01", "Lofter body 1")]
+        [InlineData("xici", "b1234", "西祠一", "西祠二", "情感", "2016-08-01", "西祠正文1")]
+        [InlineData("ithome", "win", "Ithomeone", "Ithometwo", "Win", "2016-03-01", "Ithome body 1")]
+        [InlineData("juzi", "tom", "Juzione", "Juzitwo", "Verse", "2016-04-01", "Juzi body 1")]
+        [InlineData("jctime", "news", "Jctimeone", "Jctimetwo", "Jobs", "2016-05-01", "Jctime body 1")]
+        [InlineData("chinaSj", "tom", "ChinaSjone", "ChinaSjtwo", "Kids", "2016-06-01", "ChinaSj body 1")]
+        [InlineData("qiushibk", "tom", "Qiushibkone", "Qiushibktwo", "Joke", "2016-07-01", "Qiushibk body 1")]
         public void GatherBlogSavesPageOneAndStopsAtPageTwo(string strKey, string strTask, string strTitle1, string strTitle2, string strCate, string strDate, string strBody)
         {
             DoWorkEventArgs e = new DoWorkEventArgs(null);
@@ -60,6 +73,18 @@ namespace BlogGather.Tests
             Assert.Contains(Path.GetFileName(strPic), File.ReadAllText(Path.Combine(strArticle, "_0_directory.html")));
             Assert.Contains("Cnblogone", File.ReadAllText(Path.Combine(m_strDir, "proj", "Java", "_0_total.html")));
             Assert.Contains("Java", File.ReadAllText(Path.Combine(m_strDir, "proj_sum_total.html")));
+        }
+
+        // "test" (any unknown key: BlogGatherTest) queues nothing, "extra" queues from its stored rules; both read a
+        // hidden string on the way (test its encoding name, extra a settings column) and the stand-in throws it out of GatherBlog.
+        [Theory]
+        [InlineData("test")]
+        [InlineData("extra")]
+        public void GatherBlogOfTestOrExtraStopsOnHiddenString(string strKey)
+        {
+            BlogGatherBase bg = NewGather(strKey, "tom");
+            Assert.StartsWith("Hidden string", Assert.Throws<NotSupportedException>(() => bg.GatherBlog(new DoWorkEventArgs(null))).Message);
+            Assert.Empty(m_lstReport);
         }
     }
 }
