@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Net;
+using Xunit;
+
+namespace BlogGather.Tests
+{
+    // Gather runs of the sites that need a login: the login row goes in through SetCookieDic under the key the gatherer reads.
+    [Collection("Sites")]
+    public class LoginGatherRunTests : GatherRun
+    {
+        private DoWorkEventArgs Run(string strKey, string strTask, string strSite, SiteLoginCookieInfo login)
+        {
+            BlogGatherBase bg = NewGather(strKey, strTask);
+            bg.SetCookieDic(new Dictionary<string, SiteLoginCookieInfo> { { strSite, login } });
+            DoWorkEventArgs e = new DoWorkEventArgs(null);
+            bg.GatherBlog(e);
+            return e;
+        }
+
+        [Fact]
+        public void QqFeedSavesBothDetailPages()
+        {
+            DoWorkEventArgs e = Run("qq", "10001", "qqzone", new SiteLoginCookieInfo { nGtk = 5381, strCookie = "uin=o10001", strLoginID = "10001" });
+
+            Assert.Contains("Qq body 1", (string)Article("Qqone")["AU_UrlContent"]);
+            Assert.Contains("Qq body 2", (string)Article("Qqtwo")["AU_UrlContent"]);
+            Assert.Equal(new[] { "Qqone", "Qqtwo" }, m_lstReport.Select(p => p.strTitle));
+            Assert.True(e.Cancel);
+            Assert.Equal(1, m_lstLog.Last().nIsAdsComment);
+        }
+    }
+}
