@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using Xunit;
 
 namespace BlogGather.Tests
@@ -31,6 +32,31 @@ namespace BlogGather.Tests
             Assert.Equal(new[] { "Qqone", "Qqtwo" }, m_lstReport.Select(p => p.strTitle));
             Assert.True(e.Cancel);
             Assert.Equal(1, m_lstLog.Last().nIsAdsComment);
+        }
+
+        [Fact]
+        public void WeiguanSavesTwoPostsWithTheirReplies()
+        {
+            // https: the stand-in answers under its own certificate, trusted here in test code alone
+            RemoteCertificateValidationCallback old = ServicePointManager.ServerCertificateValidationCallback;
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, err) => true;
+            try
+            {
+                Run("weiguan", "10001", "qqshuoshuo", new SiteLoginCookieInfo { nGtk = 5381, strCookie = "uin=o10001", strLoginID = "10001" });
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = old;
+            }
+
+            for (int i = 1; i <= 2; i++)
+            {
+                DataRow row = Article("Shuo " + i);
+                Assert.Contains("Ann" + i + "</div>Reply " + i, (string)row["AU_UrlContent"]);
+                Assert.Equal(new DateTime(2015, 8, i, 10, 0, 0), row["AU_ReserveDateTime1"]);
+                Assert.Contains(m_lstLog, p => p.strLog == "文章标题：Shuo " + i);
+            }
+            Assert.Equal(2, m_lstReport.Count);
         }
     }
 }

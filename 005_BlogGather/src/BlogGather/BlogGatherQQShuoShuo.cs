@@ -510,7 +510,9 @@ namespace BlogGather
 
 		public List<BlogGatherQQShuoShuo.MsgReplyParas> GetMsgReply(string TaskName, string TopicId, string ReplayHtml)
 		{
-			string url = "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId=" + this.m_nGtk.ToString();
+			string url = "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId=" + this.m_nGtk.ToString() + "&topicId={2}&uin={0}";
+			// The post and the user go into the address (the names of GetUrlFilterRule's template), so
+			// each post gets its own replies.
 			url = string.Format(url, TaskName, TaskName, TopicId);
 			List<BlogGatherQQShuoShuo.MsgReplyParas> list = new List<BlogGatherQQShuoShuo.MsgReplyParas>();
 			// The reply feed is fetched without the login cookie, then unwrapped in the same way
