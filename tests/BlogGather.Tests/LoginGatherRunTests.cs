@@ -58,5 +58,16 @@ namespace BlogGather.Tests
             }
             Assert.Equal(2, m_lstReport.Count);
         }
+
+        [Fact]
+        public void SinaWeiboSavesBothPostPages()
+        {
+            DoWorkEventArgs e = Run("sinaWeiBo", "1234", "sina_weibo", new SiteLoginCookieInfo { strCookie = "SUB=s1", strLoginID = "tom" });
+
+            Assert.Contains("Weibo body 1", (string)Article("Weibo1")["AU_UrlContent"]);
+            Assert.Contains("Weibo body 2", (string)Article("Weibo2")["AU_UrlContent"]);
+            Assert.Equal(new[] { "Weibo2", "Weibo1" }, m_lstReport.Select(p => p.strTitle));
+            Assert.True(e.Cancel);
+        }
     }
 }

@@ -476,6 +476,8 @@ namespace BlogGather
             }
 
             DateTime dtNow = DateTime.Now;
+            // The base hands the page address over in strNodeId; the node id is that of the row saved for it.
+            strNodeId = Convert.ToString(Maticsoft.DBUtility.DbHelperSQLite.GetSingle(m_strWholeDbName, "select AU_LayerNodeID from AU_LayerNode where AU_UrlAddress=@url", new System.Data.SQLite.SQLiteParameter("@url", strNodeId)));
             strResult = UpdateLayerNodeToSaveFinalPageContentWeibo(strNodeId, strMainContent,
                 strUserInfoCtrl, dtNow);
 
@@ -498,13 +500,13 @@ namespace BlogGather
                 nNodeId = -1;
             }
 
-            DataSet dsTemp = m_bllAU_LayerNode.GetList(m_strWholeDbName, "AU_Id = " + nNodeId.ToString() + " ");
+            DataSet dsTemp = m_bllAU_LayerNode.GetList(m_strWholeDbName, "AU_LayerNodeID = " + nNodeId.ToString() + " ");
             // Image links on two hosts are rewritten to a third host before saving.
             strMainContent = strMainContent.Replace(@"http://imgsrc.baidu.com", @"http://wan.ifeng.com");
             strMainContent = strMainContent.Replace(@"http://image101.360doc.com", @"http://wan.ifeng.com");
             if (dsTemp.Tables.Count > 0 && dsTemp.Tables[0].Rows.Count > 0)
             {
-                int nId = Convert.ToInt32(dsTemp.Tables[0].Rows[0]["AU_Id"].ToString(), 10);
+                int nId = Convert.ToInt32(dsTemp.Tables[0].Rows[0]["AU_LayerNodeID"].ToString(), 10);
               
                 AU_LayerNode node = m_bllAU_LayerNode.GetModel(m_strWholeDbName, nId);
 
