@@ -69,5 +69,18 @@ namespace BlogGather.Tests
             Assert.Equal(new[] { "Weibo2", "Weibo1" }, m_lstReport.Select(p => p.strTitle));
             Assert.True(e.Cancel);
         }
+
+        [Fact]
+        public void BaiduNewListSavesBothArticles()
+        {
+            DoWorkEventArgs e = Run("baiduNew", "tom", "explorer.baidu.com", new SiteLoginCookieInfo { strCookie = "BDUSS=b1", strLoginID = "tom" });
+
+            DataRow row = Article("Baiduone");
+            Assert.Contains("Baidu body 1", (string)row["AU_UrlContent"]);
+            Assert.Equal(new DateTime(2015, 9, 1), row["AU_ReserveDateTime1"]);
+            Assert.Contains("Baidu body 2", (string)Article("Baidutwo")["AU_UrlContent"]);
+            Assert.Equal(new[] { "Baidutwo", "Baiduone" }, m_lstReport.Select(p => p.strTitle));
+            Assert.True(e.Cancel);
+        }
     }
 }
