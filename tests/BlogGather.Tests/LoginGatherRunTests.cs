@@ -71,6 +71,16 @@ namespace BlogGather.Tests
         }
 
         [Fact]
+        public void YoudaoNoteListSavesBothNotes()
+        {
+            Run("youdaoNote", "tom", "youdaonote", new SiteLoginCookieInfo { strCookie = "YNOTE_SESS=y1", strLoginID = "cs1" });
+
+            Assert.Contains("Note body 1", (string)Article("Noteone")["AU_UrlContent"]);
+            Assert.Contains("Note body 2", (string)Article("Notetwo")["AU_UrlContent"]);
+            Assert.Equal(new[] { "Notetwo", "Noteone" }, m_lstReport.Select(p => p.strTitle));
+        }
+
+        [Fact]
         public void BaiduNewListSavesBothArticles()
         {
             DoWorkEventArgs e = Run("baiduNew", "tom", "explorer.baidu.com", new SiteLoginCookieInfo { strCookie = "BDUSS=b1", strLoginID = "tom" });

@@ -232,12 +232,14 @@ namespace BlogGather
         }
  
         /// <summary>
-        /// Returns false only when the page contains the "files_not_find.gif" marker; every other
-        /// page counts as final.
+        /// Returns false for an address that is not a note view address, and when it contains the
+        /// "files_not_find.gif" marker; every other page counts as final.
         /// </summary>
         protected override bool IsFinalPage(string strHtml, string szCurContent)
         {
-            bool nIsFinalPage = true;
+            // The base hands over the page address, not its text: a note page is an address that
+            // matches GetUrlFilterRule, as in the base; the list replies are not.
+            bool nIsFinalPage = base.IsFinalPage(strHtml, szCurContent);
             string strIndex = "files_not_find.gif";
             int index = strHtml.IndexOf(strIndex);
             if (index >= 0) nIsFinalPage = false;
@@ -286,11 +288,12 @@ namespace BlogGather
             SiteLoginCookieInfo curCookieinfo = m_dicSite2Cookie[this.szSiteEngName];
             string strUserID = curCookieinfo.strLoginID;
 
-            string szURL = "http://note.youdao.com/yws/json/collect/share/tag/default/?isRoot=1&orderBy=created&order=false&start=0&end=1&path=%2F&cstk=" + strUserID;
+            // Each block of fifteen goes into the list address as start={0}&end={1}.
+            string szURL = "http://note.youdao.com/yws/json/collect/share/tag/default/?isRoot=1&orderBy=created&order=false&start={0}&end={1}&path=%2F&cstk={2}";
             for (int i = 0; i < nCount; i+=15)
             {
                 m_strReferer = string.Format(@"http://note.youdao.com/share/index.html?token=sampleuser&weibo=&wx=1&cstk={2}#!/", i, i+15, strUserID);
-                this.m_wd.AddUrlQueue(szURL, m_strReferer, curCookieinfo.strCookie);
+                this.m_wd.AddUrlQueue(string.Format(szURL, i, i + 15, strUserID), m_strReferer, curCookieinfo.strCookie);
             }
 
             return szURL;
