@@ -159,6 +159,7 @@ namespace BlogGather
         private void AnalyseTask(object sender, EventArgs e)
         {
             BlogGatherBase bg = m_factory.GetBlogGather(SiteKey);
+            bg.SetCookieDic(GetLogins());
             try
             {
                 lblTip.Text = bg.GetUrlTip(tbTask.Text) + "  " + bg.GetTip(": " + bg.GetTitle(tbTask.Text));

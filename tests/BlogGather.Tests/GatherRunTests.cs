@@ -53,11 +53,12 @@ namespace BlogGather.Tests
         [Fact]
         public void GatherOneBlogSavesThatArticle()
         {
-            DoWorkEventArgs e = new DoWorkEventArgs(null) { Result = "http://www.iteye.com/blog/tom/402" };
-            NewGather("iteye", "tom").GatherOneBlog(e);
+            // cnblog's category request names the project's task: the one-article gather reads it as the full gather does
+            DoWorkEventArgs e = new DoWorkEventArgs(null) { Result = "http://www.cnblogs.com/tom/p/102.html" };
+            NewGather("cnblog", "tom").GatherOneBlog(e);
             DelegatePara para = Assert.Single(m_lstReport);
-            Assert.Equal("Java", para.strCate);
-            Assert.Contains("Iteye body 2", para.strContent);
+            Assert.Equal("cid = 42", para.strCate);
+            Assert.Contains("Cnblog body 2", para.strContent);
         }
 
         [Fact]

@@ -1139,6 +1139,7 @@ namespace BlogGather
         {
             string Url = (string)e.Result;
             m_bHaveOneLink = true;
+            m_strTaskName = GetTaskName();
             m_wd = new WebDownloader();
             m_wd.SetWebBrowser(m_ewb);
             GatherInitFirstOneUrls((string)e.Result);
