@@ -39,13 +39,18 @@ namespace BlogGather.Tests
 
         protected readonly string m_strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         protected readonly List<DelegatePara> m_lstLog = new List<DelegatePara>();
+        // The stack depth at each log line, in step with m_lstLog.
+        protected readonly List<int> m_lstLogDepth = new List<int>();
         protected readonly List<DelegatePara> m_lstReport = new List<DelegatePara>();
         protected readonly JALVORIA.BLL.AU_LayerNode m_bll = new JALVORIA.BLL.AU_LayerNode();
         protected string m_strConn;
 
         public void Dispose()
         {
-            Directory.Delete(m_strDir, true);
+            if (Directory.Exists(m_strDir))
+            {
+                Directory.Delete(m_strDir, true);
+            }
         }
 
         // A new project database as the window makes it, and the gatherer for the key.
@@ -55,7 +60,8 @@ namespace BlogGather.Tests
             m_strConn = "Data Source=" + Path.Combine(m_strDir, "proj.db");
             DbHelperSQLite.ExecuteSql(m_strConn, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")));
             m_bll.Add(m_strConn, new JALVORIA.Model.AU_LayerNode { AU_LayerNodeID = 1, AU_UrlLayer = 1, AU_TaskName = strTask, AU_IsVisit = 0 });
-            return new BlogGatherFactory().GetBlogGatherEx(m_strConn, strKey, "", new TaskDelegate(p => m_lstLog.Add(p)), new TaskDelegate(p => m_lstReport.Add(p)), new BackgroundWorker(), "");
+            TaskDelegate log = new TaskDelegate(p => { m_lstLog.Add(p); m_lstLogDepth.Add(new System.Diagnostics.StackTrace().FrameCount); });
+            return new BlogGatherFactory().GetBlogGatherEx(m_strConn, strKey, "", log, new TaskDelegate(p => m_lstReport.Add(p)), new BackgroundWorker(), "");
         }
 
         protected DataRow Article(string strTitle)

@@ -16,7 +16,7 @@ namespace BlogGather.Tests
     public class GatherRunTests : GatherRun
     {
         [Theory]
-        [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "cid=42", "2015-03-01", "Cnblog body 1")]
+        [InlineData("cnblog", "tom", "Cnblogone", "Cnblogtwo", "42", "2015-03-01", "Cnblog body 1")]
         [InlineData("19lou", "tom", "十九楼一", "十九楼二", "旅游", "2015-05-01", "十九楼正文1")]
         [InlineData("tianya", "123", "Tianyaone", "Tianyatwo", "未分类", "2015-06-01", "Tianya body 1")]
         [InlineData("iteye", "tom", "Iteyeone", "Iteyetwo", "Java", "2015-07-01", "Iteye body 1")]
@@ -46,6 +46,8 @@ namespace BlogGather.Tests
             Assert.Equal(1, Article(strTitle2)["AU_IsVisit"]);
             Assert.Equal(new[] { strTitle2, strTitle1 }, m_lstReport.Select(p => p.strTitle));
             Assert.Contains(m_lstLog, p => p.strLog == "1) " + strTitle2);
+            // the pages are taken one after another, not one call deeper each: both articles are saved at the same stack depth
+            Assert.Equal(m_lstLogDepth[m_lstLog.FindIndex(p => p.strLog == "1) " + strTitle2)], m_lstLogDepth[m_lstLog.FindIndex(p => p.strLog == "2) " + strTitle1)]);
             Assert.True(e.Cancel);
             Assert.Equal(1, m_lstLog.Last().nIsAdsComment);
         }
@@ -57,7 +59,7 @@ namespace BlogGather.Tests
             DoWorkEventArgs e = new DoWorkEventArgs(null) { Result = "http://www.cnblogs.com/tom/p/102.html" };
             NewGather("cnblog", "tom").GatherOneBlog(e);
             DelegatePara para = Assert.Single(m_lstReport);
-            Assert.Equal("cid = 42", para.strCate);
+            Assert.Equal("42", para.strCate);
             Assert.Contains("Cnblog body 2", para.strContent);
         }
 

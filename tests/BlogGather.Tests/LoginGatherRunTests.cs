@@ -34,20 +34,27 @@ namespace BlogGather.Tests
             Assert.Equal(1, m_lstLog.Last().nIsAdsComment);
         }
 
-        [Fact]
-        public void WeiguanSavesTwoPostsWithTheirReplies()
+        private static readonly SiteLoginCookieInfo s_qqLogin = new SiteLoginCookieInfo { nGtk = 5381, strCookie = "uin=o10001", strLoginID = "10001" };
+
+        // https: the stand-in answers under its own certificate, trusted here in test code alone
+        private static T Trusting<T>(Func<T> run)
         {
-            // https: the stand-in answers under its own certificate, trusted here in test code alone
             RemoteCertificateValidationCallback old = ServicePointManager.ServerCertificateValidationCallback;
             ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, err) => true;
             try
             {
-                Run("weiguan", "10001", "qqshuoshuo", new SiteLoginCookieInfo { nGtk = 5381, strCookie = "uin=o10001", strLoginID = "10001" });
+                return run();
             }
             finally
             {
                 ServicePointManager.ServerCertificateValidationCallback = old;
             }
+        }
+
+        [Fact]
+        public void WeiguanSavesTwoPostsWithTheirReplies()
+        {
+            Trusting(() => Run("weiguan", "10001", "qqshuoshuo", s_qqLogin));
 
             for (int i = 1; i <= 2; i++)
             {
@@ -56,7 +63,21 @@ namespace BlogGather.Tests
                 Assert.Equal(new DateTime(2015, 8, i, 10, 0, 0), row["AU_ReserveDateTime1"]);
                 Assert.Contains(m_lstLog, p => p.strLog == "文章标题：Shuo " + i);
             }
+            // two pictures on one line of the feed: each its own address
+            Assert.Contains("src='http://p.example/a.jpg'/>", (string)Article("Shuo 1")["AU_UrlContent"]);
+            Assert.Contains("src='http://p.example/b.png'/>", (string)Article("Shuo 1")["AU_UrlContent"]);
             Assert.Equal(2, m_lstReport.Count);
+        }
+
+        // 分析 as the window does it: the title is read from the task's own page (19lou's list page, weiguan's mood page)
+        [Theory]
+        [InlineData("19lou", "tom", "Tom trips")]
+        [InlineData("weiguan", "10001", "Tom(QQ空间)")]
+        public void AnalyseReadsTheTitleFromTheTasksPage(string strKey, string strTask, string strTitle)
+        {
+            BlogGatherBase bg = new BlogGatherFactory().GetBlogGather(strKey);
+            bg.SetCookieDic(new Dictionary<string, SiteLoginCookieInfo> { { "qqshuoshuo", s_qqLogin } });
+            Assert.Equal(strTitle, Trusting(() => bg.GetTitle(strTask)));
         }
 
         [Fact]
@@ -85,6 +106,7 @@ namespace BlogGather.Tests
         {
             DoWorkEventArgs e = Run("baiduNew", "tom", "explorer.baidu.com", new SiteLoginCookieInfo { strCookie = "BDUSS=b1", strLoginID = "tom" });
 
+            // Baiduone's page names its post page (cid), Baidutwo's page holds the post itself
             DataRow row = Article("Baiduone");
             Assert.Contains("Baidu body 1", (string)row["AU_UrlContent"]);
             Assert.Equal(new DateTime(2015, 9, 1), row["AU_ReserveDateTime1"]);

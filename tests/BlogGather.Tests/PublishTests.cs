@@ -30,10 +30,10 @@ namespace BlogGather.Tests
             return client;
         }
 
-        static string NewPost(string strPassword, string strContent, string strPath)
+        static string NewPost(string strPassword, string strContent, string strPath, BackgroundWorker worker = null)
         {
             var post = new Post { title = "t", description = strContent, categories = new[] { "Default" }, dateCreated = DateTime.Now };
-            return Client().NewPost("", "1", "tom", strPassword, post, true, strPath, new BackgroundWorker { WorkerReportsProgress = true }, new DoWorkEventArgs(null));
+            return Client().NewPost("", "1", "tom", strPassword, post, true, strPath, worker ?? new BackgroundWorker { WorkerReportsProgress = true }, new DoWorkEventArgs(null));
         }
 
         [Fact]
@@ -50,6 +50,12 @@ namespace BlogGather.Tests
             string strPicUrl = Regex.Match(strStored, "src=\"([^\"]+)\"").Groups[1].Value;
             Assert.StartsWith(BlogUrl + "media/", strPicUrl);
             Assert.Equal(pic, new WebClient().DownloadData(strPicUrl));
+
+            // cancelled: no picture is uploaded any more, the link stays as it was
+            var cancelled = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            cancelled.CancelAsync();
+            strId = NewPost("pw", "<p>text<img src=\"pic.png\" /></p>", strDir + "/", cancelled);
+            Assert.Contains("src=\"pic.png\"", (string)s_blog.Posts[int.Parse(strId) - 1]["description"]);
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace BlogWriter.Core.Blog
 				if (worker.CancellationPending)
 				{
 					e.Cancel = true;
+					break;
 				}
 				if (!string.IsNullOrEmpty(item))
 				{
@@ -48,7 +49,7 @@ namespace BlogWriter.Core.Blog
 					}
 					catch (Exception)
 					{
-					    return "";
+					    continue;
                     }
 
 					addindex += 1;

@@ -119,9 +119,9 @@ namespace BlogGather
             string categoryEnd = this.GetCateEnd();
             // The pattern is the escaped begin marker, then a middle piece from the string table,
             // then the end marker. When the escaped end marker comes out empty, the end marker as
-            // stored is used with one more string-table piece appended; otherwise the end marker
-            // is used as stored.
-            string pattern = EscapePattern(categoryBegin) + StringTable.Get(1302) + ((EscapePattern(categoryEnd) == "") ? (categoryEnd + StringTable.Get(7324)) : categoryEnd);
+            // stored is used with one more string-table piece appended; otherwise the escaped end
+            // marker is used.
+            string pattern = EscapePattern(categoryBegin) + StringTable.Get(1302) + ((EscapePattern(categoryEnd) == "") ? (categoryEnd + StringTable.Get(7324)) : EscapePattern(categoryEnd));
             // RegexOptions.Singleline makes any '.' in the pattern also match newlines, so the two
             // markers may sit on different lines of the markup.
             Match match = Regex.Match(html, pattern, RegexOptions.Singleline);

@@ -38,7 +38,8 @@ namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
             chars = this.m_strText.ToCharArray();
             for (int i = (int)0; i < chars.Length; i++)
             {
-                if (chars[i] == '\\')
+                // A backslash at the very end has nothing to escape and is copied as it is.
+                if (chars[i] == '\\' && i + 1 < chars.Length)
                 {
                     switch (chars[i + 1])
                     {
@@ -48,7 +49,11 @@ namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
                             continue;
                         case '/':
                             continue;
+                        // An escaped backslash gives one backslash, and i++ skips the second so
+                        // it does not start another sequence.
                         case '\\':
+                            strResult = strResult + '\\';
+                            i++;
                             continue;
                         case 'U':
                         case 'u':

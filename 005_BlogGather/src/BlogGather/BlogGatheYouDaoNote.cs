@@ -223,7 +223,7 @@ namespace BlogGather
         }
         protected override bool CheckAdsComment(string strHtml, string szCurContent)
         {
-            bool bHaveAdsCommemt = true;
+            bool bHaveAdsCommemt = false;
             if (strHtml.Contains(m_strAdsComment))
             {
                 bHaveAdsCommemt = true;

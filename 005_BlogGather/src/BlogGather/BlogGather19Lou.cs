@@ -150,7 +150,7 @@ return GetContent_link_url + strPost;
  [MethodImpl(MethodImplOptions.NoInlining)]
 public override string GetTitle(string strName)
 {
-string strUrl = "http://www.forum-data.example/data/" + strName + "/index.html";
+string strUrl = "http://www.forum-data.example/data/" + strName + "/index.htm";
 
 // The page is fetched and decoded as GB2312 before parsing.
 string strPage = GetPageDefaultGB2312(strUrl);

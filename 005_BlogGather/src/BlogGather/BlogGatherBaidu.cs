@@ -46,7 +46,7 @@ namespace BlogGather
 
         public string ToGB2312(string str)
         {
-            string outstr = "";
+            string outstr = str;
             MatchCollection reg = Regex.Matches(str, "\\\\u([\\w]{2})([\\w]{2})", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
             byte[] bts = new byte[2];
@@ -54,7 +54,7 @@ namespace BlogGather
             {
                 bts[0] = (byte)int.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.HexNumber);
                 bts[1] = (byte)int.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.HexNumber);
-                outstr += Encoding.Unicode.GetString(bts);
+                outstr = outstr.Replace(m.Value, Encoding.Unicode.GetString(bts));
             }
             return outstr;
         }
@@ -81,7 +81,7 @@ namespace BlogGather
                 // reverse of their order on the page.
                 for (int i = matUrl.Count - 1; i >= 0; i--)
                 {
-                    strUrl = "http://www.baidu.com/p/" + m_strTaskName + "/do/page?from=saad&amp;page=" + matUrl[i].Groups[1].Value;
+                    strUrl = "http://www.baidu.com/p/" + m_strTaskName + "/do/page?from=saad&page=" + matUrl[i].Groups[1].Value;
                     string strUrlTitile = matUrl[i].Groups[2].Value.ToString().Replace("&#160;", "");
                     sresult = ToGB2312(strUrlTitile);
                     if (sresult == "")
@@ -162,7 +162,7 @@ namespace BlogGather
         protected override void GatherInitFirstUrls(int lastPage) {
             string t = "http://www.baidu.com/p/";
             string url = t + m_strTaskName + "/do/page?" +
-                "&amp;page={0}" + "&amp;s_retryTime=2";
+                "&page={0}" + "&s_retryTime=2";
             for (int i = 500; i >= lastPage; i--)
             {
                 string s = string.Format(url, i);

@@ -456,6 +456,7 @@ namespace BlogGather
             string strContent = "";
             HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(result);
             string strInstitute = "";
+            string url = result;
             try
             {
                 // Texts of em elements with class "background" are joined with '-' and trimmed.
@@ -490,7 +491,6 @@ namespace BlogGather
                 // Looks for a value after "cid=" in the page text. The start is skipped by length
                 // 4 + 1 = 5, so one character after "=" (such as an opening quote) is dropped, and
                 // the value runs up to the next single quote.
-                string url = result;
                 string PreInfo = "cid=";
                 int preLength2 = "cid=".Length + 1;
                 int m_indexSS = url.IndexOf(PreInfo);
@@ -515,10 +515,12 @@ namespace BlogGather
             // resultStore is overwritten by the next line, so only the HTML-decoded text is used.
             string resultStore = System.Web.HttpUtility.UrlEncode(result);
             resultStore = System.Web.HttpUtility.HtmlDecode(result);
-            // The decoded text is passed to GetPageDefaultUTF8, the same call GetTitle uses to
-            // fetch a page from a URL. This is the extracted cid value when one was found, and the
-            // whole original page text otherwise.
-            result = GetPageDefaultUTF8(resultStore);
+            // When a cid value was found, the decoded value is passed to GetPageDefaultUTF8, the
+            // same call GetTitle uses to fetch a page from a URL; otherwise the page itself is read.
+            if (result != url)
+            {
+                result = GetPageDefaultUTF8(resultStore);
+            }
 
             doc = GetHtmlDocument(result);
             if (doc == null)

@@ -62,6 +62,8 @@ namespace BlogGather
         private string m_strLinkEnd = "</a>";
         protected ExtendedWebBrowser m_ewb;
         private bool m_bHaveOneLink;
+        // Set by ProcessPageResult when the run goes on with the next queued page.
+        private bool m_bNextPage;
         protected BloomFilter m_bf;
         private BackgroundWorker myTask;
         private TaskDelegate delegateTask;
@@ -679,7 +681,7 @@ namespace BlogGather
                     string strWidth = GetReferer();
                     if (strWidth != "")
                     {
-                        web.Headers.Add("Referer", strWidth);
+                        web.Headers["Referer"] = strWidth;
                     }
                     if (link.Contains("http://mmbiz.qpic.cn/mmbiz?"))
                     {
@@ -961,6 +963,9 @@ namespace BlogGather
                 // 设置要执行的程序和参数  
                 var startInfo = new ProcessStartInfo();
                 startInfo.FileName = "ruby.exe"; 
+                // ruby runs the script from the program's folder, given as its argument.
+                startInfo.Arguments = @"conversion\WeChatDup.rb";
+                startInfo.WorkingDirectory = strDir;
                 startInfo.UseShellExecute = false;
                 startInfo.RedirectStandardInput = true;
                 startInfo.RedirectStandardOutput = true;
@@ -972,10 +977,6 @@ namespace BlogGather
                 process.StartInfo = startInfo; 
                 // 启动进程  
                 process.Start();
-                string strInit = string.Format(@"cd {0}",strDir);
-                process.StandardInput.WriteLine(strInit);
-                string strProcess = string.Format(@"ruby conversion\WeChatDup.rb", strKeyWords);
-                process.StandardInput.WriteLine(strProcess);
                 process.StandardInput.Close();
                 process.StandardInput.Dispose();
                 // 从标准输出中找回上述代码的输出结果  
@@ -1086,7 +1087,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string NoLoginGetHtml(Encoding ec, string strWebPageUrl, string strReferer, string strCookie)
         {
-            string strWebPageContents = m_wd.NoLoginGetHtml(ec, strWebPageUrl, strWebPageUrl, strCookie);
+            string strWebPageContents = m_wd.NoLoginGetHtml(ec, strWebPageUrl, strReferer, strCookie);
             return strWebPageContents;
         }
         #endregion
@@ -1094,13 +1095,20 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GatherNextPage(DoWorkEventArgs e)
         {
-            ShortSleep();
-            PageResult result = m_wd.ProcessQueue(GetBlogEncoding());
-            if (result != null)
+            // One page a pass: the loop, not a call per page, takes the pages one after another,
+            // so the stack does not grow with the number of pages.
+            do
             {
-                ProcessPageResult(result.strVisitUrl, result.strPageContent, result.strDate, e);
+                m_bNextPage = false;
+                ShortSleep();
+                PageResult result = m_wd.ProcessQueue(GetBlogEncoding());
+                if (result != null)
+                {
+                    ProcessPageResult(result.strVisitUrl, result.strPageContent, result.strDate, e);
 
+                }
             }
+            while (m_bNextPage);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1182,14 +1190,14 @@ namespace BlogGather
                 if (!bRet)
                 {
                     m_nPageIndex++;
-                    GatherNextPage(e);
+                    m_bNextPage = true;
                     return;
                 }
 
                 if (m_nTryTimes > 0)
                 {
                     m_nTryTimes--;
-                    GatherNextPage(e);
+                    m_bNextPage = true;
                     return;
                 }
             }
@@ -1215,7 +1223,7 @@ namespace BlogGather
                     PrintLog("[已存在] " + strTitle + " 这是本源网站内部链接，并且保证子目录下内容已经存在。");
                 }
      
-                GatherNextPage(e);
+                m_bNextPage = true;
             }
         }
 

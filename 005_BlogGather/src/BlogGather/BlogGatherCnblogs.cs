@@ -247,13 +247,13 @@ namespace BlogGather
                 if (strStarTemp != null)
                 {
                     // Split always yields at least one part, so the text before the first comma is
-                    // kept and its first three characters are dropped; for example "var pid=7,x"
-                    // gives "var pid=7", then " pid=7", trimmed to "pid=7".
+                    // kept and everything up to its first '=' is dropped; for example "var pid=7,x"
+                    // gives "var pid=7", then "7".
                     string[] arrayPart = strStarTemp.Split(',');
                     if (arrayPart.Length > 0)
                     {
                         strStarTemp = arrayPart[0].TrimStart().TrimEnd();
-                        strResultResponse = strStarTemp.Remove(0, 3);
+                        strResultResponse = strStarTemp.Remove(0, strStarTemp.IndexOf('=') + 1);
                         strResultResponse = strResultResponse.TrimStart().TrimEnd();
                     }
                 }
@@ -283,7 +283,7 @@ namespace BlogGather
                     if (arrayPart.Length > 0)
                     {
                         strStarTemp = arrayPart[0].TrimStart().TrimEnd();
-                        strResultCateGory = strStarTemp.Remove(0, 3);
+                        strResultCateGory = strStarTemp.Remove(0, strStarTemp.IndexOf('=') + 1);
                         strResultCateGory = strResultCateGory.TrimStart().TrimEnd();
                     }
                 }

@@ -98,7 +98,7 @@ namespace BlogGather
         }
         public override String GetTip(String strUrl)
         {
-            String strTip = @"来自凤凰BLOG正文：\n" + strUrl;
+            String strTip = "来自凤凰BLOG正文：\n" + strUrl;
             return strTip;
         }
     }

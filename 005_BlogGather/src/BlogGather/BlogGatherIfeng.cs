@@ -40,13 +40,14 @@ namespace BlogGather
             string pattern = "<div id=\"artical_sth\">(.*?)</div>";
             MatchCollection Matches = Regex.Matches(sContent, pattern, RegexOptions.Singleline);
             string MatchString = "";
-            // Only the first match is used; with no match MatchString stays empty, and the test
-            // below still compares against the m_strAdsComment field, not sAdsComment.
+            // Only the first match, the content block itself, is searched; with no match
+            // MatchString stays empty, and the test below still compares against the
+            // m_strAdsComment field, not sAdsComment.
             if (Matches.Count > 0)
             {
                 string sMatch = Matches[0].Groups[0].Value.ToString();
                 sMatch = sMatch.Substring(0, sMatch.Length - 1);
-                MatchString = GetPageDefaultGB2312(sMatch);
+                MatchString = sMatch;
             }
             bool bResult = false;
             if (MatchString.Contains(m_strAdsComment))

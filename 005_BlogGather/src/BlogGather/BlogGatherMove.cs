@@ -63,11 +63,11 @@ namespace BlogGather
         }
         protected override string GetUrlFilterRule()
         {
-            // The task name is prepended to the pattern, so a link passes the filter in
+            // The task name is prepended to the pattern, escaped, so a link passes the filter in
             // SaveFinalPageContent only where the keyword text directly precedes this path;
             // because the pattern is matched as a regular expression, its dots match any
             // character.
-            string strUrlFilterRule = m_strTaskName + @"blog.sina.com.cn/s/blog_";
+            string strUrlFilterRule = Regex.Escape(m_strTaskName) + @"blog.sina.com.cn/s/blog_";
             return strUrlFilterRule;
         }
         protected override void GatherInitFirstUrls(int nPagesInterval)

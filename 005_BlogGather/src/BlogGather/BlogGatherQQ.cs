@@ -149,9 +149,9 @@ namespace BlogGather
             szContent = szContent.Replace(@"m_STRURLBLOGUSERTITLE_TAG", szCurrentUrl);
             szContent = szContent.Replace("<![endif]-->", HTML_DIV_TAG_BEGIN_ESCAPE);
             szContent = szContent.Replace(@"video-js vjs-default-skin\"">", HTML_DIV_TAG_BEGIN_ESCAPE);
-            // After this step no double quote is left anywhere in the content handed to
+            // Escaped double quotes become plain ones before the content is handed to
             // ProduceFinalHtmlFile.
-            szContent = szContent.Replace("\"", "");
+            szContent = szContent.Replace("\\\"", "\"");
 
             ProduceFinalHtmlFile(szSourcePath, strHtmlSavedPath, szContent, szCurrentUrl, descFileName, bBlogOnly);
         }
@@ -332,7 +332,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool CheckAdsComment(string strContent, string strUrl)
         {
-            bool bRetCode = true;
+            bool bRetCode = false;
             if (strContent.Contains(m_strAdsComment))
             {
                 bRetCode = true;

@@ -228,7 +228,7 @@ namespace BlogGather
 		private List<string> GetImageUrls(string strText)
 		{
 			List<string> list = new List<string>();
-			MatchCollection matchCollection = new Regex("url\\((?<url>https?://.*(jpg|jpeg|gif|png))?", RegexOptions.IgnoreCase).Matches(strText);
+			MatchCollection matchCollection = new Regex("url\\((?<url>https?://[^)]*?(jpg|jpeg|gif|png))", RegexOptions.IgnoreCase).Matches(strText);
 			foreach (Match match in matchCollection)
 			{
 				list.Add(match.Groups["url"].ToString());
@@ -492,7 +492,7 @@ namespace BlogGather
 			{
 				Match match2 = new Regex("(?<=(' d-created=" + "\\\\" + "\"" + "[0-9]{" + 13 + "}" + "\\\\" + "\">)).*(?=(</div>))", RegexOptions.IgnoreCase).Match(strReply);
 				int index = strReply.IndexOf("</div>");
-				string value = strReply.Substring(index + 1, strReply.Length - index - 1);
+				string value = strReply.Substring(index + "</div>".Length, strReply.Length - index - "</div>".Length);
 				string[] value2 = new string[]
 				{
 					"<span class='f-info cuttxt2' title='",
@@ -672,7 +672,7 @@ namespace BlogGather
 			{
 				return "QQShuoShuo";
 			}
-			string text = "说说地址取得：" + strUrl + "/mood链接。";
+			string text = this.GetReferer() + strUrl + "/mood";
 			string stringUTF = this.GetPageDefaultUTF8(text);
 			HtmlDocument htmlDocument = new HtmlDocument
 			{

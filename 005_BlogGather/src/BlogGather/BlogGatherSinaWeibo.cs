@@ -339,8 +339,8 @@ namespace BlogGather
                 {
                     string strValue = OnePartOneCookie.Length > 1 ? OnePartOneCookie[1].Trim().ToString().Replace("@#", "") : "";
                     Cookie _Cookie = new Cookie(OnePartOneCookie[0].Trim().ToString(), strValue);
-                    // A cookie domain is set only when the URL contains one of three fixed host
-                    // names.
+                    // One of three fixed host names is the cookie domain when the URL contains it;
+                    // otherwise the URL's own host is.
                     if (strUrl.Contains("sogou.com"))
                     {
                         _Cookie.Domain = "sogou.com";
@@ -352,6 +352,10 @@ namespace BlogGather
                     else if (strUrl.Contains("mydrivers.com"))
                     {
                         _Cookie.Domain = "mydrivers.com";
+                    }
+                    else
+                    {
+                        _Cookie.Domain = new Uri(strUrl).Host;
                     }
                     cookieContainer.Add(_Cookie);
                 }

@@ -1,6 +1,6 @@
 /*
  * Turns a link found on a page into an absolute http or https address, using the page address as
- * the base. Empty input yields the base. Links that are not absolute http links are resolved
+ * the base. Empty input yields the base. Links that are not absolute http or https links are resolved
  * against the base. An address that still has another scheme, or any exception, yields null.
  */
 using System;
@@ -11,7 +11,7 @@ namespace BlogGather
     public static class UrlExtensions
     {
         private static readonly string HTTP_SCHEME = Uri.UriSchemeHttp + "://";
-        private static readonly string HTTP_FILTER = Uri.UriSchemeHttp + "://";
+        private static readonly string HTTP_FILTER = Uri.UriSchemeHttps + "://";
 
         public static string NormalizeUrl(this string absoluteUri, string baseUri)
         {

@@ -148,7 +148,7 @@ return "http://(rss|http|feed)\\.(bilog2?u?k?|btvplus.bokus.com).com/(u/)?" + m_
 protected override void GatherInitFirstUrls(int nStartPage)
 {
 string strPrefix = "http://rss.csdn.net/u/";
-string strSuffix = "/index.htm";
+string strSuffix = "/index_{0}.htm";
 
 string strFormat = strPrefix + m_strTaskName + strSuffix;
 

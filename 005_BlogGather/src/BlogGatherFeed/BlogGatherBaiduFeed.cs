@@ -137,7 +137,7 @@ namespace BlogGatherFeed
         /// </summary>
         protected override void GatherInitFirstUrls(int lastPage) {
             string t = "http://www.baidu.com/p/";
-            string url = t + m_strTaskName + "?from=saads&amp;page={0}&amp;s_retry=2";
+            string url = t + m_strTaskName + "?from=saads&page={0}&s_retry=2";
             for (int i = 500; i >= lastPage; i--)
             {
                 string s = string.Format(url, i);

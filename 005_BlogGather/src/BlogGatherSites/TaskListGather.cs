@@ -115,11 +115,11 @@ namespace BlogGatherSites
                 if (startIndex >= 0)
                 {
                     
-                    // Keeps the text from the start marker up to the end marker, then drops the
-                    // start marker and surrounding whitespace.
+                    // Keeps the text from the start marker up to the end marker (or to the end
+                    // when there is none), then drops the start marker and surrounding whitespace.
                     strCategoryXx = strCategoryXx.Remove(0, startIndex);
                     int endIndex = strCategoryXx.IndexOf("汩");
-                    strCategoryXx = strCategoryXx.Remove(endIndex, strCategoryXx.Length - endIndex);
+                    if (endIndex >= 0) strCategoryXx = strCategoryXx.Remove(endIndex, strCategoryXx.Length - endIndex);
                     strCategoryXx = strCategoryXx.Replace("笲", "");
                     strCategoryXx = strCategoryXx.TrimStart().TrimEnd();
                 }
@@ -189,7 +189,7 @@ namespace BlogGatherSites
                     str = str.Remove(0, startIndex);
                     str = str.Replace("岂乳喀", "");
                     int endIndex = str.IndexOf("潷炬");
-                    str = str.Remove(endIndex, str.Length - endIndex);
+                    if (endIndex >= 0) str = str.Remove(endIndex, str.Length - endIndex);
                     str = str.TrimStart().TrimEnd();
                 }
             }
@@ -327,7 +327,7 @@ namespace BlogGatherSites
                     str = str.Remove(0, startIndex);
                     str = str.Replace("弳瀶炤", "");
                     int endIndex = str.IndexOf("潷炬");
-                    str = str.Remove(endIndex, str.Length - endIndex);
+                    if (endIndex >= 0) str = str.Remove(endIndex, str.Length - endIndex);
                     str = str.TrimStart().TrimEnd();
                 }
             }

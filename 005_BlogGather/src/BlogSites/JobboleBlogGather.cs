@@ -41,7 +41,7 @@ namespace BlogSites
 
         protected override bool CheckAdsComment(string strSource, string strUrl)
         {
-            String strShortUrl = strUrl.Split('/').Last();
+            String strShortUrl = strUrl.TrimEnd('/').Split('/').Last();
             if (strShortUrl.Contains("/"))
             {
                 strShortUrl = strShortUrl.Replace("/", "");
@@ -104,9 +104,9 @@ namespace BlogSites
         {
             string strPre = "http://blog.jobbole.com/";
             string strLast = @"/?blogger=" + m_strTaskName;
-            string strHeadUrl = strPre + m_strTaskName + strLast;
-            // Counts down from 500 to nMaxCount inclusive and queues each URL through m_wd with
-            // the base referer; if nMaxCount is above 500, nothing is queued.
+            string strHeadUrl = strPre + m_strTaskName + "/page/{0}" + strLast;
+            // Counts down from 500 to nMaxCount inclusive and queues each page's URL through m_wd
+            // with the base referer; if nMaxCount is above 500, nothing is queued.
             for (int i = 500; i >= nMaxCount; --i)
             {
                 String strUrl = string.Format(strHeadUrl, i);

@@ -78,7 +78,7 @@ namespace ZenviVel.DAL
 				object obj = DbHelperSQL.GetSingle(strSql.ToString(),parameters);
 				if (obj == null)
 				{
-					return 1;
+					return 0;
 				}
 				else
 				{

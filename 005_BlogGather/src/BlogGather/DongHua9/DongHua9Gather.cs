@@ -72,9 +72,9 @@ namespace BlogGather.DongHua9
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool CheckAdsComment(string strPageURL, string strPageContent)
         {
-            // The last '/'-separated segment of strPageContent becomes the page id, for example
+            // The last '/'-separated segment of strPageURL becomes the page id, for example
             // "123.htm?2" becomes "123" and the check URL ends in "thread-<task>-123.htm".
-            string[] arrUrlSplit = strPageContent.Split('/');
+            string[] arrUrlSplit = strPageURL.Split('/');
             string strUrlDec = arrUrlSplit[arrUrlSplit.Length-1];
        
             if (strUrlDec.Contains(".htm?2"))
@@ -530,9 +530,10 @@ OnTaskProcess, OnTaskComplete, worker, atrVipCookie)
                     }
                 }
 
-                // Scripts are stripped before the entity decoding in ProcessCodeEmbeded.
-                strContent = StripJs(strContent);
+                // The entities are decoded in ProcessCodeEmbeded before the scripts are stripped,
+                // so escaped script markup is stripped as well.
                 strContent = ProcessCodeEmbeded(strContent);
+                strContent = StripJs(strContent);
 
              
             }
