@@ -53,7 +53,7 @@ namespace BlogWriter.Core.Blog
                     }
 
 					addindex += 1;
-					int staus = (int)(((float)(addindex) / (float)count) * 100);
+					int staus = (int)((float)addindex / count * 100);
 					worker.ReportProgress(staus);
 
 				}

@@ -77,8 +77,7 @@ namespace BlogWriter.Core.Blog
 			BlogApi.Url = Url;
 			try
 			{
-				CategoryInfo[] infoList = BlogApi.GetCategories(blogid, username, password);
-				return infoList;
+				return BlogApi.GetCategories(blogid, username, password);
 			}
 			catch
 			{

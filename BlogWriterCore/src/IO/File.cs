@@ -29,8 +29,7 @@ namespace BlogWriter.Core.IO
                 decodebytes[i] = Convert.ToByte(decodebytes[i] ^ 38); 
             } 
             //转换回字符串 
-            string decodecontext = Encoding.Default.GetString(decodebytes);
-            return decodecontext;
+            return Encoding.Default.GetString(decodebytes);
         }
 
 
