@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Net;
-using AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN;
 using AU_HTML2TXT.BLL;
 using FormDelegate;
 using Fizzler.Systems.HtmlAgilityPack;

@@ -5,8 +5,7 @@
  * StringTable prefix, then the task name in m_strTaskName or a caller-given part, then a
  * StringTable suffix, so m_strTaskName must be set before any hook runs. The UTF-8 gatherer gives
  * every article one fixed category. The other reads categories from the markers in lstCate, and it
- * reads the index page to learn lastPageUrl before it queues anything. PageResult only carries a
- * page's source, URL and date as strings.
+ * reads the index page to learn lastPageUrl before it queues anything.
  */
 using System;
 using System.Collections.Generic;
@@ -406,26 +405,5 @@ namespace SiteGathers
             title = title.TrimEnd(new char[0]);
             return title;
         }
-    }
-}
-namespace BlogGather
-{
-    /// <summary>
-    /// 页面采集的结果数据
-    /// </summary>
-    public class PageResult
-    {
-        /// <summary>
-        /// 页面的源码
-        /// </summary>
-        public string strPageContent;
-        /// <summary>
-        /// 当前采集的页面地址
-        /// </summary>
-        public string strVisitUrl;
-        /// <summary>
-        /// 当前采集到的文章发布时间
-        /// </summary>
-        public string strDate;
     }
 }

@@ -1,5 +1,5 @@
 /*
- * The keyed part of the ifeng gatherer (the other part is BlogGatherIfeng.2.cs): the list-link
+ * The keyed part of the ifeng gatherer (the other part is BlogGatherIfeng.SiteSettings.cs): the list-link
  * selector and the title come from the portal's older blog layout by key. CheckAdsComment inspects
  * one block of the article content. GetTitle fetches the article as GB2312, reads the
  * title through an XPath query and strips an embedded time and another keyed marker from it.

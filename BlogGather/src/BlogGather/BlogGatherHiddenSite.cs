@@ -23,9 +23,9 @@ using Microsoft.VisualBasic;
 using FormDelegate;
 using BlogGather;
 
-namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
+namespace BlogGather
 {
-    internal class OMINBDIIJMANKIHIIKEBMLPDNFLNGFLMEGEF : BlogGatherBase
+    internal class BlogGatherHiddenSite : BlogGatherBase
     {  
         /// <summary>
         /// Returns an empty string for the URL selector, while the other selector methods return
@@ -101,13 +101,13 @@ namespace AJJKPFOGIEPKDJMFBLFLAAJBFABPPEDKKFMN
         /// used. In the seven-argument one it runs after the base constructor has finished.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public OMINBDIIJMANKIHIIKEBMLPDNFLNGFLMEGEF()
+        public BlogGatherHiddenSite()
         {
             KKBIPOAJBENCMGMGAPMIOICKGILENKAACHLA.AJDBCNELHNHDEBHPBMPOEAKEJLGFHKOOKAIP.FDHMIMOPJIOPEHOKOJHDJHCBOJPACIAENONI();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public OMINBDIIJMANKIHIIKEBMLPDNFLNGFLMEGEF(string P1, string P2, string P3, FormDelegate.TaskDelegate delGather, FormDelegate.TaskDelegate delGather2, BackgroundWorker mbgwGather, string Para1)
+        public BlogGatherHiddenSite(string P1, string P2, string P3, FormDelegate.TaskDelegate delGather, FormDelegate.TaskDelegate delGather2, BackgroundWorker mbgwGather, string Para1)
             : base(P1, P2, P3, delGather, delGather2, mbgwGather, Para1)
         {
             KKBIPOAJBENCMGMGAPMIOICKGILENKAACHLA.AJDBCNELHNHDEBHPBMPOEAKEJLGFHKOOKAIP.FDHMIMOPJIOPEHOKOJHDJHCBOJPACIAENONI();
