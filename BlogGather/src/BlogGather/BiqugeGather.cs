@@ -93,9 +93,9 @@ namespace BlogGather
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public BiqugeGather(string args, string svrSite, string rootUrl, TaskDelegate taskDelgOneBlog, 
-			TaskDelegate taskDelgAllFinished, BackgroundWorker backgroundWorker, string taskName)
-			: base(args, svrSite, rootUrl, taskDelgOneBlog, taskDelgAllFinished, backgroundWorker, taskName)
+		public BiqugeGather(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, 
+			TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+			: base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 		{
 		}
 		#endregion

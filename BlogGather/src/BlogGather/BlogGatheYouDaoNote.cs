@@ -50,10 +50,10 @@ namespace BlogGather
         {
             m_strReferer = "";
         }
-        public BlogGatheYouDaoNote(string szSpaceURL, string szSiteCode,
-           string szOutputPath, FormDelegate.TaskDelegate dataTransReady,
-            FormDelegate.TaskDelegate tRboxLogAddText, BackgroundWorker ToBatRun, string szSiteEngName)
-            : base(szSpaceURL, szSiteCode, szOutputPath, dataTransReady, tRboxLogAddText, ToBatRun, szSiteEngName)
+        public BlogGatheYouDaoNote(string strWholeDbName, string strSiteName,
+           string strNetService, FormDelegate.TaskDelegate logInfoDelegate,
+            FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             m_strReferer = "";
         }

@@ -82,7 +82,7 @@ public BlogGather19Lou() : base()
     }
 
  [MethodImpl(MethodImplOptions.NoInlining)]
-public BlogGather19Lou(String _strTaskName, String _strPort, String _strRoot, FormDelegate.TaskDelegate TaskDelegate, FormDelegate.TaskDelegate FinishDelegate, BackgroundWorker worker,string _strOption) : base( _strTaskName,  _strPort,  _strRoot, TaskDelegate, FinishDelegate, worker, _strOption  )
+public BlogGather19Lou(String strWholeDbName, String strSiteName, String strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker,string strAdsComment) : base( strWholeDbName,  strSiteName,  strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment  )
 {
 }
 

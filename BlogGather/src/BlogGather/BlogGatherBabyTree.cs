@@ -66,8 +66,8 @@ namespace BlogGather
 
         }
 
-        public BlogGatherBabyTree(string strSiteID, string strSiteName, string strTaskName, FormDelegate.TaskDelegate fd1, FormDelegate.TaskDelegate fd2, BackgroundWorker bg, string strExportTxt)
-            : base(strSiteID, strSiteName, strTaskName, fd1, fd2, bg, strExportTxt)
+        public BlogGatherBabyTree(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
         }
 

@@ -36,8 +36,8 @@ namespace BlogGather
         }
 
 
-        public BlogGatherBaidu(string taskName, string dbName, string savePath, FormDelegate.TaskDelegate progressDelegate, FormDelegate.TaskDelegate logDelegate, BackgroundWorker worker, string adsComment) :
-            base(taskName, dbName, savePath, progressDelegate, logDelegate, worker, adsComment)
+        public BlogGatherBaidu(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) :
+            base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
         }

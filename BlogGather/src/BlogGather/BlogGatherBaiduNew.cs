@@ -95,8 +95,8 @@ namespace BlogGather
         /// base, then sets the same string defaults as the parameterless constructor.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public BlogGatherBaiduNew(string strTaskName, string id, string ThreadPageTextBoxText, TaskDelegate deTaskLabelStatus, TaskDelegate deTaskLog, System.ComponentModel.BackgroundWorker bg, string jexlPlugin)
-            : base(strTaskName, id, ThreadPageTextBoxText, deTaskLabelStatus, deTaskLog, bg, jexlPlugin)
+        public BlogGatherBaiduNew(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, System.ComponentModel.BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             m_strReferer = "";
             m_strContextURL = "";

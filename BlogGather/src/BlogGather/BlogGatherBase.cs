@@ -853,7 +853,7 @@ namespace BlogGather
         public static string m_strWeixinCode = "";
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlogGatherBase(string strWholeDbName, string strSiteName, string strNetService,
-                              TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker sender, string strAdsComment)
+                              TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
         {
             m_dicSite2Cookie = new Dictionary<string, SiteLoginCookieInfo>();
             m_bf = new BloomFilter(10485760);
@@ -863,7 +863,7 @@ namespace BlogGather
             m_strNetService = strNetService;
             delegateTask = logInfoDelegate;
             delegateReport = tdReport;
-            myTask = sender;
+            myTask = backgroundWorker;
             m_strAdsComment = strAdsComment;
             m_strTaskName = "";
             m_nPageIndex = 0;

@@ -72,9 +72,9 @@ namespace BlogGather
         }
 
 
-        public BlogGatherCnblogs(String strWebUrlParm, string strSiteName, string strTaskName, FormDelegate.TaskDelegate ReportTask,
-            TaskDelegate pageDelegateParam, BackgroundWorker bw, string strAppPath)
-            : base(strWebUrlParm, strSiteName, strTaskName, ReportTask, pageDelegateParam, bw, strAppPath)
+        public BlogGatherCnblogs(String strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate,
+            TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
 

@@ -75,8 +75,8 @@ namespace BlogGather
         /// fields are then reset to empty just as in the parameterless form.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public BlogGatherExtra(string startUrl, string saveFolder, string sqliteName, TaskDelegate taskDelegateI, TaskDelegate taskDelegateProgressBarI, BackgroundWorker backgroundWorkerI, string wholeDbNameI)
-            : base(startUrl, saveFolder, sqliteName, taskDelegateI, taskDelegateProgressBarI, backgroundWorkerI, wholeDbNameI)
+        public BlogGatherExtra(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             RuntimeInit.Run();
             this.CategoryCss = "";

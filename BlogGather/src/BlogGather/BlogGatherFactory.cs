@@ -128,108 +128,108 @@ namespace BlogGather
         /// <summary>
         /// Same lookup as GetBlogGather, but the chosen class is built with the full setup
         /// arguments. None of them is checked or changed here, so null callbacks, a null worker or
-        /// an empty ssids string reach the collector as given.
+        /// an empty strAdsComment string reach the collector as given.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public BlogGatherBase GetBlogGatherEx(string conn, string sytelo, string url,
-             TaskDelegate exFun, TaskDelegate exFun2, BackgroundWorker backgroundWorker, string ssids)
+        public BlogGatherBase GetBlogGatherEx(string strWholeDbName, string strSiteName, string strNetService,
+             TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
         {
             BlogGatherBase bg = null;
-            // sytelo is both the lookup key and the second constructor argument, so each collector
+            // strSiteName is both the lookup key and the second constructor argument, so each collector
             // receives the key it was chosen by; for example, 'zhihu' builds BlogGatherZhihu with
-            // sytelo 'zhihu'.
-            switch (sytelo)
+            // strSiteName 'zhihu'.
+            switch (strSiteName)
             {
                 // Every branch passes the seven arguments in the same order, so each listed
                 // collector class must offer a constructor with exactly this signature.
                 case "cnblog":
-                    bg = new BlogGatherCnblogs(conn, sytelo, url, exFun, exFun2, backgroundWorker,ssids);
+                    bg = new BlogGatherCnblogs(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker,strAdsComment);
                     break;
                 case "sina":
-                    bg = new BlogGatherSina(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherSina(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "19lou":
-                    bg = new BlogGather19Lou(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGather19Lou(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "baiduNew":
-                    bg = new BlogGatherBaiduNew(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherBaiduNew(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "tianya":
-                    bg = new BlogGatherTianYa(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherTianYa(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "qq":
-                    bg = new BlogGatherQQ(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherQQ(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "aiweibo":
-                    bg = new BlogGatherAiWeiBo(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherAiWeiBo(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "xwenhao":
-                    bg = new BlogGatherXwenhao(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherXwenhao(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "zhihu":
-                    bg = new BlogGatherZhihu(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherZhihu(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "douban":
-                    bg = new BlogGatherDouban(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherDouban(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "hupu":
-                    bg = new BlogGatherHupu(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherHupu(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "padd":
-                    bg = new BlogGatherPadAdd(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherPadAdd(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "babytree":
-                    bg = new BlogGatherBabyTree(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherBabyTree(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "ifengNew":
-                    bg = new BlogGatherIfengNew(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherIfengNew(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "jianshu":
-                    bg = new BlogGatherJianShu(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherJianShu(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "iteye":
-                    bg = new BlogGatherIteye(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherIteye(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "lofter":
-                    bg = new BlogGatherLofter(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherLofter(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "xici":
-                    bg = new BlogGatherCi(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherCi(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "ithome":
-                    bg = new BlogGatherIthome(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherIthome(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "juzi":
-                    bg = new BlogGatherJuzi(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherJuzi(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 // Only this method maps 'extra'; GetBlogGather sends that key to BlogGatherTest
                 // instead.
                 case "extra":
-                    bg = new BlogGatherExtra(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherExtra(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "weiguan":
-                    bg = new BlogGatherQQShuoShuo(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherQQShuoShuo(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "sinaWeiBo":
-                    bg = new BlogGatherSinaWeibo(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherSinaWeibo(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "jctime":
-                    bg = new BlogGatherJctime(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherJctime(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "chinaSj":
-                    bg = new BlogGatherBackSj(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherBackSj(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "youdaoNote":
-                    bg = new BlogGatheYouDaoNote(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatheYouDaoNote(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 case "qiushibk":
-                    bg = new BlogGatherQiushibb(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherQiushibb(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
                 // Unmatched keys, null included, build BlogGatherTest with the same seven
                 // arguments, so a collector for an unknown site still receives the connection,
                 // callbacks and worker.
                 default:
-                    bg = new BlogGatherTest(conn, sytelo, url, exFun, exFun2, backgroundWorker, ssids);
+                    bg = new BlogGatherTest(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment);
                     break;
             }
 

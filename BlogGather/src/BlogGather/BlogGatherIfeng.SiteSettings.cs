@@ -50,8 +50,8 @@ namespace BlogGather
         public BlogGatherIfeng() : base()
         {
         }
-        public BlogGatherIfeng(String strFormID, String strTaskName, String strWholeDbName, TaskDelegate doStart, TaskDelegate doClear, BackgroundWorker bw, String strSiteID)
-            : base(strFormID, strTaskName, strWholeDbName, doStart, doClear,bw, strSiteID)
+        public BlogGatherIfeng(String strWholeDbName, String strSiteName, String strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, String strAdsComment)
+            : base(strNetService, strSiteName, strWholeDbName, logInfoDelegate, tdReport,backgroundWorker, strAdsComment)
         {
         }//时政文化 , 专业时评
         protected override string GetCategoryCss()

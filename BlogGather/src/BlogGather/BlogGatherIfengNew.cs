@@ -74,8 +74,8 @@ namespace BlogGather
 
         }
 
-        public BlogGatherIfengNew(string strTaskName, string strTaskStartTime, string strTaskEndTime, FormDelegate.TaskDelegate updateProgress, FormDelegate.TaskDelegate updateLog, BackgroundWorker bkgw, string strAdsComment)
-            : base(strTaskName, strTaskStartTime, strTaskEndTime, updateProgress, updateLog, bkgw, strAdsComment)
+        public BlogGatherIfengNew(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
         }

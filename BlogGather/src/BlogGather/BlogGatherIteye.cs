@@ -51,8 +51,8 @@ namespace BlogGather
 
         }
 
-        public BlogGatherIteye(string strSearchKeyWord, string strBlogFile, string strBlogDir, TaskDelegate updateLog, TaskDelegate updateTask, BackgroundWorker BackgroundWorker, string strTaskName) :
-             base(strSearchKeyWord, strBlogFile, strBlogDir, updateLog, updateTask, BackgroundWorker, strTaskName)
+        public BlogGatherIteye(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) :
+             base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
         }

@@ -84,8 +84,8 @@ namespace BlogGather
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public BlogGatherJianShu(string P1, string P2, string P3, FormDelegate.TaskDelegate delGather, FormDelegate.TaskDelegate delGather2, BackgroundWorker mbgwGather, string Para1)
-            : base(P1, P2, P3, delGather, delGather2, mbgwGather, Para1)
+        public BlogGatherJianShu(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             KKBIPOAJBENCMGMGAPMIOICKGILENKAACHLA.AJDBCNELHNHDEBHPBMPOEAKEJLGFHKOOKAIP.FDHMIMOPJIOPEHOKOJHDJHCBOJPACIAENONI();
         }

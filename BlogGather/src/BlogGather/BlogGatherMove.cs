@@ -49,8 +49,8 @@ namespace BlogGather
         public BlogGatherMove() : base()
         {
         }
-        public BlogGatherMove(String strFormID, String strTaskName, String strWholeDbName, TaskDelegate doStart, TaskDelegate doClear, BackgroundWorker bw, String strSiteID)
-            : base(strFormID, strTaskName, strWholeDbName, doStart, doClear,bw, strSiteID)
+        public BlogGatherMove(String strWholeDbName, String strSiteName, String strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, String strAdsComment)
+            : base(strNetService, strSiteName, strWholeDbName, logInfoDelegate, tdReport,backgroundWorker, strAdsComment)
         {
         }//时政文化 , 专业时评
         protected override string GetCategoryCss()

@@ -38,8 +38,8 @@ namespace BlogGather
         {
         }
 
-        public BlogGatherPadAdd(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker sender, string strAdsComment) :
-             base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, sender, strAdsComment)
+        public BlogGatherPadAdd(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) :
+             base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
         }
 

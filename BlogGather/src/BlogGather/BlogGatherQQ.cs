@@ -82,12 +82,12 @@ namespace BlogGather
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public BlogGatherQQ(string strSite, string strUrl, string strNode, TaskDelegate UpdateUrlGatheredCount, TaskDelegate WriteLog, BackgroundWorker wd, string strTaskId)
-            : base(strSite, strUrl, strNode, UpdateUrlGatheredCount, WriteLog, wd, strTaskId)
+        public BlogGatherQQ(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             m_strLinkUrlPost = "";
             m_strLinkUrl = "";
-            if (strNode == "gc")
+            if (strNetService == "gc")
             {
                 m_strLinkUrl = "";
             }

@@ -69,12 +69,12 @@ namespace BlogGather
 			this.m_strTaskPrefix = "Task";
 		}
 
-		public BlogGatherQQShuoShuo(string strTaskName, string strFolder, string strURL, FormDelegate.TaskDelegate LoadFinishedEvent, FormDelegate.TaskDelegate LoadProcessEvent, BackgroundWorker DoWorkEvent, string strTip) : base(strTaskName, strFolder, strURL, LoadFinishedEvent, LoadProcessEvent, DoWorkEvent, strTip)
+		public BlogGatherQQShuoShuo(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 		{
 			this.m_strPortraitInfo = "";
 			this.m_strTaskPrefix = "Task";
-			// An empty URL leaves the task prefix empty instead of "Task".
-			if (strURL == "")
+			// An empty strNetService leaves the task prefix empty instead of "Task".
+			if (strNetService == "")
 			{
 				this.m_strTaskPrefix = "";
 			}

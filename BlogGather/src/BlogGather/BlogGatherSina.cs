@@ -102,8 +102,8 @@ namespace BlogGather
         /// the module setup.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public BlogGatherSina(string strArg1,string strArg2,string strArg3,TaskDelegate taskDelegate1,TaskDelegate taskDelegate2,BackgroundWorker worker,string strArg4)
-            :base(strArg1,strArg2,strArg3,taskDelegate1,taskDelegate2,worker,strArg4)
+        public BlogGatherSina(string strWholeDbName,string strSiteName,string strNetService,TaskDelegate logInfoDelegate,TaskDelegate tdReport,BackgroundWorker backgroundWorker,string strAdsComment)
+            :base(strWholeDbName,strSiteName,strNetService,logInfoDelegate,tdReport,backgroundWorker,strAdsComment)
         {
             ModuleInit.FDHMIMOPJIOPEHOKOJHDJHCBOJPACIAENONI();
         }

@@ -80,9 +80,9 @@ namespace BlogGather
         }
 
 
-        public BlogGatherSinaWeibo(string siteEngName, string url, string userType, TaskDelegate updatedelegate, TaskDelegate finishdelegate,
-            BackgroundWorker bw, string reservedStr1)
-            : base(siteEngName, url, userType, updatedelegate, finishdelegate, bw, reservedStr1)
+        public BlogGatherSinaWeibo(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport,
+            BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
             Console.WriteLine("BlogGatherSinaWeibo()");
@@ -91,7 +91,7 @@ namespace BlogGather
             m_strMyUserId = "";
             m_strLoginName = "sample_user01";
 
-            if (userType == "example")
+            if (strNetService == "example")
             {
                 m_strLoginName = "";
             }

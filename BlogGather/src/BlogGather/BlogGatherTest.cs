@@ -32,7 +32,7 @@ namespace BlogGather
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public BlogGatherTest(string blogUrl, string blogName, string savePath, TaskDelegate onProgress, TaskDelegate onComplete, BackgroundWorker worker, string option) : base(blogUrl, blogName, savePath, onProgress, onComplete, worker, option)
+		public BlogGatherTest(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 		{
 			// This runs only after all seven arguments have been passed unchanged to the base
 			// constructor.

@@ -42,8 +42,8 @@ namespace BlogGather
         {
         }
 
-        public BlogGatherTianYa(string strTaskID_, string strTaskName_, string strDownType_, TaskDelegate taskFinishHandler_, TaskDelegate logDisplayer_, BackgroundWorker backgroundWorker_, string strDBPath_)
-            : base(strTaskID_, strTaskName_, strDownType_, taskFinishHandler_, logDisplayer_, backgroundWorker_, strDBPath_)
+        public BlogGatherTianYa(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
         }
 

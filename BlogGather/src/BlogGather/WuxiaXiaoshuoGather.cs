@@ -40,9 +40,9 @@ namespace BlogGather
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public WuxiaXiaoshuoGather(string args, string svrSite, string rootUrl, TaskDelegate taskDelgOneBlog, 
-			TaskDelegate taskDelgAllFinished, BackgroundWorker backgroundWorker, string taskName)
-			: base(args, svrSite, rootUrl, taskDelgOneBlog, taskDelgAllFinished, backgroundWorker, taskName)
+		public WuxiaXiaoshuoGather(string strWholeDbName, string strSiteName, string strNetService, TaskDelegate logInfoDelegate, 
+			TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+			: base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 		{
 		}
 		#endregion

@@ -112,7 +112,7 @@ public BlogGatherCsdn() : base()
  /// own.
  /// </summary>
  [MethodImpl(MethodImplOptions.NoInlining)]
-public BlogGatherCsdn(String _strTaskName, String _strPort, String _strRoot, FormDelegate.TaskDelegate TaskDelegate, FormDelegate.TaskDelegate FinishDelegate, BackgroundWorker worker,string _strOption) : base( _strTaskName,  _strPort,  _strRoot, TaskDelegate, FinishDelegate, worker, _strOption  )
+public BlogGatherCsdn(String strWholeDbName, String strSiteName, String strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker,string strAdsComment) : base( strWholeDbName,  strSiteName,  strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment  )
 {
 }
 

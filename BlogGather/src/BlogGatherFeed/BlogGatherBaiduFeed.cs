@@ -115,7 +115,7 @@ namespace BlogGatherFeed
         }
 
 
-        public BlogGatherBaiduFeed (string taskName, string dbName, string savePath, FormDelegate.TaskDelegate progressDelegate, FormDelegate.TaskDelegate logDelegate, BackgroundWorker worker, string adsComment) : base (taskName, dbName, savePath, progressDelegate, logDelegate, worker, adsComment) {
+        public BlogGatherBaiduFeed (string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) : base (strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment) {
             
         }
 

@@ -58,8 +58,8 @@ namespace BlogGatherSites
 
         }
 
-        public TaskListGather(string strTaskID, string strProjectName, string strTaskName, FormDelegate.TaskDelegate tm, FormDelegate.TaskDelegate ltm, BackgroundWorker worker, string strReferer) :
-            base(strTaskID, strProjectName, strTaskName, tm, ltm, worker, strReferer)
+        public TaskListGather(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) :
+            base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             BlogEngine.CommonHelper.Common.AddInternetExplorerEmulate();
             m_strPageSuffix = "";

@@ -80,8 +80,8 @@ namespace BlogSites
         {
 
         }
-        public JobboleBlogGather(String strFilter, String strReferer, String strCategory, TaskDelegate TaskDelegate, TaskDelegate TaskMessage, BackgroundWorker bgw, String strSiteTag)
-            : base(strFilter, strReferer, strCategory, TaskDelegate, TaskMessage, bgw, strSiteTag)
+        public JobboleBlogGather(String strWholeDbName, String strSiteName, String strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, String strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
 
         }

@@ -76,7 +76,7 @@ namespace SiteGathers
         {
         }
 
-        public SiteGatherUtf8(string host, string taskAuth, string strTaskName, FormDelegate.TaskDelegate taskDelegate, FormDelegate.TaskDelegate finishDelegate, BackgroundWorker backgroundWorker, string sSiteSrcFocus) : base(host, taskAuth, strTaskName, taskDelegate, finishDelegate, backgroundWorker, sSiteSrcFocus)
+        public SiteGatherUtf8(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
         }
 
@@ -271,7 +271,7 @@ namespace SiteGathers
         {
             lastPageUrl = "";
         }
-        public SiteGatherGb2312(string host, string taskAuth, string strTaskName, FormDelegate.TaskDelegate taskDelegate, FormDelegate.TaskDelegate finishDelegate, BackgroundWorker backgroundWorker, string sSiteSrcFocus) : base(host, taskAuth, strTaskName, taskDelegate, finishDelegate, backgroundWorker, sSiteSrcFocus)
+        public SiteGatherGb2312(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment) : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             lastPageUrl = "";
         }

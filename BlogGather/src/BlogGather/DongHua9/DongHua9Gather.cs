@@ -109,10 +109,10 @@ namespace BlogGather.DongHua9
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DongHua9Gather(string atrSiteName, string atrTaskUrl, string atrFrontFilePath,
-FormDelegate.TaskDelegate OnTaskProcess, FormDelegate.TaskDelegate OnTaskComplete, BackgroundWorker worker, string atrVipCookie)
-            : base(atrSiteName, atrTaskUrl, atrFrontFilePath,
-OnTaskProcess, OnTaskComplete, worker, atrVipCookie)
+        public DongHua9Gather(string strWholeDbName, string strSiteName, string strNetService,
+FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService,
+logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         {
             m_cookieContainer = new System.Net.CookieContainer();
         }

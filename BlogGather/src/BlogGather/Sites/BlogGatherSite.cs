@@ -148,9 +148,9 @@ namespace BlogGather.Sites
         /// All arguments go unchanged to the BlogGatherBase constructor; this class adds no state
         /// of its own.
         /// </summary>
-        public BlogGatherSite(string strSiteID, string strSiteName, string strTaskName, FormDelegate.TaskDelegate fd1, FormDelegate.TaskDelegate fd2, BackgroundWorker bg, string strExportTxt)
+        public BlogGatherSite(string strWholeDbName, string strSiteName, string strNetService, FormDelegate.TaskDelegate logInfoDelegate, FormDelegate.TaskDelegate tdReport, BackgroundWorker backgroundWorker, string strAdsComment)
 
-            : base(strSiteID, strSiteName, strTaskName, fd1, fd2, bg, strExportTxt)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 
         {
 

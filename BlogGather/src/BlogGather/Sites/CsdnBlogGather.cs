@@ -48,14 +48,14 @@ namespace BlogGather.Sites
         {
 
         }
-        public CsdnBlogGather(string strBlogUrl,
-                                         string strPath,
-                                         string strWorkTable,
-                                         TaskDelegate AddListHandler,
-                                         TaskDelegate UpdateListItemDelegator,
-                                         BackgroundWorker bg,
-                                         string n)
-            : base(strBlogUrl,strPath,strWorkTable,AddListHandler,UpdateListItemDelegator,bg,n) {
+        public CsdnBlogGather(string strWholeDbName,
+                                         string strSiteName,
+                                         string strNetService,
+                                         TaskDelegate logInfoDelegate,
+                                         TaskDelegate tdReport,
+                                         BackgroundWorker backgroundWorker,
+                                         string strAdsComment)
+            : base(strWholeDbName,strSiteName,strNetService,logInfoDelegate,tdReport,backgroundWorker,strAdsComment) {
                  
         }
  
