@@ -171,8 +171,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetUrlCss()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
 
         public static Dictionary<string, string> m_dicSiteName2MainContent = new Dictionary<string, string>();
@@ -185,8 +184,7 @@ namespace BlogGather
         protected virtual string GetMainContentCss()
         {
             string strSiteEngName = GetSiteEngName();
-            string strCss = m_dicSiteName2MainContent[strSiteEngName];
-            return strCss;
+            return m_dicSiteName2MainContent[strSiteEngName];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -221,14 +219,12 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetMainContentBegin()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetMainContentEnd()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -350,20 +346,17 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetCateBegin()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetCateEnd()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }  
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetReferer()
         {
-            string strReferer = "";
-            return strReferer;
+            return "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -791,8 +784,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual string GetNormalizedLink(string strPageCurrentUrlLeftPart, string strWebPageUrl)
         {
-            string strRet = NormalizeLink(strPageCurrentUrlLeftPart, strWebPageUrl);
-            return strRet;
+            return NormalizeLink(strPageCurrentUrlLeftPart, strWebPageUrl);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1087,8 +1079,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string NoLoginGetHtml(Encoding ec, string strWebPageUrl, string strReferer, string strCookie)
         {
-            string strWebPageContents = m_wd.NoLoginGetHtml(ec, strWebPageUrl, strReferer, strCookie);
-            return strWebPageContents;
+            return m_wd.NoLoginGetHtml(ec, strWebPageUrl, strReferer, strCookie);
         }
         #endregion
         #region "通用窗口控制线程采集流程"
