@@ -123,8 +123,8 @@ namespace BlogGather
                 string[] tmp = day.Split('=');
                 if (tmp.Length > 1)
                 {
-                    string scookie = tmp.Length > 1 ? tmp[1].Trim().ToString().Replace("&", "%26") : "";
-                    Cookie k = new Cookie(tmp[0].Trim().ToString(), scookie);
+                    string scookie = tmp.Length > 1 ? tmp[1].Trim().Replace("&", "%26") : "";
+                    Cookie k = new Cookie(tmp[0].Trim(), scookie);
 
                     if (purl.Contains("wx.qq.com"))
                     {
@@ -304,7 +304,7 @@ namespace BlogGather
                 MatchCollection mc = Regex.Matches(strNormalized, strPattern, RegexOptions.Singleline);
                 if (mc.Count > 0)
                 {
-                    strSource = mc[0].Groups[0].Value.ToString();
+                    strSource = mc[0].Groups[0].Value;
                     strDate = strSource.TrimStart().TrimEnd();
                     dt = DateTime.Parse(strDate);
                 }
@@ -331,7 +331,7 @@ namespace BlogGather
                     MatchCollection mc = Regex.Matches(strNormalized, strPattern, RegexOptions.Singleline);
                     if (mc.Count > 0)
                     {
-                        strSource = mc[0].Groups[0].Value.ToString();
+                        strSource = mc[0].Groups[0].Value;
                         strDate = strSource.TrimStart().TrimEnd();
                         dt = DateTime.Parse(strDate);
                     }
@@ -719,7 +719,7 @@ namespace BlogGather
                 MatchCollection mc5 = Regex.Matches(strCurrentPageUrl, strUrlPattern3, RegexOptions.Singleline);
                 if (mc5.Count > 0)
                 {
-                    strUrlPattern3 = mc5[0].Groups[0].Value.ToString();
+                    strUrlPattern3 = mc5[0].Groups[0].Value;
                     strUrlPattern3 = strUrlPattern3.Replace("http://mp.weixin.qq.com/cgi-bin/newcommentreply", "");
                     strUrlPattern3 = strUrlPattern3.Replace("&quot;", "");
                     strUrlPattern3 = strUrlPattern3.TrimStart().TrimEnd();
@@ -728,7 +728,7 @@ namespace BlogGather
                 MatchCollection mc6 = Regex.Matches(strCurrentPageUrl, strUrlPattern4, RegexOptions.Singleline);
                 if (mc6.Count > 0)
                 {
-                    strUrlPattern4 = mc6[0].Groups[0].Value.ToString();
+                    strUrlPattern4 = mc6[0].Groups[0].Value;
                     strUrlPattern4 = strUrlPattern4.Replace("&quot;>", "");
                     strUrlPattern4 = strUrlPattern4.TrimStart().TrimEnd();
                 }
@@ -760,8 +760,8 @@ namespace BlogGather
 
             //跟据标题去除多余的标点符号
             strTitle = strTitle.Replace("\\", "").Replace("/", "").Replace(":", "").Replace("*", "").Replace("?", "").Replace("\"", "").Replace("&lt", "").Replace("&gt", "").Replace("：", "");
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, @"　", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, @"　", "");
 
             if (!strPageContents.Contains("<title>"))
             {
@@ -1010,8 +1010,8 @@ namespace BlogGather
             {
                 strTitle = string.Join(" ", hc.Select(p => p.InnerText).ToArray()).Trim();
             }
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, @"　", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, @"　", "");
             strTitle = Regex.Replace(strTitle, @"/", "");
             strTitle = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars( RemoveFileNameInvalidChar.RemovePathInvalidChars(strTitle));
             if (strTitle == "")
@@ -1062,7 +1062,7 @@ namespace BlogGather
         protected string GetBlogTitleByUrl(string strUrl)
         {
             string strContent = "";
-            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strUrl.ToString().Replace("'", "''") + "'");
+            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strUrl.Replace("'", "''") + "'");
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
@@ -1228,7 +1228,7 @@ namespace BlogGather
                 strContentAll = "无正文";
             }
             string strContentText = "";
-            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strCurrentPageUrl.ToString().Replace("'", "''") + "'");
+            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strCurrentPageUrl.Replace("'", "''") + "'");
             strContentAll = strContentAll.Replace("\x1D4C", "(数字4c)");
             strContentAll = strContentAll.Replace("\x1D48", "(数字4c)");
             strContentAll = Microsoft.VisualBasic.Strings.Replace(strContentAll, "\x1d4c", "", 1, -1, CompareMethod.Text);
@@ -1241,8 +1241,8 @@ namespace BlogGather
                     JALVORIA.Model.AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, nLayerNodeID);
                     model.AU_UrlContent = strContentAll;
                     model.AU_IsVisit = 1;
-                    string strSubtring = Regex.Replace(strCategory, @"\s", "").ToString();
-                    strSubtring = Regex.Replace(strSubtring, @"　", "").ToString();
+                    string strSubtring = Regex.Replace(strCategory, @"\s", "");
+                    strSubtring = Regex.Replace(strSubtring, @"　", "");
                     strSubtring = Regex.Replace(strSubtring, @"/", "");
                     model.AU_ReserveNStr1 = strSubtring;
                     model.AU_ReserveDateTime1 = dt;
@@ -1303,8 +1303,8 @@ namespace BlogGather
             string strTitle3 = "";
             if (!string.IsNullOrEmpty(strTitle))
             {
-                strTitle3 = Regex.Replace(strTitle, @"\s", "").ToString();
-                strTitle3 = Regex.Replace(strTitle3, @"　", "").ToString();
+                strTitle3 = Regex.Replace(strTitle, @"\s", "");
+                strTitle3 = Regex.Replace(strTitle3, @"　", "");
                 strTitle3 = Regex.Replace(strTitle3, @"/", "");
                 strTitle3 = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strTitle3));
             }
