@@ -115,12 +115,12 @@ namespace BlogGather
         {
             CookieContainer cook = new System.Net.CookieContainer();
             cook.PerDomainCapacity = 50; //解决了同一URL返回SetCookie头只有十个COOKIE 
-            string[] daystr = cookies.Split(';');
-            var distinctstr = daystr.Distinct();
-            foreach (var day in daystr)
+            string[] arrCookiePairs = cookies.Split(';');
+            var distinctstr = arrCookiePairs.Distinct();
+            foreach (var strPair in arrCookiePairs)
             {
 
-                string[] tmp = day.Split('=');
+                string[] tmp = strPair.Split('=');
                 if (tmp.Length > 1)
                 {
                     string scookie = tmp.Length > 1 ? tmp[1].Trim().Replace("&", "%26") : "";
@@ -646,7 +646,7 @@ namespace BlogGather
             var web = new WebClient();
             HtmlDocument doc = GetHtmlDocument(strPageContents);
             DocumentWithLinks links = HtmlToText.GetSrcLinks(doc);
-            int j = 1;
+            int nImg = 1;
             string pageCurrentUrlLeftPart = GetUrlLeftPart(strReferenceUrl);
             foreach (string link in links.Links)
             {
@@ -671,17 +671,17 @@ namespace BlogGather
                     {
                         ext = ".png";
                     }
-                    string strWidth = GetReferer();
-                    if (strWidth != "")
+                    string strReferer = GetReferer();
+                    if (strReferer != "")
                     {
-                        web.Headers["Referer"] = strWidth;
+                        web.Headers["Referer"] = strReferer;
                     }
                     if (link.Contains("http://mmbiz.qpic.cn/mmbiz?"))
                     {
                         break;
                     }
                     string strWebPageUrl = GetNormalizedLink(pageCurrentUrlLeftPart, link);
-                    strPageContents = DownLoadPicInternal(web, strPageContents, strTitle, link, strWebPageUrl, ext, localFile, ref j);
+                    strPageContents = DownLoadPicInternal(web, strPageContents, strTitle, link, strWebPageUrl, ext, localFile, ref nImg);
                 }
                 catch (System.Exception)
                 {
@@ -996,7 +996,6 @@ namespace BlogGather
         {
 
             string strContentAll = "";
-            string strContentText = "";
             HtmlDocument doc = GetHtmlDocument(strSource);
             if (doc == null)
             {
@@ -1052,16 +1051,15 @@ namespace BlogGather
                 strContent = strContent.Replace("<script", "<!--");
                 strContentAll = strContent.Replace("</script>", "-->");
             }
-            strContentText = UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContentAll, strCategory, dt,
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContentAll, strCategory, dt,
                                                                    strTitle);
-            return strContentText;
         }
         #endregion 采集流程基础函数
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected string GetBlogTitleByUrl(string strUrl)
         {
-            string strContent = "";
+            string strTitle = "";
             DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strUrl.Replace("'", "''") + "'");
             if (ds.Tables.Count > 0)
             {
@@ -1069,10 +1067,10 @@ namespace BlogGather
                 {
                     int nLayerNodeID = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_LayerNodeID"].ToString());
                     JALVORIA.Model.AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, nLayerNodeID);
-                    strContent = model.AU_UrlTitle;
+                    strTitle = model.AU_UrlTitle;
                 }
             }
-            return strContent;
+            return strTitle;
         }
 
         #region "普通http网页采集，暂时保留备查"
@@ -1227,7 +1225,7 @@ namespace BlogGather
             {
                 strContentAll = "无正文";
             }
-            string strContentText = "";
+            string strUrlTitle = "";
             DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strCurrentPageUrl.Replace("'", "''") + "'");
             strContentAll = strContentAll.Replace("\x1D4C", "(数字4c)");
             strContentAll = strContentAll.Replace("\x1D48", "(数字4c)");
@@ -1248,11 +1246,11 @@ namespace BlogGather
                     model.AU_ReserveDateTime1 = dt;
                     m_bllAU_LayerNode.Update(m_strWholeDbName, model);
 
-                    strContentText = model.AU_UrlTitle;
+                    strUrlTitle = model.AU_UrlTitle;
                 }
             }
 
-            return strContentText;
+            return strUrlTitle;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetTaskName()
@@ -1284,8 +1282,8 @@ namespace BlogGather
             {
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    int nNewsNum = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_IsVisit"].ToString());
-                    if (nNewsNum > 0)
+                    int nIsVisit = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_IsVisit"].ToString());
+                    if (nIsVisit > 0)
                     {
                         strTitle = ds.Tables[0].Rows[0]["AU_UrlTitle"].ToString();
                         return false;
