@@ -398,8 +398,7 @@ namespace BlogGather
                 {
                     continue;
                 }
-                string strBeforeUrl = url;
-                string strUrl = GetNormalizedLink(strPageCurrentUrlLeftPart, strBeforeUrl);
+                string strUrl = GetNormalizedLink(strPageCurrentUrlLeftPart, url);
 
                 if (string.IsNullOrEmpty(strUrl)) continue;
                 MatchCollection mc = Regex.Matches(strUrl, strFilterRule, RegexOptions.Singleline);
@@ -484,8 +483,7 @@ namespace BlogGather
             {
                 Directory.CreateDirectory(strCurrentPath);
             }
-            string strCate2 = strCate;
-            strCate2 = ToPathSegment(strCate2.Replace("/", ""));
+            string strCate2 = ToPathSegment(strCate.Replace("/", ""));
             //判断这种类型的blog是否已经存在，不是删除操作，而是先建立新目录。
             string strCurrentCatePath = strCurrentPath + strCate2 + "\\";
             if (!Directory.Exists(strCurrentCatePath))
@@ -511,8 +509,7 @@ namespace BlogGather
                 Directory.CreateDirectory(strCurrentPath);
             }
 
-            string strCate2 = strCate;
-            strCate2 = ToPathSegment(strCate2.Replace("/", ""));
+            string strCate2 = ToPathSegment(strCate.Replace("/", ""));
             //判断这种类型的blog是否已经存在，不是删除操作，而是先建立新目录。
             string strCurrentCatePath = strCurrentPath + strCate2 + "\\";
             if (!Directory.Exists(strCurrentCatePath))
@@ -693,8 +690,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual string DownLoadPicInternal(WebClient web, string strPageContents, string strTitle, string strOriginalWebPageUrl,string strWebPageUrl, string strExt,string strLocalFile,ref int nImg)
         {
-            int[] arrOffsets = new int[2];
-            arrOffsets = m_bf.getOffset(strOriginalWebPageUrl);
+            int[] arrOffsets = m_bf.getOffset(strOriginalWebPageUrl);
             strPageContents = strPageContents.Replace(strOriginalWebPageUrl, arrOffsets[0].ToString() + arrOffsets[1].ToString() + strExt);        
             string localWholeFileName = Path.Combine(strLocalFile, arrOffsets[0].ToString() + arrOffsets[1].ToString() + strExt);
             if (File.Exists(localWholeFileName))
@@ -1275,8 +1271,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool AddLayerNodeToSaveUrlToDB(string strDbName, string strUrl, ref string strTitle)
         {
-            int[] arrOffsets = new int[2];
-            arrOffsets = m_bf.getOffset(strUrl);
+            int[] arrOffsets = m_bf.getOffset(strUrl);
             DataSet ds = m_bllAU_LayerNode.GetList(strDbName, " AU_RemoveSameOffset1=" + arrOffsets[0] + " and AU_RemoveSameOffset2=" + arrOffsets[1] + " ");
             if (ds.Tables.Count > 0)
             {
@@ -1309,8 +1304,7 @@ namespace BlogGather
             
             if (strTitle3 == "")
             {
-                Guid localId = Guid.NewGuid();
-                strTitle3 = localId.ToString().Replace(@"-", "");
+                strTitle3 = Guid.NewGuid().ToString().Replace(@"-", "");
                 model.AU_ReserveInt7 = 1;
             }
            
@@ -1319,8 +1313,7 @@ namespace BlogGather
                 strTitle3 = strTitle3.Substring(0, 35);
             }
             ds = m_bllAU_LayerNode.GetList(strDbName, " AU_UrlTitle='" + strTitle3.Replace("'", "''") + "' ");
-            Type type = this.GetType();
-            string classname = type.Name;
+            string classname = this.GetType().Name;
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
