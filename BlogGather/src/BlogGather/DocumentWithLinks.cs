@@ -18,16 +18,16 @@ namespace BlogGather
     public static class HtmlToText
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static DocumentWithLinks GetLinks(this HtmlDocument o)
+        public static DocumentWithLinks GetLinks(this HtmlDocument doc)
         {
-            return new DocumentWithLinks(o);
+            return new DocumentWithLinks(doc);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static DocumentWithLinks GetSrcLinks(this HtmlDocument o)
+        public static DocumentWithLinks GetSrcLinks(this HtmlDocument doc)
         {
             // Picks the constructor that collects align, title and src values instead of
             // href-based ones.
-            return new DocumentWithLinks(o,true);
+            return new DocumentWithLinks(doc,true);
         }
         /// <summary>
         /// The texts of the page's script elements, in page order.
@@ -60,19 +60,19 @@ namespace BlogGather
         public Dictionary<string, string> m_dicLink2Text;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DocumentWithLinks(HtmlDocument o)
+        public DocumentWithLinks(HtmlDocument doc)
         {
             m_dicLink2Text = new Dictionary<string, string>();
-            m_doc = o;
+            m_doc = doc;
             GetLinks();
             GetReferences();
             ExtractHtmlInnerText();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DocumentWithLinks(HtmlDocument o,bool ac)
+        public DocumentWithLinks(HtmlDocument doc,bool bSrcLinks)
         {
             m_dicLink2Text = new Dictionary<string, string>();
-            m_doc = o;
+            m_doc = doc;
             GetSrcLinks();
         }
         public IEnumerable<string> Links
@@ -163,22 +163,22 @@ namespace BlogGather
             {
                 // Clearing first means the map reflects only this document's href elements.
                 m_dicLink2Text.Clear();
-                var Dic = this.m_doc.DocumentNode.SelectNodes("//@href");
-                if (Equals(Dic, null)) { return; }
-                foreach (var item in Dic)
+                var hrefNodes = this.m_doc.DocumentNode.SelectNodes("//@href");
+                if (Equals(hrefNodes, null)) { return; }
+                foreach (var item in hrefNodes)
                 {
-                    HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower());
+                    HttpUtility.UrlDecode(item.Attributes["href"].Value.ToLower());
                     HttpUtility.HtmlDecode(item.InnerHtml);
                     // The first occurrence wins: a key already present is skipped, and so is any
                     // entry whose decoded inner HTML contains an img, table or iframe tag. For
                     // example, href "A%20B.html" is lowercased to "a%20b.html" and then decoded
                     // to the key "a b.html".
-                    if (!m_dicLink2Text.Keys.Contains(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower()))
+                    if (!m_dicLink2Text.Keys.Contains(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToLower()))
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<img")
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<table")
                         && !HttpUtility.HtmlDecode(item.InnerHtml).Contains("<iframe"))
                     {
-                        m_dicLink2Text.Add(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToString().ToLower()),
+                        m_dicLink2Text.Add(HttpUtility.UrlDecode(item.Attributes["href"].Value.ToLower()),
                                            HttpUtility.HtmlDecode(item.InnerHtml));
                     }
                 }
@@ -192,20 +192,20 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string ExtractAttributeValue(HtmlNode o, string ac)
+        private static string ExtractAttributeValue(HtmlNode node, string strName)
         {
-            var ad = o.Attributes[ac];
-            if (object.Equals(ad, null))
+            var attr = node.Attributes[strName];
+            if (object.Equals(attr, null))
             {
                 return null;
             }
             // rel counts only on link and script elements; on any other element it is treated as
             // absent and yields null.
-            if (ac == "rel" && o.Name != "link" && o.Name != "script")
+            if (strName == "rel" && node.Name != "link" && node.Name != "script")
             {
                 return null;
             }
-            return ad.Value;
+            return attr.Value;
         }
 
     }
