@@ -25,10 +25,10 @@ namespace BlogGather
         /// <summary>
         /// The first argument becomes Url and the second Frame, and neither can change afterwards.
         /// </summary>
-        public WebBrowserExtendedNavigatingEventArgs(string o, string ac)
+        public WebBrowserExtendedNavigatingEventArgs(string strUrl, string strFrame)
         {
-            this.url = o;
-            this.frame = ac;
+            this.url = strUrl;
+            this.frame = strFrame;
         }
     }
 }
