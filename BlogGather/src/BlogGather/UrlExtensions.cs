@@ -11,7 +11,7 @@ namespace BlogGather
     public static class UrlExtensions
     {
         private static readonly string HTTP_SCHEME = Uri.UriSchemeHttp + "://";
-        private static readonly string HTTP_FILTER = Uri.UriSchemeHttps + "://";
+        private static readonly string HTTPS_SCHEME = Uri.UriSchemeHttps + "://";
 
         public static string NormalizeUrl(this string absoluteUri, string baseUri)
         {
@@ -24,7 +24,7 @@ namespace BlogGather
 
                 if (absoluteUri.IndexOf(@".*") != -1 || absoluteUri.StartsWith(@"/") ||
                     (!absoluteUri.StartsWith(HTTP_SCHEME, StringComparison.OrdinalIgnoreCase) &&
-                    !absoluteUri.StartsWith(HTTP_FILTER, StringComparison.OrdinalIgnoreCase)))
+                    !absoluteUri.StartsWith(HTTPS_SCHEME, StringComparison.OrdinalIgnoreCase)))
                 {
                     absoluteUri = new Uri(new Uri(baseUri), absoluteUri).AbsoluteUri;
                 }
