@@ -36,7 +36,7 @@ namespace BlogGather
             // string. Appending to null otherwise acts like appending to an empty string.
             strResult =  null;
             chars = this.m_strText.ToCharArray();
-            for (int i = (int)0; i < chars.Length; i++)
+            for (int i = 0; i < chars.Length; i++)
             {
                 // A backslash at the very end has nothing to escape and is copied as it is.
                 if (chars[i] == '\\' && i + 1 < chars.Length)
@@ -83,7 +83,7 @@ namespace BlogGather
             int i;
             string strHex;
             hexChars = new char[4];
-            for (i = (int)0; i < 4; i++)
+            for (i = 0; i < 4; i++)
             {
                 hexChars[i] = chars[iStart + i];
             }
@@ -95,9 +95,7 @@ namespace BlogGather
         {
             // Only t, n, r and 0 map to control characters. s, the apostrophe and any other letter
             // come back unchanged, so only the backslash is removed.
-            char cEscaped;
-            cEscaped = c;
-            switch (cEscaped)
+            switch (c)
             {
                 case 't':
                     c = '\t';
