@@ -408,30 +408,30 @@ namespace BlogGather
                 }
 
                 //Note:采集网站时，不同网页的连接可能指向同一个地址，因此对某些链接的名字会出现乱码！！！（一般是个别字出现问题，有点随机，目前采取这种方式处理，将就用，以后有机会再好好处理这类问题吧。）
-                string strLink = "";
+                string strLinkText = "";
                 foreach (string strKey in links.m_dicLink2Text.Keys)
                 {
                     if (strKey.Contains(strUrl))
                     {
-                        strLink = links.m_dicLink2Text[strKey];
+                        strLinkText = links.m_dicLink2Text[strKey];
                         break;
                     }
                 }
-                if (strLink == "")
+                if (strLinkText == "")
                 {
                     if (links.m_dicLink2Text.Keys.Contains(url))
                     {
-                        strLink = links.m_dicLink2Text[url].TrimEnd().TrimStart();
+                        strLinkText = links.m_dicLink2Text[url].TrimEnd().TrimStart();
                     }
                     if (links.m_dicLink2Text.Keys.Contains(url.ToLower()))
                     {
-                        strLink = links.m_dicLink2Text[url.ToLower()].TrimEnd().TrimStart();
+                        strLinkText = links.m_dicLink2Text[url.ToLower()].TrimEnd().TrimStart();
                     }
                 }
                 if (!lstUrls.Contains(strUrl))
                 {
                     lstUrls.Add(strUrl);
-                    bool bRet = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl, ref strLink);
+                    bool bRet = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl, ref strLinkText);
                     if (!m_queueCheckUrls.Contains(strUrl))
                     {
                         bHaveCollection = false;
@@ -440,11 +440,11 @@ namespace BlogGather
                     if (bRet || !m_bHaveAdsCommemt)
                     {
                         m_wd.AddUrlQueue(strUrl, GetReferer(), "");
-                        PrintLog("[已保存] " + strLink + " 这是本源网站内部链接。");
+                        PrintLog("[已保存] " + strLinkText + " 这是本源网站内部链接。");
                     }
                     else
                     {
-                        PrintLog("[已存在] " + strLink + " 这是本源网站内部链接，本项目中已经采集过此文章。");
+                        PrintLog("[已存在] " + strLinkText + " 这是本源网站内部链接，本项目中已经采集过此文章。");
                     }
                 }
             }
