@@ -115,16 +115,16 @@ namespace BlogGather
         {
             CookieContainer cook = new System.Net.CookieContainer();
             cook.PerDomainCapacity = 50; //解决了同一URL返回SetCookie头只有十个COOKIE 
-            string[] daystr = cookies.Split(';');
-            var distinctstr = daystr.Distinct();
-            foreach (var day in daystr)
+            string[] arrCookiePairs = cookies.Split(';');
+            var distinctstr = arrCookiePairs.Distinct();
+            foreach (var strPair in arrCookiePairs)
             {
 
-                string[] tmp = day.Split('=');
+                string[] tmp = strPair.Split('=');
                 if (tmp.Length > 1)
                 {
-                    string scookie = tmp.Length > 1 ? tmp[1].Trim().ToString().Replace("&", "%26") : "";
-                    Cookie k = new Cookie(tmp[0].Trim().ToString(), scookie);
+                    string scookie = tmp.Length > 1 ? tmp[1].Trim().Replace("&", "%26") : "";
+                    Cookie k = new Cookie(tmp[0].Trim(), scookie);
 
                     if (purl.Contains("wx.qq.com"))
                     {
@@ -171,8 +171,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetUrlCss()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
 
         public static Dictionary<string, string> m_dicSiteName2MainContent = new Dictionary<string, string>();
@@ -185,8 +184,7 @@ namespace BlogGather
         protected virtual string GetMainContentCss()
         {
             string strSiteEngName = GetSiteEngName();
-            string strCss = m_dicSiteName2MainContent[strSiteEngName];
-            return strCss;
+            return m_dicSiteName2MainContent[strSiteEngName];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -221,14 +219,12 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetMainContentBegin()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetMainContentEnd()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -308,7 +304,7 @@ namespace BlogGather
                 MatchCollection mc = Regex.Matches(strNormalized, strPattern, RegexOptions.Singleline);
                 if (mc.Count > 0)
                 {
-                    strSource = mc[0].Groups[0].Value.ToString();
+                    strSource = mc[0].Groups[0].Value;
                     strDate = strSource.TrimStart().TrimEnd();
                     dt = DateTime.Parse(strDate);
                 }
@@ -335,7 +331,7 @@ namespace BlogGather
                     MatchCollection mc = Regex.Matches(strNormalized, strPattern, RegexOptions.Singleline);
                     if (mc.Count > 0)
                     {
-                        strSource = mc[0].Groups[0].Value.ToString();
+                        strSource = mc[0].Groups[0].Value;
                         strDate = strSource.TrimStart().TrimEnd();
                         dt = DateTime.Parse(strDate);
                     }
@@ -350,20 +346,17 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetCateBegin()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetCateEnd()
         {
-            string strCss = "";
-            return strCss;
+            return "";
         }  
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual String GetReferer()
         {
-            string strReferer = "";
-            return strReferer;
+            return "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -405,8 +398,7 @@ namespace BlogGather
                 {
                     continue;
                 }
-                string strBeforeUrl = url;
-                string strUrl = GetNormalizedLink(strPageCurrentUrlLeftPart, strBeforeUrl);
+                string strUrl = GetNormalizedLink(strPageCurrentUrlLeftPart, url);
 
                 if (string.IsNullOrEmpty(strUrl)) continue;
                 MatchCollection mc = Regex.Matches(strUrl, strFilterRule, RegexOptions.Singleline);
@@ -416,30 +408,30 @@ namespace BlogGather
                 }
 
                 //Note:采集网站时，不同网页的连接可能指向同一个地址，因此对某些链接的名字会出现乱码！！！（一般是个别字出现问题，有点随机，目前采取这种方式处理，将就用，以后有机会再好好处理这类问题吧。）
-                string strLink = "";
+                string strLinkText = "";
                 foreach (string strKey in links.m_dicLink2Text.Keys)
                 {
                     if (strKey.Contains(strUrl))
                     {
-                        strLink = links.m_dicLink2Text[strKey];
+                        strLinkText = links.m_dicLink2Text[strKey];
                         break;
                     }
                 }
-                if (strLink == "")
+                if (strLinkText == "")
                 {
                     if (links.m_dicLink2Text.Keys.Contains(url))
                     {
-                        strLink = links.m_dicLink2Text[url].TrimEnd().TrimStart();
+                        strLinkText = links.m_dicLink2Text[url].TrimEnd().TrimStart();
                     }
                     if (links.m_dicLink2Text.Keys.Contains(url.ToLower()))
                     {
-                        strLink = links.m_dicLink2Text[url.ToLower()].TrimEnd().TrimStart();
+                        strLinkText = links.m_dicLink2Text[url.ToLower()].TrimEnd().TrimStart();
                     }
                 }
                 if (!lstUrls.Contains(strUrl))
                 {
                     lstUrls.Add(strUrl);
-                    bool bRet = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl, ref strLink);
+                    bool bRet = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl, ref strLinkText);
                     if (!m_queueCheckUrls.Contains(strUrl))
                     {
                         bHaveCollection = false;
@@ -448,11 +440,11 @@ namespace BlogGather
                     if (bRet || !m_bHaveAdsCommemt)
                     {
                         m_wd.AddUrlQueue(strUrl, GetReferer(), "");
-                        PrintLog("[已保存] " + strLink + " 这是本源网站内部链接。");
+                        PrintLog("[已保存] " + strLinkText + " 这是本源网站内部链接。");
                     }
                     else
                     {
-                        PrintLog("[已存在] " + strLink + " 这是本源网站内部链接，本项目中已经采集过此文章。");
+                        PrintLog("[已存在] " + strLinkText + " 这是本源网站内部链接，本项目中已经采集过此文章。");
                     }
                 }
             }
@@ -491,8 +483,7 @@ namespace BlogGather
             {
                 Directory.CreateDirectory(strCurrentPath);
             }
-            string strCate2 = strCate;
-            strCate2 = ToPathSegment(strCate2.Replace("/", ""));
+            string strCate2 = ToPathSegment(strCate.Replace("/", ""));
             //判断这种类型的blog是否已经存在，不是删除操作，而是先建立新目录。
             string strCurrentCatePath = strCurrentPath + strCate2 + "\\";
             if (!Directory.Exists(strCurrentCatePath))
@@ -518,8 +509,7 @@ namespace BlogGather
                 Directory.CreateDirectory(strCurrentPath);
             }
 
-            string strCate2 = strCate;
-            strCate2 = ToPathSegment(strCate2.Replace("/", ""));
+            string strCate2 = ToPathSegment(strCate.Replace("/", ""));
             //判断这种类型的blog是否已经存在，不是删除操作，而是先建立新目录。
             string strCurrentCatePath = strCurrentPath + strCate2 + "\\";
             if (!Directory.Exists(strCurrentCatePath))
@@ -653,7 +643,7 @@ namespace BlogGather
             var web = new WebClient();
             HtmlDocument doc = GetHtmlDocument(strPageContents);
             DocumentWithLinks links = HtmlToText.GetSrcLinks(doc);
-            int j = 1;
+            int nImg = 1;
             string pageCurrentUrlLeftPart = GetUrlLeftPart(strReferenceUrl);
             foreach (string link in links.Links)
             {
@@ -678,17 +668,17 @@ namespace BlogGather
                     {
                         ext = ".png";
                     }
-                    string strWidth = GetReferer();
-                    if (strWidth != "")
+                    string strReferer = GetReferer();
+                    if (strReferer != "")
                     {
-                        web.Headers["Referer"] = strWidth;
+                        web.Headers["Referer"] = strReferer;
                     }
                     if (link.Contains("http://mmbiz.qpic.cn/mmbiz?"))
                     {
                         break;
                     }
                     string strWebPageUrl = GetNormalizedLink(pageCurrentUrlLeftPart, link);
-                    strPageContents = DownLoadPicInternal(web, strPageContents, strTitle, link, strWebPageUrl, ext, localFile, ref j);
+                    strPageContents = DownLoadPicInternal(web, strPageContents, strTitle, link, strWebPageUrl, ext, localFile, ref nImg);
                 }
                 catch (System.Exception)
                 {
@@ -700,8 +690,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual string DownLoadPicInternal(WebClient web, string strPageContents, string strTitle, string strOriginalWebPageUrl,string strWebPageUrl, string strExt,string strLocalFile,ref int nImg)
         {
-            int[] arrOffsets = new int[2];
-            arrOffsets = m_bf.getOffset(strOriginalWebPageUrl);
+            int[] arrOffsets = m_bf.getOffset(strOriginalWebPageUrl);
             strPageContents = strPageContents.Replace(strOriginalWebPageUrl, arrOffsets[0].ToString() + arrOffsets[1].ToString() + strExt);        
             string localWholeFileName = Path.Combine(strLocalFile, arrOffsets[0].ToString() + arrOffsets[1].ToString() + strExt);
             if (File.Exists(localWholeFileName))
@@ -726,7 +715,7 @@ namespace BlogGather
                 MatchCollection mc5 = Regex.Matches(strCurrentPageUrl, strUrlPattern3, RegexOptions.Singleline);
                 if (mc5.Count > 0)
                 {
-                    strUrlPattern3 = mc5[0].Groups[0].Value.ToString();
+                    strUrlPattern3 = mc5[0].Groups[0].Value;
                     strUrlPattern3 = strUrlPattern3.Replace("http://mp.weixin.qq.com/cgi-bin/newcommentreply", "");
                     strUrlPattern3 = strUrlPattern3.Replace("&quot;", "");
                     strUrlPattern3 = strUrlPattern3.TrimStart().TrimEnd();
@@ -735,7 +724,7 @@ namespace BlogGather
                 MatchCollection mc6 = Regex.Matches(strCurrentPageUrl, strUrlPattern4, RegexOptions.Singleline);
                 if (mc6.Count > 0)
                 {
-                    strUrlPattern4 = mc6[0].Groups[0].Value.ToString();
+                    strUrlPattern4 = mc6[0].Groups[0].Value;
                     strUrlPattern4 = strUrlPattern4.Replace("&quot;>", "");
                     strUrlPattern4 = strUrlPattern4.TrimStart().TrimEnd();
                 }
@@ -767,8 +756,8 @@ namespace BlogGather
 
             //跟据标题去除多余的标点符号
             strTitle = strTitle.Replace("\\", "").Replace("/", "").Replace(":", "").Replace("*", "").Replace("?", "").Replace("\"", "").Replace("&lt", "").Replace("&gt", "").Replace("：", "");
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, @"　", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, @"　", "");
 
             if (!strPageContents.Contains("<title>"))
             {
@@ -791,8 +780,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual string GetNormalizedLink(string strPageCurrentUrlLeftPart, string strWebPageUrl)
         {
-            string strRet = NormalizeLink(strPageCurrentUrlLeftPart, strWebPageUrl);
-            return strRet;
+            return NormalizeLink(strPageCurrentUrlLeftPart, strWebPageUrl);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1004,7 +992,6 @@ namespace BlogGather
         {
 
             string strContentAll = "";
-            string strContentText = "";
             HtmlDocument doc = GetHtmlDocument(strSource);
             if (doc == null)
             {
@@ -1018,8 +1005,8 @@ namespace BlogGather
             {
                 strTitle = string.Join(" ", hc.Select(p => p.InnerText).ToArray()).Trim();
             }
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, @"　", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, @"　", "");
             strTitle = Regex.Replace(strTitle, @"/", "");
             strTitle = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars( RemoveFileNameInvalidChar.RemovePathInvalidChars(strTitle));
             if (strTitle == "")
@@ -1060,35 +1047,33 @@ namespace BlogGather
                 strContent = strContent.Replace("<script", "<!--");
                 strContentAll = strContent.Replace("</script>", "-->");
             }
-            strContentText = UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContentAll, strCategory, dt,
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContentAll, strCategory, dt,
                                                                    strTitle);
-            return strContentText;
         }
         #endregion 采集流程基础函数
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected string GetBlogTitleByUrl(string strUrl)
         {
-            string strContent = "";
-            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strUrl.ToString().Replace("'", "''") + "'");
+            string strTitle = "";
+            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strUrl.Replace("'", "''") + "'");
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     int nLayerNodeID = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_LayerNodeID"].ToString());
                     JALVORIA.Model.AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, nLayerNodeID);
-                    strContent = model.AU_UrlTitle;
+                    strTitle = model.AU_UrlTitle;
                 }
             }
-            return strContent;
+            return strTitle;
         }
 
         #region "普通http网页采集，暂时保留备查"
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string NoLoginGetHtml(Encoding ec, string strWebPageUrl, string strReferer, string strCookie)
         {
-            string strWebPageContents = m_wd.NoLoginGetHtml(ec, strWebPageUrl, strReferer, strCookie);
-            return strWebPageContents;
+            return m_wd.NoLoginGetHtml(ec, strWebPageUrl, strReferer, strCookie);
         }
         #endregion
         #region "通用窗口控制线程采集流程"
@@ -1236,8 +1221,8 @@ namespace BlogGather
             {
                 strContentAll = "无正文";
             }
-            string strContentText = "";
-            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strCurrentPageUrl.ToString().Replace("'", "''") + "'");
+            string strUrlTitle = "";
+            DataSet ds = m_bllAU_LayerNode.GetList(m_strWholeDbName, " AU_UrlAddress='" + strCurrentPageUrl.Replace("'", "''") + "'");
             strContentAll = strContentAll.Replace("\x1D4C", "(数字4c)");
             strContentAll = strContentAll.Replace("\x1D48", "(数字4c)");
             strContentAll = Microsoft.VisualBasic.Strings.Replace(strContentAll, "\x1d4c", "", 1, -1, CompareMethod.Text);
@@ -1250,18 +1235,18 @@ namespace BlogGather
                     JALVORIA.Model.AU_LayerNode model = m_bllAU_LayerNode.GetModel(m_strWholeDbName, nLayerNodeID);
                     model.AU_UrlContent = strContentAll;
                     model.AU_IsVisit = 1;
-                    string strSubtring = Regex.Replace(strCategory, @"\s", "").ToString();
-                    strSubtring = Regex.Replace(strSubtring, @"　", "").ToString();
+                    string strSubtring = Regex.Replace(strCategory, @"\s", "");
+                    strSubtring = Regex.Replace(strSubtring, @"　", "");
                     strSubtring = Regex.Replace(strSubtring, @"/", "");
                     model.AU_ReserveNStr1 = strSubtring;
                     model.AU_ReserveDateTime1 = dt;
                     m_bllAU_LayerNode.Update(m_strWholeDbName, model);
 
-                    strContentText = model.AU_UrlTitle;
+                    strUrlTitle = model.AU_UrlTitle;
                 }
             }
 
-            return strContentText;
+            return strUrlTitle;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetTaskName()
@@ -1286,15 +1271,14 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool AddLayerNodeToSaveUrlToDB(string strDbName, string strUrl, ref string strTitle)
         {
-            int[] arrOffsets = new int[2];
-            arrOffsets = m_bf.getOffset(strUrl);
+            int[] arrOffsets = m_bf.getOffset(strUrl);
             DataSet ds = m_bllAU_LayerNode.GetList(strDbName, " AU_RemoveSameOffset1=" + arrOffsets[0] + " and AU_RemoveSameOffset2=" + arrOffsets[1] + " ");
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    int nNewsNum = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_IsVisit"].ToString());
-                    if (nNewsNum > 0)
+                    int nIsVisit = Convert.ToInt32(ds.Tables[0].Rows[0]["AU_IsVisit"].ToString());
+                    if (nIsVisit > 0)
                     {
                         strTitle = ds.Tables[0].Rows[0]["AU_UrlTitle"].ToString();
                         return false;
@@ -1312,16 +1296,15 @@ namespace BlogGather
             string strTitle3 = "";
             if (!string.IsNullOrEmpty(strTitle))
             {
-                strTitle3 = Regex.Replace(strTitle, @"\s", "").ToString();
-                strTitle3 = Regex.Replace(strTitle3, @"　", "").ToString();
+                strTitle3 = Regex.Replace(strTitle, @"\s", "");
+                strTitle3 = Regex.Replace(strTitle3, @"　", "");
                 strTitle3 = Regex.Replace(strTitle3, @"/", "");
                 strTitle3 = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strTitle3));
             }
             
             if (strTitle3 == "")
             {
-                Guid localId = Guid.NewGuid();
-                strTitle3 = localId.ToString().Replace(@"-", "");
+                strTitle3 = Guid.NewGuid().ToString().Replace(@"-", "");
                 model.AU_ReserveInt7 = 1;
             }
            
@@ -1330,8 +1313,7 @@ namespace BlogGather
                 strTitle3 = strTitle3.Substring(0, 35);
             }
             ds = m_bllAU_LayerNode.GetList(strDbName, " AU_UrlTitle='" + strTitle3.Replace("'", "''") + "' ");
-            Type type = this.GetType();
-            string classname = type.Name;
+            string classname = this.GetType().Name;
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
