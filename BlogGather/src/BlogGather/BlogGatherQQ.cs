@@ -94,11 +94,11 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void DownloadPic(string szSourcePath, string szContent, string szCurrentUrl, DoWorkEventArgs e, BackgroundWorker bgw, string descFileName, bool bBlogOnly)
+        public override void DownloadPic(string strReferenceUrl, string szContent, string strTitle, DoWorkEventArgs e, BackgroundWorker bgw, string strCate, bool bIsDefaultType)
         {
             // Folder-based path under which the pictures and the final HTML for this page are
             // written.
-            string strHtmlSavedPath = GetHtmlSavedPathBlogUserTitle(szCurrentUrl, descFileName);
+            string strHtmlSavedPath = GetHtmlSavedPathBlogUserTitle(strTitle, strCate);
             WebClient myWebClient = new WebClient();
             HtmlAgilityPack.HtmlDocument htmlDoc = GetHtmlDocument(szContent);
             DocumentWithLinks doc = HtmlToText.GetSrcLinks(htmlDoc);
@@ -134,7 +134,7 @@ namespace BlogGather
 
                         // Each call returns the whole content with this link handled, so szContent
                         // accumulates every rewrite made in the loop.
-                        szContent = DownLoadPicInternal(myWebClient, szContent, szCurrentUrl, url, strFilenameUrl, strFileExten, strHtmlSavedPath, ref PicEndIndex);
+                        szContent = DownLoadPicInternal(myWebClient, szContent, strTitle, url, strFilenameUrl, strFileExten, strHtmlSavedPath, ref PicEndIndex);
                     }
                     catch (System.Exception ex)
                     {
@@ -145,15 +145,15 @@ namespace BlogGather
 
             szContent = szContent.Replace(m_strPicturesDirShort, "");
 
-            // The placeholder tag is replaced by the page's own address.
-            szContent = szContent.Replace(@"m_STRURLBLOGUSERTITLE_TAG", szCurrentUrl);
+            // The placeholder tag is replaced by the page's title.
+            szContent = szContent.Replace(@"m_STRURLBLOGUSERTITLE_TAG", strTitle);
             szContent = szContent.Replace("<![endif]-->", HTML_DIV_TAG_BEGIN_ESCAPE);
             szContent = szContent.Replace(@"video-js vjs-default-skin\"">", HTML_DIV_TAG_BEGIN_ESCAPE);
             // Escaped double quotes become plain ones before the content is handed to
             // ProduceFinalHtmlFile.
             szContent = szContent.Replace("\\\"", "\"");
 
-            ProduceFinalHtmlFile(szSourcePath, strHtmlSavedPath, szContent, szCurrentUrl, descFileName, bBlogOnly);
+            ProduceFinalHtmlFile(strReferenceUrl, strHtmlSavedPath, szContent, strTitle, strCate, bIsDefaultType);
         }
 
 
@@ -206,12 +206,11 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool SaveUrlToDB(string strUrl, string strReferer, string szCookie, DoWorkEventArgs e)
+        protected override bool SaveUrlToDB(string strUrl, string strContent, string strDate, DoWorkEventArgs e)
         {
             bool bRetCode = false;
-            // In this override the strReferer argument carries the downloaded feed text, and the
+            // In this override the strContent argument carries the downloaded feed text, and the
             // JSONP callback wrapper is stripped from it to leave JSON.
-            string strContent = strReferer;
             string strCountReg = @"http://user.qzone.qq.com/(\d+)/311/(\w+)";
             string strJson = strContent.Replace("_preloadCallback(", "").Replace(");", "").Trim();
             // Keeps the text from 11 characters past the first content key to the end, minus the
@@ -342,13 +341,13 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool IsFinalPage(string strContent, string strUrl)
+        protected override bool IsFinalPage(string strCurrentPageUrl, string strFilterRule)
         {
-            // Returns false only when the content contains the feed-page marker built from the
+            // Returns false only when the address contains the feed-page marker built from the
             // current m_strLinkUrl.
             bool bRetCode = true;
             string strNextPageTag = "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl + "&taskname=";
-            if (strContent.IndexOf(strNextPageTag) >= 0)
+            if (strCurrentPageUrl.IndexOf(strNextPageTag) >= 0)
             {
                 bRetCode = false;
             }
@@ -374,7 +373,7 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void GatherInitFirstUrls(int nDoGatherFirstUrlCount)
+        protected override void GatherInitFirstUrls(int nPageIndex)
         {
             // Without the cookie entry nothing is queued and m_nGtk stays unset.
             if (!m_dicSite2Cookie.Keys.Contains(SITENAME_TUID))
@@ -428,9 +427,9 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetTitle(string strContent)
+        public override string GetTitle(string strSpaceId)
         {
-            // strContent is used as the space id, not as page content; without the cookie entry
+            // strSpaceId names the space, it is not page content; without the cookie entry
             // the default name is returned and no request is made.
             if (!m_dicSite2Cookie.Keys.Contains(SITENAME_TUID))
             {
@@ -445,7 +444,7 @@ namespace BlogGather
                 return "qzone_QQ空间";
             }
 
-            string strNavigateUrl = "http://user.qzone.qq.com/" + strContent + "/311";
+            string strNavigateUrl = "http://user.qzone.qq.com/" + strSpaceId + "/311";
             string szContent = GetPageDefaultUTF8(strNavigateUrl);
             HtmlAgilityPack.HtmlDocument htmlDoc;
             htmlDoc = new HtmlAgilityPack.HtmlDocument();
