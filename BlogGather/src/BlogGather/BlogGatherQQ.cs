@@ -56,7 +56,7 @@ namespace BlogGather
         /// empty.
         /// </summary>
         string m_strLinkUrl;
-        int m_nLastCommentCount;
+        int m_nAiSortEndTime;
         /// <summary>
         /// Offset of the next feed page; it starts at 0 for the first page and SaveUrlToDB advances
         /// it by 50 per saved page, giving 0, 50, 100 and so on.
@@ -248,9 +248,9 @@ namespace BlogGather
             // page, the method returns before handling this page's posts.
             if (m_nLastLoopCount < nTotalCount)
             {
-                string strNextpgQQ = GetFinalCommentURL();
+                string strNextPageUrl = GetFinalCommentURL();
 
-                m_wd.AddUrlQueue(strNextpgQQ, GetReferer(), s.strCookie);
+                m_wd.AddUrlQueue(strNextPageUrl, GetReferer(), s.strCookie);
                 if (bLoopReset)
                     return bRetCode;
             }
@@ -261,29 +261,29 @@ namespace BlogGather
                 string strUrl_QQ = clTid[i].Groups[1].Value;
                 // Overwritten with the same fixed value on every pass before it goes into
                 // aisortendtime.
-                m_nLastCommentCount = 1418413239;
+                m_nAiSortEndTime = 1418413239;
                 strUrl_QQ = "http://taotao.qzone.qq.com/cgi-bin/emotion_cgi_msgdetail_v6?inCharset=utf-8&outCharset=utf-8&llink=" + m_strTaskName +
                     "&ref=qzone&tid=" + strUrl_QQ +
-                    "&num=20&page=1&aisortendtime=" + m_nLastCommentCount.ToString() +
+                    "&num=20&page=1&aisortendtime=" + m_nAiSortEndTime.ToString() +
                     "&g_tk=" + m_nGtk.ToString();
 
                 // Starts as the post's content text, is passed by ref to
                 // AddLayerNodeToSaveUrlToDB, and whatever comes back is what the log lines show.
-                string strNextPageUrl = clName[i].Groups[1].Value;
-                bool bAdded = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl_QQ, ref strNextPageUrl);
+                string strTitle = clName[i].Groups[1].Value;
+                bool bAdded = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl_QQ, ref strTitle);
 
                 // When m_bHaveAdsCommemt is false, a post is queued even if it was already
                 // recorded, and only the other branch counts duplicates.
                 if (bAdded || !m_bHaveAdsCommemt)
                 {
                     m_wd.AddUrlQueueQQ(strUrl_QQ, GetReferer(), s.strCookie);
-                    PrintLog("评论URL： " + strNextPageUrl + " 添加成功！");
+                    PrintLog("评论URL： " + strTitle + " 添加成功！");
                 }
                 else
                 {
                     // These duplicates drive the block reset above once 50 have been seen.
                     m_nDzCount_QQ++;
-                    PrintLog("评论URL： " + strNextPageUrl + " 添加失败，URL已存在！");
+                    PrintLog("评论URL： " + strTitle + " 添加失败，URL已存在！");
                 }
             }
 
@@ -317,14 +317,14 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DateTime JsonToDateTime(string strTicks)
+        public DateTime JsonToDateTime(string strSeconds)
         {
             // The input is seconds since the Unix epoch, scaled by 10^7 to ticks; "60" gives one
             // minute after the epoch in UTC. Non-numeric input throws FormatException, and results
             // outside DateTime's range throw.
-            long lDataTicks = Convert.ToInt64(strTicks, 10);
-            long currentTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
-            DateTime dt = new DateTime(lDataTicks * 10000000L + currentTicks, DateTimeKind.Utc);
+            long lSeconds = Convert.ToInt64(strSeconds, 10);
+            long lEpochTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+            DateTime dt = new DateTime(lSeconds * 10000000L + lEpochTicks, DateTimeKind.Utc);
             return dt;
         }
 
