@@ -162,8 +162,7 @@ namespace BlogGather
         {
             // The same fixed referer is sent with every queued request, whichever user is signed
             // in.
-            string strReferer = "http://user.qzone.qq.com/123456789/infocenter";
-            return strReferer;
+            return "http://user.qzone.qq.com/123456789/infocenter";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -224,7 +223,7 @@ namespace BlogGather
             MatchCollection clName = Regex.Matches(strMsgList, strNameReg, RegexOptions.Singleline);
             MatchCollection clCount = Regex.Matches(strJson, strCountReg, RegexOptions.Singleline);
             // With no address match, clCount[0] throws before anything is queued.
-            int nTotalCount = Convert.ToInt32(clCount[0].Groups[1].Value.ToString(), 10);
+            int nTotalCount = Convert.ToInt32(clCount[0].Groups[1].Value, 10);
 
             bool bLoopReset = false;
             // Reset case: with 137 articles stored, the remainder is 37 and the offset becomes
@@ -324,8 +323,7 @@ namespace BlogGather
             // outside DateTime's range throw.
             long lSeconds = Convert.ToInt64(strSeconds, 10);
             long lEpochTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
-            DateTime dt = new DateTime(lSeconds * 10000000L + lEpochTicks, DateTimeKind.Utc);
-            return dt;
+            return new DateTime(lSeconds * 10000000L + lEpochTicks, DateTimeKind.Utc);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -366,10 +364,9 @@ namespace BlogGather
         {
             // The offset becomes the llink parameter; with m_nLastLoopCount at 100 the address
             // carries llink=100.
-            string strGfcommru = "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl +
+            return "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl +
                 "&taskname=" + m_strTaskName + "&llink=" + Convert.ToString(m_nLastLoopCount) +
                 "&g_tk=" + m_nGtk.ToString() + "&inCharset=utf-8&outCharset=utf-8";
-            return strGfcommru;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -415,15 +412,13 @@ namespace BlogGather
         public override string GetUrlTip(string strOrign)
         {
             // Appends the given id and the fixed 311 path segment to the user space address.
-            string strNavigateUrl = "http://user.qzone.qq.com/" + strOrign + "/311";
-            return strNavigateUrl;
+            return "http://user.qzone.qq.com/" + strOrign + "/311";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetTip(string strOrign)
         {
-            string strTip = "任务名: ";
-            return strTip + strOrign;
+            return "任务名: " + strOrign;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -481,8 +476,8 @@ namespace BlogGather
 
             // Tags and entities are removed after the first cut, and the cut is repeated because
             // this removal can leave new text before the marker.
-            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "<[^>]+>", "").ToString();
-            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "&[^;]+;", "").ToString();
+            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "<[^>]+>", "");
+            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "&[^;]+;", "");
             strPluginlogTitle = strPluginlogTitle.TrimStart();
             strPluginlogTitle = strPluginlogTitle.TrimEnd();
 
