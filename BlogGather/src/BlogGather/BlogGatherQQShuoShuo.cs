@@ -84,9 +84,9 @@ namespace BlogGather
 		/// Downloads each src link found in the HTML, rewrites the HTML through
 		/// DownLoadPicInternal, normalizes a few tags, and writes the final page.
 		/// </summary>
-		public override void DownloadPic(string strDir, string strHtml, string strReferer, DoWorkEventArgs eventDoWork, BackgroundWorker bwDownloadPic, string strFinalTaskfolder, bool bRetry)
+		public override void DownloadPic(string strReferenceUrl, string strHtml, string strTitle, DoWorkEventArgs eventDoWork, BackgroundWorker bwDownloadPic, string strCate, bool bIsDefaultType)
 		{
-			string htmlSavedPathBlogUserTitle = this.GetHtmlSavedPathBlogUserTitle(strReferer, strFinalTaskfolder);
+			string htmlSavedPathBlogUserTitle = this.GetHtmlSavedPathBlogUserTitle(strTitle, strCate);
 			WebClient wbc = new WebClient();
 			HtmlDocument document = this.GetHtmlDocument(strHtml);
 			DocumentWithLinks documentWithLinks = HtmlToText.GetSrcLinks(document);
@@ -120,7 +120,7 @@ namespace BlogGather
 							{
 								text3 = ".228";
 							}
-							strHtml = this.DownLoadPicInternal(wbc, strHtml, strReferer, text, text2, text3, htmlSavedPathBlogUserTitle, ref num);
+							strHtml = this.DownLoadPicInternal(wbc, strHtml, strTitle, text, text2, text3, htmlSavedPathBlogUserTitle, ref num);
 						}
 					}
 					catch (Exception ex)
@@ -135,7 +135,7 @@ namespace BlogGather
 			strHtml = strHtml.Replace("<br>", "<br />");
 			strHtml = strHtml.Replace("<hr>", "<br />");
 			strHtml = strHtml.Replace("&quot;", "\"");
-			this.ProduceFinalHtmlFile(strDir, htmlSavedPathBlogUserTitle, strHtml, strReferer, strFinalTaskfolder, bRetry);
+			this.ProduceFinalHtmlFile(strReferenceUrl, htmlSavedPathBlogUserTitle, strHtml, strTitle, strCate, bIsDefaultType);
 		}
 
 		protected override string GetReferer()
@@ -300,7 +300,7 @@ namespace BlogGather
 			}
 		}
 
-		protected override string SaveFinalPageContent(string strUrl, string strLoginID, string strTitle, string strReferer, string strHtml, ref string strAuthor, ref string strTime)
+		protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strContentCss, string strCurrentPageUrl, string strHtml, ref string strCate, ref string strContent)
 		{
 			// Removes "&callback=" and the last two characters of the wrapped response so the rest
 			// parses as JSON.
@@ -579,12 +579,10 @@ namespace BlogGather
 			return list;
 		}
 
-		protected override bool IsFinalPage(string strHtml, string strUrl)
+		protected override bool IsFinalPage(string strCurrentPageUrl, string strFilterRule)
 		{
 			// Returns true for every page.
-			bool result = true;
-
-			return result;
+			return true;
 		}
 
 		protected override string GetUrlFilterRule()
