@@ -92,10 +92,10 @@ namespace BlogGather
 			DocumentWithLinks documentWithLinks = HtmlToText.GetSrcLinks(document);
 			// Running image index, passed by ref so DownLoadPicInternal can advance it across
 			// links.
-			int num = 1;
-			foreach (string text in documentWithLinks.Links)
+			int nImg = 1;
+			foreach (string strLink in documentWithLinks.Links)
 			{
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(strLink))
 				{
 					// Checked before every link, so a cancelled task returns without producing the
 					// final file.
@@ -109,18 +109,18 @@ namespace BlogGather
 					{
 						// The entity-decoded copy serves as the download address, while the raw
 						// text is also passed so the exact string in the HTML can be replaced.
-						string text2 = text.Replace("&amp;", "&");
-						text2 = text2.Replace("&quot;", "\"");
-						string text3 = Path.GetExtension(text2);
+						string strDecodedLink = strLink.Replace("&amp;", "&");
+						strDecodedLink = strDecodedLink.Replace("&quot;", "\"");
+						string strExt = Path.GetExtension(strDecodedLink);
 						// .jsp and .css links are skipped; a link with no extension is given a
 						// fixed placeholder extension.
-						if (text3 != ".jsp" && text3 != ".css")
+						if (strExt != ".jsp" && strExt != ".css")
 						{
-							if (text3 == "")
+							if (strExt == "")
 							{
-								text3 = ".228";
+								strExt = ".228";
 							}
-							strHtml = this.DownLoadPicInternal(wbc, strHtml, strTitle, text, text2, text3, htmlSavedPathBlogUserTitle, ref num);
+							strHtml = this.DownLoadPicInternal(wbc, strHtml, strTitle, strLink, strDecodedLink, strExt, htmlSavedPathBlogUserTitle, ref nImg);
 						}
 					}
 					catch (Exception ex)
