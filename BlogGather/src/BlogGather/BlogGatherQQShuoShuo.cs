@@ -140,8 +140,7 @@ namespace BlogGather
 
 		protected override string GetReferer()
 		{
-			string text = "https://user.qzone.qq.com/";
-			return text;
+			return "https://user.qzone.qq.com/";
 		}
 
 		/// <summary>
@@ -277,8 +276,8 @@ namespace BlogGather
 				string text3 = item.content;
 				// Builds the title by stripping tags, removing blank-line runs and characters
 				// invalid in file or path names, then cutting it to 35 characters.
-				text3 = Regex.Replace(text3, "<(.[^<]*)>", "").ToString();
-				text3 = Regex.Replace(text3, "([\r\n]{2,})+", "").ToString();
+				text3 = Regex.Replace(text3, "<(.[^<]*)>", "");
+				text3 = Regex.Replace(text3, "([\r\n]{2,})+", "");
 				text3 = Regex.Replace(text3, "\\n\\s*\\r", "");
 				text3 = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(text3));
 				if (text3.Length > 35)
@@ -588,8 +587,7 @@ namespace BlogGather
 		protected override string GetUrlFilterRule()
 		{
 			// Template with placeholders for the window id, topic id and user id.
-			string text = "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId={0}&topicId={1}&uin={2}";
-			return text;
+			return "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId={0}&topicId={1}&uin={2}";
 		}
 
 		private string GetMsgListUrl()
@@ -647,14 +645,12 @@ namespace BlogGather
 
 		public override string GetUrlTip(string strLoginName)
 		{
-			string result = "说说地址取得：" + strLoginName + "/mood链接。";
-			return result;
+			return "说说地址取得：" + strLoginName + "/mood链接。";
 		}
 
 		public override string GetTip(string strUrl)
 		{
-			string text = "说说地址：";
-			return text + strUrl;
+			return "说说地址：" + strUrl;
 		}
 
 		public override string GetTitle(string strUrl)
@@ -698,8 +694,8 @@ namespace BlogGather
 				text2 = text2.Substring(0, num);
 			}
 			text2 = text2.Replace("&nbsp;", "");
-			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "").ToString();
-			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "").ToString();
+			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "");
+			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "");
 			// An empty char array makes TrimStart and TrimEnd remove whitespace.
 			text2 = text2.TrimStart(new char[0]);
 			text2 = text2.TrimEnd(new char[0]);
