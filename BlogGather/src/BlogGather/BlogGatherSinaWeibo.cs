@@ -120,7 +120,7 @@ namespace BlogGather
         }
 
         //保存且添加到数据库
-        protected override bool SaveUrlToDB(string strFatherUrl, string strContent, string strUrlStripLinkRule, DoWorkEventArgs ee)
+        protected override bool SaveUrlToDB(string strFatherUrl, string strContent, string strDate, DoWorkEventArgs ee)
         {
             bool bRestart = false;
             int nCount, nRemainder, nWholeCount;
@@ -286,7 +286,7 @@ namespace BlogGather
             return "";
         }
 
-        protected override void GatherInitFirstUrls(int nUserGatherTypeId)
+        protected override void GatherInitFirstUrls(int nPageIndex)
         {
 
             // Without a stored cookie for the site nothing is queued.
@@ -391,8 +391,8 @@ namespace BlogGather
 
 
         //保存具体网页正文
-        protected override string SaveFinalPageContent(string strUrl, string strFatherUrl, string strMainContentCss,
-            string strNodeId, string strContent, ref string title, ref string contentpage)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strMainContentCss,
+            string strCurrentPageUrl, string strContent, ref string title, ref string contentpage)
         {
             string strResult = "";
             string strMainContent = "";
@@ -480,8 +480,8 @@ namespace BlogGather
             }
 
             DateTime dtNow = DateTime.Now;
-            // The base hands the page address over in strNodeId; the node id is that of the row saved for it.
-            strNodeId = Convert.ToString(Maticsoft.DBUtility.DbHelperSQLite.GetSingle(m_strWholeDbName, "select AU_LayerNodeID from AU_LayerNode where AU_UrlAddress=@url", new System.Data.SQLite.SQLiteParameter("@url", strNodeId)));
+            // The node id is that of the row saved for the page address.
+            string strNodeId = Convert.ToString(Maticsoft.DBUtility.DbHelperSQLite.GetSingle(m_strWholeDbName, "select AU_LayerNodeID from AU_LayerNode where AU_UrlAddress=@url", new System.Data.SQLite.SQLiteParameter("@url", strCurrentPageUrl)));
             strResult = UpdateLayerNodeToSaveFinalPageContentWeibo(strNodeId, strMainContent,
                 strUserInfoCtrl, dtNow);
 
@@ -577,11 +577,11 @@ namespace BlogGather
 
 
         /// <summary>
-        /// Despite taking saveDbName, this treats it as an account path: it fetches that profile
+        /// Treats strAccount as an account path: it fetches that profile
         /// page with the stored cookie and returns the page title cut down to the account name.
         /// Without a cookie it returns a fixed error string instead.
         /// </summary>
-        public override string GetTitle(string saveDbName)
+        public override string GetTitle(string strAccount)
         {
             if (!m_dicSite2Cookie.Keys.Contains("sina_weibo"))
             {
@@ -592,7 +592,7 @@ namespace BlogGather
             {
                 return @"should have cookies[site_id:5]";
             }
-            string strUrl = @"http://weibo.com/" + saveDbName + "?is_all=1";
+            string strUrl = @"http://weibo.com/" + strAccount + "?is_all=1";
             string strHtml = GetPageDefaultUTF8(strUrl);
 
             string strFindUid = "$CONFIG['uid']='";
@@ -601,7 +601,7 @@ namespace BlogGather
             // id used elsewhere.
             if (nIndexFind > 0)
             {
-                m_strMyUserId = saveDbName;
+                m_strMyUserId = strAccount;
             }
 
             HtmlDocument titleDoc = new HtmlDocument();
@@ -646,7 +646,7 @@ namespace BlogGather
             // instead, which also catches a real name containing those digits.
             if (strTitle.Contains("404"))
             {
-                strTitle = saveDbName;
+                strTitle = strAccount;
             }
 
             return strTitle;
