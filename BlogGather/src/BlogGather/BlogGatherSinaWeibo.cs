@@ -100,9 +100,7 @@ namespace BlogGather
 
         protected override string GetReferer()
         {
-            string strReferer = "";
-
-            return strReferer;
+            return "";
         }
 
         //检查链接
@@ -168,8 +166,7 @@ namespace BlogGather
                 if (!string.IsNullOrEmpty(link))
                 {
 
-                    string lnk = link;
-                    string strLink = GetNormalizedLink(sURL, lnk);
+                    string strLink = GetNormalizedLink(sURL, link);
                     if (!string.IsNullOrEmpty(strLink))
                     {
                         MatchCollection mscLink = Regex.Matches(strLink, strUrlFilterRule, RegexOptions.Singleline);
@@ -337,8 +334,8 @@ namespace BlogGather
                 string[] OnePartOneCookie = strOneCookie.Split('=');
                 if (OnePartOneCookie.Length > 1)
                 {
-                    string strValue = OnePartOneCookie.Length > 1 ? OnePartOneCookie[1].Trim().ToString().Replace("@#", "") : "";
-                    Cookie _Cookie = new Cookie(OnePartOneCookie[0].Trim().ToString(), strValue);
+                    string strValue = OnePartOneCookie.Length > 1 ? OnePartOneCookie[1].Trim().Replace("@#", "") : "";
+                    Cookie _Cookie = new Cookie(OnePartOneCookie[0].Trim(), strValue);
                     // One of three fixed host names is the cookie domain when the URL contains it;
                     // otherwise the URL's own host is.
                     if (strUrl.Contains("sogou.com"))
@@ -527,8 +524,8 @@ namespace BlogGather
                 node.AU_UrlContent = strFinalContent;
                 // Numeric entities are removed in three passes; the last also catches forms
                 // without "&" or ";", so "&#8203;abc" and "#8203abc" both end up as "abc".
-                contentpage = Regex.Replace(contentpage, "&#\\d+;", "").ToString();
-                contentpage = Regex.Replace(contentpage, "#x\\d+;", "").ToString();
+                contentpage = Regex.Replace(contentpage, "&#\\d+;", "");
+                contentpage = Regex.Replace(contentpage, "#x\\d+;", "");
 
                 contentpage = Regex.Replace(contentpage, "x?#\\d+;?", "");
                 contentpage = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(contentpage));
@@ -560,14 +557,12 @@ namespace BlogGather
         public override string GetUrlTip(string url)
         {
             // Profile page URL for an account, with is_all=1 as in GetTitle's request.
-            string strUrl = @"http://weibo.com/" + url + "?is_all=1";
-            return strUrl;
+            return @"http://weibo.com/" + url + "?is_all=1";
         }
 
         public override string GetTip(string url)
         {
-            string strImageId = "http://weibo.com/";
-            return strImageId + url;
+            return "http://weibo.com/" + url;
         }
 
 
@@ -630,8 +625,8 @@ namespace BlogGather
                 strTitle = strTitle.Substring(0, nIndexEnd);
             }
             strTitle = strTitle.Replace("\r\n", "");
-            strTitle = Regex.Replace(strTitle, "&#\\d+;", "").ToString();
-            strTitle = Regex.Replace(strTitle, "#x\\d+;", "").ToString();
+            strTitle = Regex.Replace(strTitle, "&#\\d+;", "");
+            strTitle = Regex.Replace(strTitle, "#x\\d+;", "");
             strTitle = strTitle.TrimStart();
             strTitle = strTitle.TrimEnd();
             // Anything from the first '|' on is dropped, and the rest is trimmed again.
