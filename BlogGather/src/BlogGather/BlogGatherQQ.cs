@@ -56,7 +56,7 @@ namespace BlogGather
         /// empty.
         /// </summary>
         string m_strLinkUrl;
-        int m_nLastCommentCount;
+        int m_nAiSortEndTime;
         /// <summary>
         /// Offset of the next feed page; it starts at 0 for the first page and SaveUrlToDB advances
         /// it by 50 per saved page, giving 0, 50, 100 and so on.
@@ -94,11 +94,11 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void DownloadPic(string szSourcePath, string szContent, string szCurrentUrl, DoWorkEventArgs e, BackgroundWorker bgw, string descFileName, bool bBlogOnly)
+        public override void DownloadPic(string strReferenceUrl, string szContent, string strTitle, DoWorkEventArgs e, BackgroundWorker bgw, string strCate, bool bIsDefaultType)
         {
             // Folder-based path under which the pictures and the final HTML for this page are
             // written.
-            string strHtmlSavedPath = GetHtmlSavedPathBlogUserTitle(szCurrentUrl, descFileName);
+            string strHtmlSavedPath = GetHtmlSavedPathBlogUserTitle(strTitle, strCate);
             WebClient myWebClient = new WebClient();
             HtmlAgilityPack.HtmlDocument htmlDoc = GetHtmlDocument(szContent);
             DocumentWithLinks doc = HtmlToText.GetSrcLinks(htmlDoc);
@@ -134,7 +134,7 @@ namespace BlogGather
 
                         // Each call returns the whole content with this link handled, so szContent
                         // accumulates every rewrite made in the loop.
-                        szContent = DownLoadPicInternal(myWebClient, szContent, szCurrentUrl, url, strFilenameUrl, strFileExten, strHtmlSavedPath, ref PicEndIndex);
+                        szContent = DownLoadPicInternal(myWebClient, szContent, strTitle, url, strFilenameUrl, strFileExten, strHtmlSavedPath, ref PicEndIndex);
                     }
                     catch (System.Exception ex)
                     {
@@ -145,15 +145,15 @@ namespace BlogGather
 
             szContent = szContent.Replace(m_strPicturesDirShort, "");
 
-            // The placeholder tag is replaced by the page's own address.
-            szContent = szContent.Replace(@"m_STRURLBLOGUSERTITLE_TAG", szCurrentUrl);
+            // The placeholder tag is replaced by the page's title.
+            szContent = szContent.Replace(@"m_STRURLBLOGUSERTITLE_TAG", strTitle);
             szContent = szContent.Replace("<![endif]-->", HTML_DIV_TAG_BEGIN_ESCAPE);
             szContent = szContent.Replace(@"video-js vjs-default-skin\"">", HTML_DIV_TAG_BEGIN_ESCAPE);
             // Escaped double quotes become plain ones before the content is handed to
             // ProduceFinalHtmlFile.
             szContent = szContent.Replace("\\\"", "\"");
 
-            ProduceFinalHtmlFile(szSourcePath, strHtmlSavedPath, szContent, szCurrentUrl, descFileName, bBlogOnly);
+            ProduceFinalHtmlFile(strReferenceUrl, strHtmlSavedPath, szContent, strTitle, strCate, bIsDefaultType);
         }
 
 
@@ -162,8 +162,7 @@ namespace BlogGather
         {
             // The same fixed referer is sent with every queued request, whichever user is signed
             // in.
-            string strReferer = "http://user.qzone.qq.com/123456789/infocenter";
-            return strReferer;
+            return "http://user.qzone.qq.com/123456789/infocenter";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -206,12 +205,11 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool SaveUrlToDB(string strUrl, string strReferer, string szCookie, DoWorkEventArgs e)
+        protected override bool SaveUrlToDB(string strUrl, string strContent, string strDate, DoWorkEventArgs e)
         {
             bool bRetCode = false;
-            // In this override the strReferer argument carries the downloaded feed text, and the
+            // In this override the strContent argument carries the downloaded feed text, and the
             // JSONP callback wrapper is stripped from it to leave JSON.
-            string strContent = strReferer;
             string strCountReg = @"http://user.qzone.qq.com/(\d+)/311/(\w+)";
             string strJson = strContent.Replace("_preloadCallback(", "").Replace(");", "").Trim();
             // Keeps the text from 11 characters past the first content key to the end, minus the
@@ -225,7 +223,7 @@ namespace BlogGather
             MatchCollection clName = Regex.Matches(strMsgList, strNameReg, RegexOptions.Singleline);
             MatchCollection clCount = Regex.Matches(strJson, strCountReg, RegexOptions.Singleline);
             // With no address match, clCount[0] throws before anything is queued.
-            int nTotalCount = Convert.ToInt32(clCount[0].Groups[1].Value.ToString(), 10);
+            int nTotalCount = Convert.ToInt32(clCount[0].Groups[1].Value, 10);
 
             bool bLoopReset = false;
             // Reset case: with 137 articles stored, the remainder is 37 and the offset becomes
@@ -249,9 +247,9 @@ namespace BlogGather
             // page, the method returns before handling this page's posts.
             if (m_nLastLoopCount < nTotalCount)
             {
-                string strNextpgQQ = GetFinalCommentURL();
+                string strNextPageUrl = GetFinalCommentURL();
 
-                m_wd.AddUrlQueue(strNextpgQQ, GetReferer(), s.strCookie);
+                m_wd.AddUrlQueue(strNextPageUrl, GetReferer(), s.strCookie);
                 if (bLoopReset)
                     return bRetCode;
             }
@@ -262,29 +260,29 @@ namespace BlogGather
                 string strUrl_QQ = clTid[i].Groups[1].Value;
                 // Overwritten with the same fixed value on every pass before it goes into
                 // aisortendtime.
-                m_nLastCommentCount = 1418413239;
+                m_nAiSortEndTime = 1418413239;
                 strUrl_QQ = "http://taotao.qzone.qq.com/cgi-bin/emotion_cgi_msgdetail_v6?inCharset=utf-8&outCharset=utf-8&llink=" + m_strTaskName +
                     "&ref=qzone&tid=" + strUrl_QQ +
-                    "&num=20&page=1&aisortendtime=" + m_nLastCommentCount.ToString() +
+                    "&num=20&page=1&aisortendtime=" + m_nAiSortEndTime.ToString() +
                     "&g_tk=" + m_nGtk.ToString();
 
                 // Starts as the post's content text, is passed by ref to
                 // AddLayerNodeToSaveUrlToDB, and whatever comes back is what the log lines show.
-                string strNextPageUrl = clName[i].Groups[1].Value;
-                bool bAdded = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl_QQ, ref strNextPageUrl);
+                string strTitle = clName[i].Groups[1].Value;
+                bool bAdded = AddLayerNodeToSaveUrlToDB(m_strWholeDbName, strUrl_QQ, ref strTitle);
 
                 // When m_bHaveAdsCommemt is false, a post is queued even if it was already
                 // recorded, and only the other branch counts duplicates.
                 if (bAdded || !m_bHaveAdsCommemt)
                 {
                     m_wd.AddUrlQueueQQ(strUrl_QQ, GetReferer(), s.strCookie);
-                    PrintLog("评论URL： " + strNextPageUrl + " 添加成功！");
+                    PrintLog("评论URL： " + strTitle + " 添加成功！");
                 }
                 else
                 {
                     // These duplicates drive the block reset above once 50 have been seen.
                     m_nDzCount_QQ++;
-                    PrintLog("评论URL： " + strNextPageUrl + " 添加失败，URL已存在！");
+                    PrintLog("评论URL： " + strTitle + " 添加失败，URL已存在！");
                 }
             }
 
@@ -318,15 +316,14 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DateTime JsonToDateTime(string strTicks)
+        public DateTime JsonToDateTime(string strSeconds)
         {
             // The input is seconds since the Unix epoch, scaled by 10^7 to ticks; "60" gives one
             // minute after the epoch in UTC. Non-numeric input throws FormatException, and results
             // outside DateTime's range throw.
-            long lDataTicks = Convert.ToInt64(strTicks, 10);
-            long currentTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
-            DateTime dt = new DateTime(lDataTicks * 10000000L + currentTicks, DateTimeKind.Utc);
-            return dt;
+            long lSeconds = Convert.ToInt64(strSeconds, 10);
+            long lEpochTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+            return new DateTime(lSeconds * 10000000L + lEpochTicks, DateTimeKind.Utc);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -342,13 +339,13 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool IsFinalPage(string strContent, string strUrl)
+        protected override bool IsFinalPage(string strCurrentPageUrl, string strFilterRule)
         {
-            // Returns false only when the content contains the feed-page marker built from the
+            // Returns false only when the address contains the feed-page marker built from the
             // current m_strLinkUrl.
             bool bRetCode = true;
             string strNextPageTag = "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl + "&taskname=";
-            if (strContent.IndexOf(strNextPageTag) >= 0)
+            if (strCurrentPageUrl.IndexOf(strNextPageTag) >= 0)
             {
                 bRetCode = false;
             }
@@ -367,14 +364,13 @@ namespace BlogGather
         {
             // The offset becomes the llink parameter; with m_nLastLoopCount at 100 the address
             // carries llink=100.
-            string strGfcommru = "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl +
+            return "http://qzone.wojilu.com/feedpage?lloinkk=" + m_strLinkUrl +
                 "&taskname=" + m_strTaskName + "&llink=" + Convert.ToString(m_nLastLoopCount) +
                 "&g_tk=" + m_nGtk.ToString() + "&inCharset=utf-8&outCharset=utf-8";
-            return strGfcommru;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void GatherInitFirstUrls(int nDoGatherFirstUrlCount)
+        protected override void GatherInitFirstUrls(int nPageIndex)
         {
             // Without the cookie entry nothing is queued and m_nGtk stays unset.
             if (!m_dicSite2Cookie.Keys.Contains(SITENAME_TUID))
@@ -416,21 +412,19 @@ namespace BlogGather
         public override string GetUrlTip(string strOrign)
         {
             // Appends the given id and the fixed 311 path segment to the user space address.
-            string strNavigateUrl = "http://user.qzone.qq.com/" + strOrign + "/311";
-            return strNavigateUrl;
+            return "http://user.qzone.qq.com/" + strOrign + "/311";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetTip(string strOrign)
         {
-            string strTip = "任务名: ";
-            return strTip + strOrign;
+            return "任务名: " + strOrign;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetTitle(string strContent)
+        public override string GetTitle(string strSpaceId)
         {
-            // strContent is used as the space id, not as page content; without the cookie entry
+            // strSpaceId names the space, it is not page content; without the cookie entry
             // the default name is returned and no request is made.
             if (!m_dicSite2Cookie.Keys.Contains(SITENAME_TUID))
             {
@@ -445,7 +439,7 @@ namespace BlogGather
                 return "qzone_QQ空间";
             }
 
-            string strNavigateUrl = "http://user.qzone.qq.com/" + strContent + "/311";
+            string strNavigateUrl = "http://user.qzone.qq.com/" + strSpaceId + "/311";
             string szContent = GetPageDefaultUTF8(strNavigateUrl);
             HtmlAgilityPack.HtmlDocument htmlDoc;
             htmlDoc = new HtmlAgilityPack.HtmlDocument();
@@ -482,8 +476,8 @@ namespace BlogGather
 
             // Tags and entities are removed after the first cut, and the cut is repeated because
             // this removal can leave new text before the marker.
-            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "<[^>]+>", "").ToString();
-            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "&[^;]+;", "").ToString();
+            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "<[^>]+>", "");
+            strPluginlogTitle = System.Text.RegularExpressions.Regex.Replace(strPluginlogTitle, "&[^;]+;", "");
             strPluginlogTitle = strPluginlogTitle.TrimStart();
             strPluginlogTitle = strPluginlogTitle.TrimEnd();
 

@@ -84,18 +84,18 @@ namespace BlogGather
 		/// Downloads each src link found in the HTML, rewrites the HTML through
 		/// DownLoadPicInternal, normalizes a few tags, and writes the final page.
 		/// </summary>
-		public override void DownloadPic(string strDir, string strHtml, string strReferer, DoWorkEventArgs eventDoWork, BackgroundWorker bwDownloadPic, string strFinalTaskfolder, bool bRetry)
+		public override void DownloadPic(string strReferenceUrl, string strHtml, string strTitle, DoWorkEventArgs eventDoWork, BackgroundWorker bwDownloadPic, string strCate, bool bIsDefaultType)
 		{
-			string htmlSavedPathBlogUserTitle = this.GetHtmlSavedPathBlogUserTitle(strReferer, strFinalTaskfolder);
+			string htmlSavedPathBlogUserTitle = this.GetHtmlSavedPathBlogUserTitle(strTitle, strCate);
 			WebClient wbc = new WebClient();
 			HtmlDocument document = this.GetHtmlDocument(strHtml);
 			DocumentWithLinks documentWithLinks = HtmlToText.GetSrcLinks(document);
 			// Running image index, passed by ref so DownLoadPicInternal can advance it across
 			// links.
-			int num = 1;
-			foreach (string text in documentWithLinks.Links)
+			int nImg = 1;
+			foreach (string strLink in documentWithLinks.Links)
 			{
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(strLink))
 				{
 					// Checked before every link, so a cancelled task returns without producing the
 					// final file.
@@ -109,18 +109,18 @@ namespace BlogGather
 					{
 						// The entity-decoded copy serves as the download address, while the raw
 						// text is also passed so the exact string in the HTML can be replaced.
-						string text2 = text.Replace("&amp;", "&");
-						text2 = text2.Replace("&quot;", "\"");
-						string text3 = Path.GetExtension(text2);
+						string strDecodedLink = strLink.Replace("&amp;", "&");
+						strDecodedLink = strDecodedLink.Replace("&quot;", "\"");
+						string strExt = Path.GetExtension(strDecodedLink);
 						// .jsp and .css links are skipped; a link with no extension is given a
 						// fixed placeholder extension.
-						if (text3 != ".jsp" && text3 != ".css")
+						if (strExt != ".jsp" && strExt != ".css")
 						{
-							if (text3 == "")
+							if (strExt == "")
 							{
-								text3 = ".228";
+								strExt = ".228";
 							}
-							strHtml = this.DownLoadPicInternal(wbc, strHtml, strReferer, text, text2, text3, htmlSavedPathBlogUserTitle, ref num);
+							strHtml = this.DownLoadPicInternal(wbc, strHtml, strTitle, strLink, strDecodedLink, strExt, htmlSavedPathBlogUserTitle, ref nImg);
 						}
 					}
 					catch (Exception ex)
@@ -135,13 +135,12 @@ namespace BlogGather
 			strHtml = strHtml.Replace("<br>", "<br />");
 			strHtml = strHtml.Replace("<hr>", "<br />");
 			strHtml = strHtml.Replace("&quot;", "\"");
-			this.ProduceFinalHtmlFile(strDir, htmlSavedPathBlogUserTitle, strHtml, strReferer, strFinalTaskfolder, bRetry);
+			this.ProduceFinalHtmlFile(strReferenceUrl, htmlSavedPathBlogUserTitle, strHtml, strTitle, strCate, bIsDefaultType);
 		}
 
 		protected override string GetReferer()
 		{
-			string text = "https://user.qzone.qq.com/";
-			return text;
+			return "https://user.qzone.qq.com/";
 		}
 
 		/// <summary>
@@ -277,8 +276,8 @@ namespace BlogGather
 				string text3 = item.content;
 				// Builds the title by stripping tags, removing blank-line runs and characters
 				// invalid in file or path names, then cutting it to 35 characters.
-				text3 = Regex.Replace(text3, "<(.[^<]*)>", "").ToString();
-				text3 = Regex.Replace(text3, "([\r\n]{2,})+", "").ToString();
+				text3 = Regex.Replace(text3, "<(.[^<]*)>", "");
+				text3 = Regex.Replace(text3, "([\r\n]{2,})+", "");
 				text3 = Regex.Replace(text3, "\\n\\s*\\r", "");
 				text3 = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(text3));
 				if (text3.Length > 35)
@@ -300,7 +299,7 @@ namespace BlogGather
 			}
 		}
 
-		protected override string SaveFinalPageContent(string strUrl, string strLoginID, string strTitle, string strReferer, string strHtml, ref string strAuthor, ref string strTime)
+		protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strContentCss, string strCurrentPageUrl, string strHtml, ref string strCate, ref string strContent)
 		{
 			// Removes "&callback=" and the last two characters of the wrapped response so the rest
 			// parses as JSON.
@@ -579,19 +578,16 @@ namespace BlogGather
 			return list;
 		}
 
-		protected override bool IsFinalPage(string strHtml, string strUrl)
+		protected override bool IsFinalPage(string strCurrentPageUrl, string strFilterRule)
 		{
 			// Returns true for every page.
-			bool result = true;
-
-			return result;
+			return true;
 		}
 
 		protected override string GetUrlFilterRule()
 		{
 			// Template with placeholders for the window id, topic id and user id.
-			string text = "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId={0}&topicId={1}&uin={2}";
-			return text;
+			return "https://h5.qzone.qq.com/proxy/domain/taotao.qq.com/cgi-bin/emotion_cgi_getcmtreply_v6?random=0.412344654&style=0&modelA=0&modelB=0&windowId={0}&topicId={1}&uin={2}";
 		}
 
 		private string GetMsgListUrl()
@@ -649,14 +645,12 @@ namespace BlogGather
 
 		public override string GetUrlTip(string strLoginName)
 		{
-			string result = "说说地址取得：" + strLoginName + "/mood链接。";
-			return result;
+			return "说说地址取得：" + strLoginName + "/mood链接。";
 		}
 
 		public override string GetTip(string strUrl)
 		{
-			string text = "说说地址：";
-			return text + strUrl;
+			return "说说地址：" + strUrl;
 		}
 
 		public override string GetTitle(string strUrl)
@@ -700,8 +694,8 @@ namespace BlogGather
 				text2 = text2.Substring(0, num);
 			}
 			text2 = text2.Replace("&nbsp;", "");
-			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "").ToString();
-			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "").ToString();
+			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "");
+			text2 = Regex.Replace(text2, "([\r\n]{2,})+", "");
 			// An empty char array makes TrimStart and TrimEnd remove whitespace.
 			text2 = text2.TrimStart(new char[0]);
 			text2 = text2.TrimEnd(new char[0]);

@@ -100,9 +100,7 @@ namespace BlogGather
 
         protected override string GetReferer()
         {
-            string strReferer = "";
-
-            return strReferer;
+            return "";
         }
 
         //检查链接
@@ -120,7 +118,7 @@ namespace BlogGather
         }
 
         //保存且添加到数据库
-        protected override bool SaveUrlToDB(string strFatherUrl, string strContent, string strUrlStripLinkRule, DoWorkEventArgs ee)
+        protected override bool SaveUrlToDB(string strFatherUrl, string strContent, string strDate, DoWorkEventArgs ee)
         {
             bool bRestart = false;
             int nCount, nRemainder, nWholeCount;
@@ -168,8 +166,7 @@ namespace BlogGather
                 if (!string.IsNullOrEmpty(link))
                 {
 
-                    string lnk = link;
-                    string strLink = GetNormalizedLink(sURL, lnk);
+                    string strLink = GetNormalizedLink(sURL, link);
                     if (!string.IsNullOrEmpty(strLink))
                     {
                         MatchCollection mscLink = Regex.Matches(strLink, strUrlFilterRule, RegexOptions.Singleline);
@@ -286,7 +283,7 @@ namespace BlogGather
             return "";
         }
 
-        protected override void GatherInitFirstUrls(int nUserGatherTypeId)
+        protected override void GatherInitFirstUrls(int nPageIndex)
         {
 
             // Without a stored cookie for the site nothing is queued.
@@ -337,8 +334,8 @@ namespace BlogGather
                 string[] OnePartOneCookie = strOneCookie.Split('=');
                 if (OnePartOneCookie.Length > 1)
                 {
-                    string strValue = OnePartOneCookie.Length > 1 ? OnePartOneCookie[1].Trim().ToString().Replace("@#", "") : "";
-                    Cookie _Cookie = new Cookie(OnePartOneCookie[0].Trim().ToString(), strValue);
+                    string strValue = OnePartOneCookie.Length > 1 ? OnePartOneCookie[1].Trim().Replace("@#", "") : "";
+                    Cookie _Cookie = new Cookie(OnePartOneCookie[0].Trim(), strValue);
                     // One of three fixed host names is the cookie domain when the URL contains it;
                     // otherwise the URL's own host is.
                     if (strUrl.Contains("sogou.com"))
@@ -391,8 +388,8 @@ namespace BlogGather
 
 
         //保存具体网页正文
-        protected override string SaveFinalPageContent(string strUrl, string strFatherUrl, string strMainContentCss,
-            string strNodeId, string strContent, ref string title, ref string contentpage)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strMainContentCss,
+            string strCurrentPageUrl, string strContent, ref string title, ref string contentpage)
         {
             string strResult = "";
             string strMainContent = "";
@@ -480,8 +477,8 @@ namespace BlogGather
             }
 
             DateTime dtNow = DateTime.Now;
-            // The base hands the page address over in strNodeId; the node id is that of the row saved for it.
-            strNodeId = Convert.ToString(Maticsoft.DBUtility.DbHelperSQLite.GetSingle(m_strWholeDbName, "select AU_LayerNodeID from AU_LayerNode where AU_UrlAddress=@url", new System.Data.SQLite.SQLiteParameter("@url", strNodeId)));
+            // The node id is that of the row saved for the page address.
+            string strNodeId = Convert.ToString(Maticsoft.DBUtility.DbHelperSQLite.GetSingle(m_strWholeDbName, "select AU_LayerNodeID from AU_LayerNode where AU_UrlAddress=@url", new System.Data.SQLite.SQLiteParameter("@url", strCurrentPageUrl)));
             strResult = UpdateLayerNodeToSaveFinalPageContentWeibo(strNodeId, strMainContent,
                 strUserInfoCtrl, dtNow);
 
@@ -527,8 +524,8 @@ namespace BlogGather
                 node.AU_UrlContent = strFinalContent;
                 // Numeric entities are removed in three passes; the last also catches forms
                 // without "&" or ";", so "&#8203;abc" and "#8203abc" both end up as "abc".
-                contentpage = Regex.Replace(contentpage, "&#\\d+;", "").ToString();
-                contentpage = Regex.Replace(contentpage, "#x\\d+;", "").ToString();
+                contentpage = Regex.Replace(contentpage, "&#\\d+;", "");
+                contentpage = Regex.Replace(contentpage, "#x\\d+;", "");
 
                 contentpage = Regex.Replace(contentpage, "x?#\\d+;?", "");
                 contentpage = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(contentpage));
@@ -560,14 +557,12 @@ namespace BlogGather
         public override string GetUrlTip(string url)
         {
             // Profile page URL for an account, with is_all=1 as in GetTitle's request.
-            string strUrl = @"http://weibo.com/" + url + "?is_all=1";
-            return strUrl;
+            return @"http://weibo.com/" + url + "?is_all=1";
         }
 
         public override string GetTip(string url)
         {
-            string strImageId = "http://weibo.com/";
-            return strImageId + url;
+            return "http://weibo.com/" + url;
         }
 
 
@@ -577,11 +572,11 @@ namespace BlogGather
 
 
         /// <summary>
-        /// Despite taking saveDbName, this treats it as an account path: it fetches that profile
+        /// Treats strAccount as an account path: it fetches that profile
         /// page with the stored cookie and returns the page title cut down to the account name.
         /// Without a cookie it returns a fixed error string instead.
         /// </summary>
-        public override string GetTitle(string saveDbName)
+        public override string GetTitle(string strAccount)
         {
             if (!m_dicSite2Cookie.Keys.Contains("sina_weibo"))
             {
@@ -592,7 +587,7 @@ namespace BlogGather
             {
                 return @"should have cookies[site_id:5]";
             }
-            string strUrl = @"http://weibo.com/" + saveDbName + "?is_all=1";
+            string strUrl = @"http://weibo.com/" + strAccount + "?is_all=1";
             string strHtml = GetPageDefaultUTF8(strUrl);
 
             string strFindUid = "$CONFIG['uid']='";
@@ -601,7 +596,7 @@ namespace BlogGather
             // id used elsewhere.
             if (nIndexFind > 0)
             {
-                m_strMyUserId = saveDbName;
+                m_strMyUserId = strAccount;
             }
 
             HtmlDocument titleDoc = new HtmlDocument();
@@ -630,8 +625,8 @@ namespace BlogGather
                 strTitle = strTitle.Substring(0, nIndexEnd);
             }
             strTitle = strTitle.Replace("\r\n", "");
-            strTitle = Regex.Replace(strTitle, "&#\\d+;", "").ToString();
-            strTitle = Regex.Replace(strTitle, "#x\\d+;", "").ToString();
+            strTitle = Regex.Replace(strTitle, "&#\\d+;", "");
+            strTitle = Regex.Replace(strTitle, "#x\\d+;", "");
             strTitle = strTitle.TrimStart();
             strTitle = strTitle.TrimEnd();
             // Anything from the first '|' on is dropped, and the rest is trimmed again.
@@ -646,7 +641,7 @@ namespace BlogGather
             // instead, which also catches a real name containing those digits.
             if (strTitle.Contains("404"))
             {
-                strTitle = saveDbName;
+                strTitle = strAccount;
             }
 
             return strTitle;
