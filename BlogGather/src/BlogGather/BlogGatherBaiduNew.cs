@@ -109,8 +109,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string GetReferer()
         {
-            string strRedirectUrl = "";
-            return strRedirectUrl;
+            return "";
         }
 
         /// <summary>
@@ -177,7 +176,7 @@ namespace BlogGather
                             {
                                 if (KEY.Contains(strFilteredLink))
                                 {
-                                    strBlogTitle = (string)linksOnPage.m_dicLink2Text[KEY];
+                                    strBlogTitle = linksOnPage.m_dicLink2Text[KEY];
                                     break;
                                 }
                             }
@@ -185,7 +184,7 @@ namespace BlogGather
                             {
                                 if (linksOnPage.m_dicLink2Text.Keys.Contains(strLink))
                                 {
-                                    strBlogTitle = ((string)linksOnPage.m_dicLink2Text[strLink]).TrimEnd().TrimStart();
+                                    strBlogTitle = linksOnPage.m_dicLink2Text[strLink].TrimEnd().TrimStart();
                                 }
                             }
                             // ret stops duplicates within this one response; m_queueCheckUrls
@@ -291,12 +290,11 @@ namespace BlogGather
             // Integer division by 30. For example, 95 stored articles give 3, so pages 300 down to
             // 3 are queued (298 URLs with numbers 9000 down to 90), and the highest numbers are
             // queued first.
-            int nShouldPageCount = (int)(nArticlesCount / 30);
+            int nShouldPageCount = nArticlesCount / 30;
             SiteLoginCookieInfo cookieinfo = m_dicSite2Cookie["explorer.baidu.com"];
             string strTitle = GetTitle(m_strTaskName);
             for (int nPageIndex = 300; nPageIndex >= nShouldPageCount; nPageIndex--)
             {
-                int mod = m_nFirstUrlIndex / 3;
                 string strGourl = "http://tieba.baidu.com/p/" + (nPageIndex * 30).ToString() + "?see_lz=1";
                 m_wd.AddUrlQueue(strGourl, GetReferer(), cookieinfo.strCookie);
             }
@@ -325,20 +323,17 @@ namespace BlogGather
         {
             CookieContainer cookieContainer = new System.Net.CookieContainer();
             cookieContainer.PerDomainCapacity = 50;
-            string COOKIE_PREFIX_STRING = cookie;
             {
-                var ssdist = COOKIE_PREFIX_STRING.Split(';').Distinct();
                 // The cookie string is split on ';'. A piece without '=' is skipped, and for
                 // "a=b=c" only "b" becomes the value.
-                foreach (var xx in COOKIE_PREFIX_STRING.Split(';'))
+                foreach (var xx in cookie.Split(';'))
                 {
-                    string xx2 = xx;
-                    var arr = xx2.Split('=');
+                    var arr = xx.Split('=');
                     if (arr.Length > 1)
                     {
                         // Surrounding spaces and every single quote are removed from the value.
-                        var value = arr.Length > 1 ? arr[1].Trim().ToString().Replace("'", "") : "";
-                        Cookie cc = new Cookie(arr[0].Trim().ToString(), value);
+                        var value = arr.Length > 1 ? arr[1].Trim().Replace("'", "") : "";
+                        Cookie cc = new Cookie(arr[0].Trim(), value);
                         // The cookie domain is chosen from whichever host name the URL contains,
                         // and the first match in this order wins.
                         if (Url.Contains("tieba.baidu.com"))
@@ -445,14 +440,13 @@ namespace BlogGather
 
         /// <summary>
         /// Builds a folder-safe name from highlighted text, then works out the page that holds the
-        /// post, selects its content and date, and stores them. It returns the id from
-        /// UpdateLayerNodeToSaveFinalPageContent, or a failure message when no document can be
-        /// built.
+        /// post, selects its content and date, and stores them. It returns what
+        /// UpdateLayerNodeToSaveFinalPageContent returns, or a failure message when no document
+        /// can be built.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string SaveFinalPageContent(string strUrl, string strTitle, string ContentCssName, string strBlogName, string result, ref string firstStepContent, ref string strSubject)
         {
-            string blog_id = "";
             string strContent = "";
             HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(result);
             string strInstitute = "";
@@ -470,8 +464,8 @@ namespace BlogGather
                 // Removes characters that are not allowed in Windows file names, then the listed
                 // bracket and punctuation characters, then spaces, then anything the helper treats
                 // as invalid in paths or file names.
-                strInstitute = Regex.Replace(strInstitute, @"[\\/*?:<>|^\n\r]", "").ToString();//windows文件名中不能出现的7个字符 
-                strInstitute = Regex.Replace(strInstitute, @"[【】()# ]", "").ToString();// 百度贴吧文件名中的非法字符 
+                strInstitute = Regex.Replace(strInstitute, @"[\\/*?:<>|^\n\r]", "");//windows文件名中不能出现的7个字符 
+                strInstitute = Regex.Replace(strInstitute, @"[【】()# ]", "");// 百度贴吧文件名中的非法字符 
                 strInstitute = Regex.Replace(strInstitute, @" ", "");
                 strInstitute = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strInstitute));
 
@@ -541,9 +535,7 @@ namespace BlogGather
 
             // The date is read from the newly loaded document.
             DateTime blogdate = GetDateContent(doc, strTitle);
-            string strLocation = "原创";
-            blog_id = UpdateLayerNodeToSaveFinalPageContent(strBlogName, strContent, strLocation, blogdate, strInstitute);
-            return blog_id;
+            return UpdateLayerNodeToSaveFinalPageContent(strBlogName, strContent, "原创", blogdate, strInstitute);
 
         }
 
@@ -578,10 +570,9 @@ namespace BlogGather
                 model.AU_ReserveDateTime1 = blogdate;
                 // The HTML is built from the title before cleaning; the cleaned title is only used
                 // for AU_UrlTitle.
-                string strHtml = "<HTML><BODY>" + strBlogTitle + "<br>" + blogContent;
-                model.AU_UrlContent = strHtml;
-                strBlogTitle = Regex.Replace(strBlogTitle, @"[\\/*?:<>|^\n\r]", "").ToString();//windows文件名中不能出现的7个字符 
-                strBlogTitle = Regex.Replace(strBlogTitle, @"[【】()# ]", "").ToString();// 百度贴吧文件名中的非法字符 
+                model.AU_UrlContent = "<HTML><BODY>" + strBlogTitle + "<br>" + blogContent;
+                strBlogTitle = Regex.Replace(strBlogTitle, @"[\\/*?:<>|^\n\r]", "");//windows文件名中不能出现的7个字符 
+                strBlogTitle = Regex.Replace(strBlogTitle, @"[【】()# ]", "");// 百度贴吧文件名中的非法字符 
                 strBlogTitle = Regex.Replace(strBlogTitle, @" ", "");
                 strBlogTitle = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strBlogTitle));
                 // Same 35-character cap as the folder name in SaveFinalPageContent.
@@ -609,8 +600,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetUrlTip(string strUrl)
         {
-            string PantotaryMode = "";
-            return PantotaryMode;
+            return "";
         }
 
         /// <summary>
@@ -619,8 +609,7 @@ namespace BlogGather
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetTip(string strUrl)
         {
-            string PantotaryMode = "博客页面: ";
-            return PantotaryMode + strUrl;
+            return "博客页面: " + strUrl;
         }
 
         /// <summary>
@@ -656,12 +645,11 @@ namespace BlogGather
             docSource.OptionAutoCloseOnEnd = true;
             docSource.OptionFixNestedTags = true;
             docSource.OptionReadEncoding = true;
-            HtmlAgilityPack.HtmlDocument doc = docSource;
-            doc.LoadHtml(strIndexSource);
+            docSource.LoadHtml(strIndexSource);
             string d = "";
             // Same em "background" extraction as in SaveFinalPageContent, but without the
             // file-name cleanup.
-            HtmlNodeCollection colDels = doc.DocumentNode.SelectNodes("//em[@class='background']");
+            HtmlNodeCollection colDels = docSource.DocumentNode.SelectNodes("//em[@class='background']");
             if (!object.Equals(null, colDels))
             {
                 d = String.Join("-", colDels.Select(p => p.InnerText).ToArray()).Trim();
