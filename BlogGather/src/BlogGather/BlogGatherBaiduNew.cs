@@ -132,7 +132,7 @@ namespace BlogGather
         /// when none of the matching links was newly added to m_queueCheckUrls in this call.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool SaveUrlToDB(string strUrl, string result, string strUrl_LeftPart, DoWorkEventArgs e)
+        protected override bool SaveUrlToDB(string strUrl, string result, string strDate, DoWorkEventArgs e)
         {
             // Property values are taken in document order as strings, so retText0[1] is the second
             // top-level property; fewer than two properties throws.
@@ -445,12 +445,12 @@ namespace BlogGather
         /// can be built.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override string SaveFinalPageContent(string strUrl, string strTitle, string ContentCssName, string strBlogName, string result, ref string firstStepContent, ref string strSubject)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string ContentCssName, string strCurrentPageUrl, string result, ref string firstStepContent, ref string strSubject)
         {
             string strContent = "";
             HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(result);
             string strInstitute = "";
-            string url = result;
+            string strPageSource = result;
             try
             {
                 // Texts of em elements with class "background" are joined with '-' and trimmed.
@@ -487,16 +487,16 @@ namespace BlogGather
                 // the value runs up to the next single quote.
                 string PreInfo = "cid=";
                 int preLength2 = "cid=".Length + 1;
-                int m_indexSS = url.IndexOf(PreInfo);
+                int nCidIndex = strPageSource.IndexOf(PreInfo);
                 // Both checks use > 0, so a "cid=" at position 0 or an empty value leaves result
                 // unchanged.
-                if (m_indexSS > 0)
+                if (nCidIndex > 0)
                 {
-                    string a = url.Substring(m_indexSS + preLength2, url.Length - m_indexSS - preLength2);
-                    int m_indexS_S = a.IndexOf("'");
-                    if (m_indexS_S > 0)
+                    string strAfterCid = strPageSource.Substring(nCidIndex + preLength2, strPageSource.Length - nCidIndex - preLength2);
+                    int nQuoteIndex = strAfterCid.IndexOf("'");
+                    if (nQuoteIndex > 0)
                     {
-                        result = a.Substring(0, m_indexS_S);
+                        result = strAfterCid.Substring(0, nQuoteIndex);
                     }
 
                 }
@@ -511,7 +511,7 @@ namespace BlogGather
             resultStore = System.Web.HttpUtility.HtmlDecode(result);
             // When a cid value was found, the decoded value is passed to GetPageDefaultUTF8, the
             // same call GetTitle uses to fetch a page from a URL; otherwise the page itself is read.
-            if (result != url)
+            if (result != strPageSource)
             {
                 result = GetPageDefaultUTF8(resultStore);
             }
@@ -534,8 +534,8 @@ namespace BlogGather
             }
 
             // The date is read from the newly loaded document.
-            DateTime blogdate = GetDateContent(doc, strTitle);
-            return UpdateLayerNodeToSaveFinalPageContent(strBlogName, strContent, "原创", blogdate, strInstitute);
+            DateTime blogdate = GetDateContent(doc, strDateCss);
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContent, "原创", blogdate, strInstitute);
 
         }
 
