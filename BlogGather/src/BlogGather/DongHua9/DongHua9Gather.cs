@@ -117,16 +117,16 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
             m_cookieContainer = new System.Net.CookieContainer();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void DownloadPic(string atrPageFolder, string atrContent, string atrPageNum, DoWorkEventArgs e, BackgroundWorker worker,string atrSiteName,bool bProduceFlag)
+        public override void DownloadPic(string strReferenceUrl, string strPageContents, string strTitle, DoWorkEventArgs e, BackgroundWorker worker,string strCate,bool bProduceFlag)
         {
             // Computed before any image is handled, so every DownLoadPicInternal call and the
             // final file share the same main page path.
-            string strMainPageFile = GetHtmlSavedPathBlogUserTitle(atrPageNum,atrSiteName);
+            string strMainPageFile = GetHtmlSavedPathBlogUserTitle(strTitle,strCate);
 
             System.Net.WebClient myWebClient = new System.Net.WebClient();
 
             var doc = new HtmlAgilityPack.HtmlDocument();
-            doc = GetHtmlDocument(atrContent);
+            doc = GetHtmlDocument(strPageContents);
             var arrImgLinks1=  HtmlToText.GetSrcLinks(doc);
             var imgNodes =doc.DocumentNode.QuerySelectorAll("img");
             if(imgNodes.Count()>0)
@@ -163,7 +163,7 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                             }
                            // Each call returns the content used by the next call, so changes made
                            // for earlier images carry forward.
-                           atrContent = DownLoadPicInternal(myWebClient, atrContent, atrPageNum, strImgSrc, strImgSrc, strExtension, strMainPageFile, ref iArrayNum);
+                           strPageContents = DownLoadPicInternal(myWebClient, strPageContents, strTitle, strImgSrc, strImgSrc, strExtension, strMainPageFile, ref iArrayNum);
                         }
                         catch (Exception)
                         {
@@ -175,12 +175,12 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                 // Runs only when the page has img nodes; every remaining src="http left in the
                 // content, such as skipped gifs or images whose download failed, no longer forms a
                 // src attribute.
-                atrContent = atrContent.Replace("src=\"http", "==\"http");       
+                strPageContents = strPageContents.Replace("src=\"http", "==\"http");       
             }
  
             // Runs even when the content has no images, so every page that is not cancelled gets a
             // final file.
-            ProduceFinalHtmlFile(atrPageFolder, strMainPageFile, atrContent, atrPageNum, atrSiteName, bProduceFlag);
+            ProduceFinalHtmlFile(strReferenceUrl, strMainPageFile, strPageContents, strTitle, strCate, bProduceFlag);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override String GetCategoryCss()
@@ -353,7 +353,7 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool SaveUrlToDB(string strPageURL, string strPageContent, string strSiteName, DoWorkEventArgs e)
+        protected override bool SaveUrlToDB(string strPageURL, string strPageContent, string strDate, DoWorkEventArgs e)
         {
             // Waits two seconds before parsing each listing page to space out requests.
             Thread.Sleep(2000);
@@ -456,15 +456,15 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
             return false;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override string SaveFinalPageContent(string strCurrentUrl,
+        protected override string SaveFinalPageContent(string strCateCss,
             string strDateCss, string strContentCss,
-            string strCategoryCss1,
-            string strPageURL, ref string strCategory, ref string pageContent)
+            string strCurrentPageUrl,
+            string strPageContents, ref string strCategory, ref string pageContent)
         {
 
             string strResult = "";
             string strContent = "";
-            var doc = GetHtmlDocument(strPageURL);
+            var doc = GetHtmlDocument(strPageContents);
             if (doc == null)
             {
                 // The failure text is returned as the result instead of throwing.
@@ -537,14 +537,14 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 
              
             }
-            string strCategory1 = GetCategoryContent(doc, strCurrentUrl);
+            string strCategory1 = GetCategoryContent(doc, strCateCss);
             strCategory = strCategory1;
           
             DateTime strDate1 = GetDateContent(doc, strDateCss);
             // The processed content is returned through the ref parameter as well as being saved.
             pageContent = strContent;
 
-            strResult = UpdateLayerNodeToSaveFinalPageContent(strCategoryCss1, strContent, strCategory1, strDate1, strTitle1);
+            strResult = UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strContent, strCategory1, strDate1, strTitle1);
 
             // Waits two seconds after each saved page to space out requests.
             Thread.Sleep(2000);
@@ -558,11 +558,10 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetUrlTip(string strPageContent)
+        public override string GetUrlTip(string strTaskName)
         {
             // Only joins the thread prefix to the argument; nothing is fetched.
-            var strTitle = "http://bbs.dongman9.com/thread-" + strPageContent;
-            return strTitle;
+            return "http://bbs.dongman9.com/thread-" + strTaskName;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -583,9 +582,9 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
 
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetTitle(string strCurrentUrl)
+        public override string GetTitle(string strTaskName)
         {
-            string strUrl = "http://bbs.dongman9.com/thread-"+strCurrentUrl;
+            string strUrl = "http://bbs.dongman9.com/thread-"+strTaskName;
             string strPageContent = GetPageDefaultUTF8(strUrl);
             var doc = new HtmlAgilityPack.HtmlDocument()
             {
