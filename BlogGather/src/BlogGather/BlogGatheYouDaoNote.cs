@@ -113,7 +113,7 @@ namespace BlogGather
         /// example, offsets 12 and 7 with ".jpg" give "127.jpg".
         /// </summary>
         protected override string DownLoadPicInternal(System.Net.WebClient client, string htmlContent,
-            string blog_content, string imgSrc, string imgUrl,
+            string strTitle, string imgSrc, string imgUrl,
             string imgExtendName, string strImgDir, ref int nPicIndex)
         {
             WebDownload WebDL = new WebDownload();
@@ -136,14 +136,14 @@ namespace BlogGather
             {
                 return htmlContent;
             }
-            string strLog = "正在下载[" + blog_content + "]第 " + nPicIndex + " 张图片";
+            string strLog = "正在下载[" + strTitle + "]第 " + nPicIndex + " 张图片";
             this.PrintLog(strLog);
             // The URL is decoded before the request, and the session cookie is sent so that images
             // behind the login can be fetched.
             imgUrl = System.Web.HttpUtility.UrlDecode(imgUrl);
             WebDL.Headers.Add("Cookie", strCookieAll);
             WebDL.DownloadFile(imgUrl, strFullPath);
-            string strLog2 = "已完成[" + blog_content + "]第 " + nPicIndex + " 张图片";
+            string strLog2 = "已完成[" + strTitle + "]第 " + nPicIndex + " 张图片";
             this.PrintLog(strLog2);
             // Pauses 300 ms between image downloads.
             System.Threading.Thread.Sleep(300);
@@ -153,7 +153,7 @@ namespace BlogGather
         /// <summary>
         /// 保存这个Url
         /// </summary>
-        protected override bool SaveUrlToDB(string strURL, string szCurContent, string strReferer, DoWorkEventArgs ie)
+        protected override bool SaveUrlToDB(string strURL, string szCurContent, string strDate, DoWorkEventArgs ie)
         {
             string szCookieVal = "";
             if (!m_dicSite2Cookie.Keys.Contains(this.szSiteEngName))
@@ -235,13 +235,13 @@ namespace BlogGather
         /// Returns false for an address that is not a note view address, and when it contains the
         /// "files_not_find.gif" marker; every other page counts as final.
         /// </summary>
-        protected override bool IsFinalPage(string strHtml, string szCurContent)
+        protected override bool IsFinalPage(string strPageUrl, string strFilterRule)
         {
             // The base hands over the page address, not its text: a note page is an address that
             // matches GetUrlFilterRule, as in the base; the list replies are not.
-            bool nIsFinalPage = base.IsFinalPage(strHtml, szCurContent);
+            bool nIsFinalPage = base.IsFinalPage(strPageUrl, strFilterRule);
             string strIndex = "files_not_find.gif";
-            int index = strHtml.IndexOf(strIndex);
+            int index = strPageUrl.IndexOf(strIndex);
             if (index >= 0) nIsFinalPage = false;
             return nIsFinalPage;
         }
@@ -299,10 +299,10 @@ namespace BlogGather
             return szURL;
         }
         /// <summary>
-        /// Ignores nCount and starts with only the single list request; the paged requests come
+        /// Ignores nPageIndex and starts with only the single list request; the paged requests come
         /// later from SaveUrlToDB.
         /// </summary>
-        protected override void GatherInitFirstUrls(int nCount)
+        protected override void GatherInitFirstUrls(int nPageIndex)
         {
             GatherInitListUrl();
         }
@@ -336,16 +336,15 @@ namespace BlogGather
             return szLocaFilePath;
         }
 
-        protected override string SaveFinalPageContent(string strHtml, string strURL, string strReferer,
-            string strPageTitle, string strFilePath, 
-            ref string strContentWithoutImage,  ref string strRawContentWithoutFilter)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strContentCss,
+            string strCurrentPageUrl, string strSource, 
+            ref string strCate,  ref string strContent)
         {
             // Waits two seconds after each page. The record then gets m_strDefaultTime and today's
             // date, and the method returns whatever UpdateLayerNodeToSaveFinalPageContent returns.
             System.Threading.Thread.Sleep(2000);
-            string strPostedDate = UpdateLayerNodeToSaveFinalPageContent(strPageTitle, strFilePath,
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strSource,
                  m_strDefaultTime, System.DateTime.Now.Date, "");
-            return strPostedDate;
         }
     }
 }
