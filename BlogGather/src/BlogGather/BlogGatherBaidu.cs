@@ -60,7 +60,7 @@ namespace BlogGather
         }
 
 
-        protected override bool SaveUrlToDB(string pageUrl, string html, string referer, DoWorkEventArgs e) {
+        protected override bool SaveUrlToDB(string pageUrl, string html, string strDate, DoWorkEventArgs e) {
             bool finishR = false;
 
             string firstUrlRule = GetFirstUrlFilterRule();
@@ -82,7 +82,7 @@ namespace BlogGather
                 for (int i = matUrl.Count - 1; i >= 0; i--)
                 {
                     strUrl = "http://www.baidu.com/p/" + m_strTaskName + "/do/page?from=saad&page=" + matUrl[i].Groups[1].Value;
-                    string strUrlTitile = matUrl[i].Groups[2].Value.ToString().Replace("&#160;", "");
+                    string strUrlTitile = matUrl[i].Groups[2].Value.Replace("&#160;", "");
                     sresult = ToGB2312(strUrlTitile);
                     if (sresult == "")
                     {
@@ -92,18 +92,18 @@ namespace BlogGather
                     // GetUrlFilterRule needs the task name followed by one more path segment. The
                     // "/do/page" address built above supplies "do", so every built link passes
                     // this check.
-                    MatchCollection matUrlID = Regex.Matches(strUrl.ToString(), regUrl, RegexOptions.Singleline);
+                    MatchCollection matUrlID = Regex.Matches(strUrl, regUrl, RegexOptions.Singleline);
                     if (matUrlID.Count > 0)
                     {//获取后面部分链接的标识 用正则表达规则来进行匹配 排出掉分类之类的连接标识
 
                         // A true result means the link was stored as new, so it is queued and
                         // logged as saved. A false result logs it as a repeat and leaves it out of
                         // the queue.
-                        bool b1 = AddLayerNodeToSaveUrlToDB(
+                        bool bAdded = AddLayerNodeToSaveUrlToDB(
                             m_strWholeDbName,
                             strUrl, ref sresult
                             );
-                        if (b1)
+                        if (bAdded)
                         {//形成返向的url
                             m_wd.AddUrlQueue(
                                 strUrl,
@@ -205,8 +205,8 @@ namespace BlogGather
             }
 
             titile = titile.Replace("http://www.sample-site.example", "");
-            titile = Regex.Replace(titile, @"<SCRIPT.+?/SCRIPT>", "").ToString();
-            titile = Regex.Replace(titile, @"<script.+?</script>", "").ToString();
+            titile = Regex.Replace(titile, @"<SCRIPT.+?/SCRIPT>", "");
+            titile = Regex.Replace(titile, @"<script.+?</script>", "");
             titile = titile.TrimEnd();
             
             return titile;
