@@ -47,8 +47,8 @@ namespace BlogGatherFeed
             {
                 titile = titile.Substring(0, index);
             }
-            titile = Regex.Replace(titile, @"<SCRIPT.+?/SCRIPT>", "").ToString();
-            titile = Regex.Replace(titile, @"<script.+?</script>", "").ToString();
+            titile = Regex.Replace(titile, @"<SCRIPT.+?/SCRIPT>", "");
+            titile = Regex.Replace(titile, @"<script.+?</script>", "");
             titile = Regex.Replace(titile, @"<p style=\""text-align:center\"">", "");
             // Path-invalid characters are removed before file-name-invalid ones, and the cleaned
             // text is then trimmed at the end.
