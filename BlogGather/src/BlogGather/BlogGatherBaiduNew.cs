@@ -384,12 +384,12 @@ namespace BlogGather
 
         /// <summary>
         /// Replaces downUrl in ptXmlData with a local file name and downloads the image into folder
-        /// m_strIni unless that file is already there. It returns the rewritten text, or an empty
+        /// strLocalDir unless that file is already there. It returns the rewritten text, or an empty
         /// string when the login cookie entry is missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string DownLoadPicInternal(WebClient wc, string ptXmlData, string PicAttribute, string downUrl,
-            string filepath, string fileExtent, string m_strIni, ref int fileI)
+            string strImgUrl, string fileExtent, string strLocalDir, ref int fileI)
         {
             WebDownload myWebClient = new WebDownload();
             string cookie = "";
@@ -402,7 +402,7 @@ namespace BlogGather
 
             // When the path has more than three parts, an encoded folder name is built from three
             // of them, but nothing later reads it.
-            string[] files = m_strIni.Split('\\');
+            string[] files = strLocalDir.Split('\\');
             if (files.Length > 3)
             {
                 string foldername = System.Web.HttpUtility.UrlEncode(files[files.Length - 4]) + "\\" + System.Web.HttpUtility.UrlEncode(files[files.Length - 3]) +
@@ -415,7 +415,7 @@ namespace BlogGather
             // ".jpg" give "1234.jpg".
             offset = m_bf.getOffset(downUrl);
             ptXmlData = ptXmlData.Replace(downUrl, offset[0].ToString() + offset[1].ToString() + fileExtent);
-            string strPicFilePath = Path.Combine(m_strIni, offset[0].ToString() + offset[1].ToString() + fileExtent);
+            string strPicFilePath = Path.Combine(strLocalDir, offset[0].ToString() + offset[1].ToString() + fileExtent);
             // An existing file short-circuits: the text is still rewritten, but nothing is
             // downloaded and fileI is not increased.
             if (File.Exists(strPicFilePath))
@@ -423,13 +423,13 @@ namespace BlogGather
                 return ptXmlData;
             }
             PrintLog("图片下载开始：" + PicAttribute + "，第" + fileI + "个结束……");
-            // The image is fetched from the URL-decoded filepath, not from downUrl.
-            filepath = System.Web.HttpUtility.UrlDecode(filepath);
+            // The image is fetched from the URL-decoded strImgUrl, not from downUrl.
+            strImgUrl = System.Web.HttpUtility.UrlDecode(strImgUrl);
             myWebClient.Headers.Add("Cookie", cookie);
             myWebClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; SV1; .NET CLR 1.1.4322; .NET CLR 2.0.50727)");
             // DownloadFile throws on failure, so in that case the success log, the pause and the
             // counter increase below are skipped.
-            myWebClient.DownloadFile(filepath, strPicFilePath);
+            myWebClient.DownloadFile(strImgUrl, strPicFilePath);
             PrintLog("图片下载成功：" + PicAttribute + "，第" + fileI + "个结束……");
             // Pauses 300 ms after each download; fileI is passed by ref so the caller's running
             // image number advances.
