@@ -146,7 +146,7 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                     // Images without a src attribute are skipped.
                     if (imgNodes.ToArray()[i].Attributes.Contains("src"))
                     {
-                        string strImgSrc = imgNodes.ToArray()[i].Attributes["src"].Value.ToString();
+                        string strImgSrc = imgNodes.ToArray()[i].Attributes["src"].Value;
 
                         try
                         {
@@ -257,9 +257,9 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                     if (parArr2.Length>1)
                     {
 
-                        string strCookieValue = parArr2.Length > 1 ? parArr2[1].Trim().ToString().Replace("\"", "") : "";
+                        string strCookieValue = parArr2.Length > 1 ? parArr2[1].Trim().Replace("\"", "") : "";
 
-                        Cookie objCookie = new System.Net.Cookie(parArr2[0].Trim().ToString(),
+                        Cookie objCookie = new System.Net.Cookie(parArr2[0].Trim(),
                             strCookieValue);
 
 
@@ -484,10 +484,10 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
           
             }
             // Bracketed tags and ellipses are removed, so "[Sub]Name【HD】…" becomes "Name".
-            strTitle1 = Regex.Replace(strTitle1, @"\[.*?\]", "").ToString();
-            strTitle1 = Regex.Replace(strTitle1, @"【.*?】", "").ToString();
+            strTitle1 = Regex.Replace(strTitle1, @"\[.*?\]", "");
+            strTitle1 = Regex.Replace(strTitle1, @"【.*?】", "");
 
-            strTitle1 = Regex.Replace(strTitle1, @"…", "").ToString();
+            strTitle1 = Regex.Replace(strTitle1, @"…", "");
             strTitle1 = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strTitle1));
             if (strTitle1 == "")
             {
@@ -649,9 +649,9 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                 strResult = strResult.Substring(0, index);
             }
             // Everything from the first hyphen onward is dropped, so "Name-forum" becomes "Name".
-            strResult = Regex.Replace(strResult, @"-.*$", "").ToString();
-            strResult = Regex.Replace(strResult, @"\[.*?\]", "").ToString();
-            strResult = Regex.Replace(strResult, @"【.*?】", "").ToString();
+            strResult = Regex.Replace(strResult, @"-.*$", "");
+            strResult = Regex.Replace(strResult, @"\[.*?\]", "");
+            strResult = Regex.Replace(strResult, @"【.*?】", "");
             strResult = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(strResult));
             // Only trailing whitespace is trimmed; the result may be empty.
             strResult = strResult.TrimEnd();
