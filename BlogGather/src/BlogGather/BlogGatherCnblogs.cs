@@ -128,50 +128,49 @@ namespace BlogGather
         #endregion
 
         #region "重写父类方法"
-        protected override string SaveFinalPageContent(string strLayerDateValue, string strLayerCateValue,
-              string strPostContent, string strPostTitle, string strLinkUrl, ref string strFinalLayerCateValue, ref string strFinalPostContent)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss,
+              string strContentCss, string strCurrentPageUrl, string strSource, ref string strCate, ref string strContent)
         {
-            string strResultLayerNodeContent = "";
-            string strFinalCateContent = "";  //最终文章内容
-            string strFinalContent = "";      //最终时间值
+            string strBodyHtml = "";  //最终文章内容
+            string strDateHtml = "";  //最终时间值
 
             // Returns "Page NULL" without saving when the post page cannot be loaded.
-            HtmlDocument htmldoc = GetHtmlDocument(strLinkUrl);
+            HtmlDocument htmldoc = GetHtmlDocument(strSource);
             if (htmldoc == null)
             {
                 return "Page NULL";
             }
             //Date Value
-            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
-            if (Enumerable.Count(NodesCate) > 0)
+            var NodesDate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
+            if (Enumerable.Count(NodesDate) > 0)
             {
-                // strFinalContent holds the inner HTML of the first date element (GetDateCss).
-                strFinalContent = Enumerable.ToArray(NodesCate)[0].InnerHtml;
+                // strDateHtml holds the inner HTML of the first date element (GetDateCss).
+                strDateHtml = Enumerable.ToArray(NodesDate)[0].InnerHtml;
             }
             //Post Content
-            var NodesPost = htmldoc.DocumentNode.QuerySelectorAll(strPostContent);
+            var NodesPost = htmldoc.DocumentNode.QuerySelectorAll(strContentCss);
             if (Enumerable.Count(NodesPost) > 0)
             {
-                // Despite its name, strFinalCateContent holds the inner HTML of the first node
-                // matched by the caller's post selector, that is, the body.
-                strFinalCateContent = Enumerable.ToArray(NodesPost)[0].InnerHtml;
+                // strBodyHtml holds the inner HTML of the first node matched by the caller's post
+                // selector, that is, the body.
+                strBodyHtml = Enumerable.ToArray(NodesPost)[0].InnerHtml;
             }
 
             // Date text defaults to today's short date; when a body was found it becomes the date
             // element's HTML with any copy of the body removed.
             string strFinalLayerDateValue =  DateTime.Now.Date.ToShortDateString();
-            if (!string.IsNullOrEmpty(strFinalCateContent))
+            if (!string.IsNullOrEmpty(strBodyHtml))
             {
-                strFinalLayerDateValue = strFinalContent.Replace(strFinalCateContent, "");
+                strFinalLayerDateValue = strDateHtml.Replace(strBodyHtml, "");
             }
 
             //cate
-            CnblogsBlogerInfo blogerInfo = GetCnblogsBlogerInfo(strLinkUrl);
+            CnblogsBlogerInfo blogerInfo = GetCnblogsBlogerInfo(strSource);
 
             //CategoryContent 不能进行压缩 一定要逐行
-            strFinalLayerCateValue = "";
-            // The category comes only from the host's endpoint, never from strLayerCateValue.
-            strFinalLayerCateValue = GetCategoryContent(blogerInfo);
+            strCate = "";
+            // The category comes only from the host's endpoint, never from strCateCss.
+            strCate = GetCategoryContent(blogerInfo);
 
 
             ////Date
@@ -181,7 +180,7 @@ namespace BlogGather
             dtFinalLayerDateValue = GetDateContent(strFinalLayerDateValue);
 
             // The ref output receives the body before any script filtering.
-            strFinalPostContent = strFinalCateContent;
+            strContent = strBodyHtml;
 
 
             //过滤JS
@@ -189,12 +188,11 @@ namespace BlogGather
             {
                 // With auto JS parsing on, the ref output loses only comment openers, while the
                 // copy that goes to the save call also loses closing script tags.
-                strFinalPostContent = strFinalPostContent.Replace("<!--", "");
-                strFinalCateContent = strFinalPostContent.Replace("</script>", "");
+                strContent = strContent.Replace("<!--", "");
+                strBodyHtml = strContent.Replace("</script>", "");
             }
 
-            strResultLayerNodeContent = UpdateLayerNodeToSaveFinalPageContent(strPostTitle, strFinalCateContent, strFinalLayerCateValue, dtFinalLayerDateValue, "");
-            return strResultLayerNodeContent;
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strBodyHtml, strCate, dtFinalLayerDateValue, "");
         }
 
         public static string SendHttpRequest(string strPageId, string postData, string strReferer)
