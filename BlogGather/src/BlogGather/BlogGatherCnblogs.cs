@@ -92,7 +92,7 @@ namespace BlogGather
             MatchCollection matchs = System.Text.RegularExpressions.Regex.Matches(strPageContent, strTempStart, RegexOptions.Singleline);
             if (matchs.Count > 0)
             {
-                string strMatch = matchs[0].Groups[0].Value.ToString();
+                string strMatch = matchs[0].Groups[0].Value;
                 // When the prefix followed by =' is found, everything before it and the prefix
                 // itself are removed, then the text up to the next single quote is kept and
                 // trimmed; for example cb_blogId='abc' gives abc. Otherwise the result stays
@@ -195,16 +195,15 @@ namespace BlogGather
             return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strBodyHtml, strCate, dtFinalLayerDateValue, "");
         }
 
-        public static string SendHttpRequest(string strPageId, string postData, string strReferer)
+        public static string SendHttpRequest(string strBlogApp, string strBlogUserGuid, string strPostData)
         {
             try
             {
-                string post = strReferer;
                 // The first two arguments become the blogApp and blogUserGuid query values; the
                 // third is the form body, sent as UTF-8 bytes with a matching Content-Length.
-                string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strPageId, postData);
+                string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strBlogApp, strBlogUserGuid);
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(Url);
-                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(post);
+                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(strPostData);
                 request.Headers.Add("Accept-Language", "en-us");
                 request.Method = "POST";
                 request.ContentLength = bytes.Length;
@@ -345,16 +344,16 @@ namespace BlogGather
         }
 
 
-        protected override void GatherInitFirstUrls(int strStartUrlIndex)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
             string url = Config.setting.strCnBlogsUrl;
             string allurl = url + m_strTaskName + "/default.html?page={0}";
 
             // Queues page 500 down to the start index inclusive; a start of 498 queues pages 500,
             // 499 and 498, while a start above 500 queues nothing.
-            for (Int32 i = 500; i >= strStartUrlIndex; i--)
+            for (Int32 i = 500; i >= nStartPage; i--)
             {
-                string purl = string.Format(allurl, (Int32)i);
+                string purl = string.Format(allurl, i);
                 m_wd.AddUrlQueue(purl, GetReferer(), "");
             }
         }
@@ -413,8 +412,8 @@ namespace BlogGather
             strTitle = strTitle.Replace("<stringcode>", "");
             // Removes every whitespace character, including line breaks, so "My Blog" becomes
             // "MyBlog" and the next two steps find nothing left to remove.
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, "\r\n", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, "\r\n", "");
             strTitle = strTitle.TrimEnd();
             return strTitle;
         }
