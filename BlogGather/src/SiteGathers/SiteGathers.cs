@@ -81,10 +81,10 @@ namespace SiteGathers
         }
 
         /// <summary>
-        /// Returns one StringTable entry whatever the document or URL, so every article from this
-        /// site gets the same category.
+        /// Returns one StringTable entry whatever the document or selector, so every article from
+        /// this site gets the same category.
         /// </summary>
-        protected override string GetCategoryContent(HtmlDocument doc, string url)
+        protected override string GetCategoryContent(HtmlDocument doc, string strCateCss)
         {
             string content = StringTable.Get(358);
             return content;
@@ -109,42 +109,40 @@ namespace SiteGathers
 
         /// <summary>
         /// Returns the assembled article text, or a fixed StringTable string when the page cannot
-        /// be parsed, or an empty string when the content selector matches nothing; sCategory and
-        /// sCategoryHtml are only written when the selector matches.
+        /// be parsed, or an empty string when the content selector matches nothing; strCate and
+        /// strContent are only written when the selector matches.
         /// </summary>
-        protected override string SaveFinalPageContent(string sHeaderCategoryReg, string sHeaderDateReg, string strContentReg, string LayerOneRegEx, string strUrl, ref string sCategory, ref string sCategoryHtml)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss, string strContentCss, string strCurrentPageUrl, string strSource, ref string strCate, ref string strContent)
         {
             string newPageContetn = "";
-            HtmlDocument htmlDoc = this.GetHtmlDocument(strUrl);
+            HtmlDocument htmlDoc = this.GetHtmlDocument(strSource);
             if (htmlDoc == null)
             {
                 return StringTable.Get(1214);
             }
             // Needs at least one '/': with none the array has length 1 and index Length-2 is -1,
             // which throws.
-            string[] htmlReg = LayerOneRegEx.Split(new char[]
+            string[] htmlReg = strCurrentPageUrl.Split(new char[]
             {
                 '/'
             });
             // The second-to-last segment is put into the content selector template; for "a/b/c"
             // that is "b", and for "x/y/" the split gives "x","y","" so it is "y".
-            string s = strContentReg.Replace(StringTable.Get(26874), htmlReg[htmlReg.Length - 2]);
+            string s = strContentCss.Replace(StringTable.Get(26874), htmlReg[htmlReg.Length - 2]);
 
             IEnumerable<HtmlNode> res = htmlDoc.DocumentNode.QuerySelectorAll(s);
             if (res.Count<HtmlNode>() > 0)
             {
                 // Only the first matching node is used.
                 string content = res.ToArray<HtmlNode>()[0].InnerHtml;
-                string sSourcePageContent = content;
                 // The caller gets the raw inner HTML, before any filtering.
-                sCategoryHtml = sSourcePageContent;
+                strContent = content;
                 content = BlogGather.Filter.FilterAll(content);
-                // The category argument is passed where the override expects a URL; this class's
-                // GetCategoryContent ignores it anyway.
-                string category = this.GetCategoryContent(htmlDoc, sHeaderCategoryReg);
-                sCategory = category;
-                DateTime date = this.GetDateContent(htmlDoc, sHeaderDateReg);
-                newPageContetn = this.UpdateLayerNodeToSaveFinalPageContent(LayerOneRegEx, content, category, date, "");
+                // This class's GetCategoryContent ignores the selector.
+                string category = this.GetCategoryContent(htmlDoc, strCateCss);
+                strCate = category;
+                DateTime date = this.GetDateContent(htmlDoc, strDateCss);
+                newPageContetn = this.UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, content, category, date, "");
             }
             return newPageContetn;
         }
