@@ -152,7 +152,7 @@ namespace BlogGather
             // Rows are selected by a filter made of a string-table prefix, the URL, and a suffix.
             // Each single quote in the URL is doubled, the usual way of putting a quote inside a
             // quoted SQL text literal.
-            DataSet list = this.m_bllAU_LayerNode.GetList(this.m_strWholeDbName, StringTable.Get(3186) + url.ToString().Replace("'", "''") + StringTable.Get(1024));
+            DataSet list = this.m_bllAU_LayerNode.GetList(this.m_strWholeDbName, StringTable.Get(3186) + url.Replace("'", "''") + StringTable.Get(1024));
             content = content.Replace(StringTable.Get(3224), StringTable.Get(3252));
             content = content.Replace(StringTable.Get(3266), StringTable.Get(3252));
             // Strings.Replace with start 1, count -1 and CompareMethod.Text removes every
@@ -172,8 +172,8 @@ namespace BlogGather
                 t.AU_IsVisit = 1;
                 // The tags go through the same three regex deletions here and in the insert
                 // branch; keep the two branches in step.
-                string input = Regex.Replace(tags, StringTable.Get(3308), "").ToString();
-                input = Regex.Replace(input, StringTable.Get(1286), "").ToString();
+                string input = Regex.Replace(tags, StringTable.Get(3308), "");
+                input = Regex.Replace(input, StringTable.Get(1286), "");
                 input = Regex.Replace(input, StringTable.Get(368), "");
                 t.AU_ReserveNStr1 = input;
                 t.AU_ReserveDateTime1 = dt;
@@ -211,8 +211,8 @@ namespace BlogGather
                 // The title has its markup stripped, goes through three regex deletions, and then
                 // loses any characters that are not allowed in paths or file names.
                 string str6 = StripHTML2(title);
-                title = Regex.Replace(str6, StringTable.Get(1252), "").ToString();
-                title = Regex.Replace(title, StringTable.Get(1286), "").ToString();
+                title = Regex.Replace(str6, StringTable.Get(1252), "");
+                title = Regex.Replace(title, StringTable.Get(1286), "");
                 title = Regex.Replace(title, StringTable.Get(368), "");
                 title = RemoveFileNameInvalidChar.RemoveFileNameInvalidChars(RemoveFileNameInvalidChar.RemovePathInvalidChars(title));
                 // If nothing is left, a GUID with a string-table entry removed becomes the title.
@@ -232,8 +232,8 @@ namespace BlogGather
                 model.AU_IsVisit = 1;
                 model.AU_RemoveSameOffset1 = numArray[0];
                 model.AU_RemoveSameOffset2 = numArray[1];
-                string str2 = Regex.Replace(tags, StringTable.Get(3308), "").ToString();
-                str2 = Regex.Replace(str2, StringTable.Get(1286), "").ToString();
+                string str2 = Regex.Replace(tags, StringTable.Get(3308), "");
+                str2 = Regex.Replace(str2, StringTable.Get(1286), "");
                 str2 = Regex.Replace(str2, StringTable.Get(368), "");
                 model.AU_ReserveNStr1 = str2;
                 model.AU_ReserveDateTime1 = dt;

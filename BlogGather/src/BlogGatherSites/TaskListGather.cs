@@ -180,7 +180,7 @@ namespace BlogGatherSites
 
             if (aString.Count > 0)
             {
-                str = aString[0].Groups[0].Value.ToString();
+                str = aString[0].Groups[0].Value;
 
                 // If the start marker is absent, the whole first match is returned untrimmed.
                 int startIndex = str.IndexOf("岂乳喀");
@@ -293,11 +293,11 @@ namespace BlogGatherSites
             }
 
             str = str.Replace("掖蜀", "");
-            str=Regex.Replace(str, "娽疷掏丰.{0,10}※刽壿","").ToString();
+            str=Regex.Replace(str, "娽疷掏丰.{0,10}※刽壿","");
 
             // Without Singleline, this removes everything from the first such character up to the
             // end of its line.
-            str = Regex.Replace(str, "掖.*", "").ToString();
+            str = Regex.Replace(str, "掖.*", "");
 
             str = str.TrimEnd();
             return str;
@@ -319,7 +319,7 @@ namespace BlogGatherSites
 
             if (aString.Count > 0)
             {
-                str = aString[0].Groups[0].Value.ToString();
+                str = aString[0].Groups[0].Value;
 
                 int startIndex = str.IndexOf("弳瀶炤");
                 if (startIndex >= 0)

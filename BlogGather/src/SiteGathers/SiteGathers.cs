@@ -219,8 +219,8 @@ namespace SiteGathers
                 title = string.Join(StringTable.Get(1246), from n in collection
                                                            select n.InnerText).Trim();
             }
-            title = Regex.Replace(title, StringTable.Get(2868), "").ToString();
-            title = Regex.Replace(title, StringTable.Get(1286), "").ToString();
+            title = Regex.Replace(title, StringTable.Get(2868), "");
+            title = Regex.Replace(title, StringTable.Get(1286), "");
             // An empty char array makes TrimEnd remove trailing white space.
             title = title.TrimEnd(new char[0]);
             return title;
@@ -334,7 +334,7 @@ namespace SiteGathers
             if (mc.Count > 0)
             {
                 // Only group 1 of the first match is kept.
-                lastPageUrl = mc[0].Groups[1].Value.ToString();
+                lastPageUrl = mc[0].Groups[1].Value;
 
             }
             string header = StringTable.Get(6512);

@@ -337,9 +337,9 @@ namespace BlogGather.Sites
 
             }
 
-            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "").ToString();
+            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "");
 
-            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "").ToString();
+            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "");
 
             strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(368), "");
 
