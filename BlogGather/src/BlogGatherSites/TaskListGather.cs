@@ -200,12 +200,12 @@ namespace BlogGatherSites
 
 
         /// <summary>
-        /// Queues list pages counting down from 500 to code2 inclusive; for code2 = 498 it queues
-        /// pages 500, 499 and 498, and a code2 above 500 queues none.
+        /// Queues list pages counting down from 500 to nStartPage inclusive; for nStartPage = 498 it
+        /// queues pages 500, 499 and 498, and an nStartPage above 500 queues none.
         /// </summary>
-        protected override void GatherInitFirstUrls(int code2)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
-            string _url2 = GetListCode(m_strTaskName);
+            string strListCode = GetListCode(m_strTaskName);
             // The suffix must be stored here, before any CheckAdsComment call, because that method
             // reads the field rather than fetching the suffix again.
             m_strPageSuffix = GetPageSuffix(m_strTaskName);
@@ -214,13 +214,13 @@ namespace BlogGatherSites
                 "掬丰乵乺久但" +
                m_strTaskName +
                "彧剖嗣喧歚崯柩嶑忞" +
-              _url2 +
+              strListCode +
                "岜杸审云了乷伙" +
                "啝雭坵弈婍曏" +
                "嬣咷吿安彞";
 
 
-            for (int i = 500; i >= code2; i--)
+            for (int i = 500; i >= nStartPage; i--)
             {
                 // i is passed to string.Format as argument 0 of the template.
                 string sLink = string.Format(_listitem, i);
@@ -245,12 +245,12 @@ namespace BlogGatherSites
             return sLink; 
         }
 
-        public override string GetTip(string strResult2)
+        public override string GetTip(string strTitle)
         {
             string sLink =
                
                "崨邱歯崪忀犜↰" +
-               strResult2;
+               strTitle;
 
             return sLink; 
         }
@@ -265,7 +265,7 @@ namespace BlogGatherSites
                _url + 
                "刽壿";
 
-            string as0 = GetPageDefaultGB2312(_urlUse);
+            string strContent = GetPageDefaultGB2312(_urlUse);
 
             string str = "";
 
@@ -279,17 +279,17 @@ namespace BlogGatherSites
             };
 
 
-            doc.LoadHtml(as0);
+            doc.LoadHtml(strContent);
             str = "";
 
-            HtmlNodeCollection gesturalNodes;
+            HtmlNodeCollection headingNodes;
             // SelectNodes returns null when no heading exists, which leaves the title empty.
-            gesturalNodes = doc.DocumentNode.SelectNodes("//h1|//h2|//h3");
+            headingNodes = doc.DocumentNode.SelectNodes("//h1|//h2|//h3");
 
-            if (!Object.Equals(gesturalNodes, null))
+            if (!Object.Equals(headingNodes, null))
             {
                 string strLink = "乤上";
-                str = String.Join(strLink, gesturalNodes.Select(n => n.InnerText).ToArray()).Trim();
+                str = String.Join(strLink, headingNodes.Select(n => n.InnerText).ToArray()).Trim();
             }
 
             str = str.Replace("掖蜀", "");
