@@ -187,10 +187,10 @@ namespace SiteGathers
             return urlTip;
         }
 
-        public override string GetTip(string url)
+        public override string GetTip(string strTitle)
         {
             string tip = StringTable.Get(27004);
-            return tip + url;
+            return tip + strTitle;
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace SiteGathers
             return StringTable.Get(6512) + this.m_strTaskName + StringTable.Get(27252);
         }
 
-        protected override void GatherInitFirstUrls(int iUrlCount)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
             // The index page is fetched first, because its content supplies lastPageUrl for the
             // template below.
@@ -341,9 +341,9 @@ namespace SiteGathers
             string footer = StringTable.Get(27146) + lastPageUrl + StringTable.Get(27378);
             string url = header + this.m_strTaskName + footer;
 
-            // Counts down from 500 to iUrlCount inclusive, so iUrlCount 498 queues 500, 499 and
+            // Counts down from 500 to nStartPage inclusive, so nStartPage 498 queues 500, 499 and
             // 498, and any value above 500 queues nothing.
-            for (int iBlogIndex = 500; iBlogIndex >= iUrlCount; iBlogIndex--)
+            for (int iBlogIndex = 500; iBlogIndex >= nStartPage; iBlogIndex--)
             {
                 string strCurUrl = string.Format(url, iBlogIndex);
                 this.m_wd.AddUrlQueue(strCurUrl, this.GetReferer(), "");
@@ -363,10 +363,10 @@ namespace SiteGathers
             return urlTip;
         }
 
-        public override string GetTip(string url)
+        public override string GetTip(string strTitle)
         {
             string tip = StringTable.Get(27394);
-            return tip + url;
+            return tip + strTitle;
         }
 
         /// <summary>
