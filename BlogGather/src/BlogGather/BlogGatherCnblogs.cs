@@ -373,10 +373,10 @@ namespace BlogGather
 
 
         #region "URLTip Title"
-        public override string GetUrlTip(string strTitle)
+        public override string GetUrlTip(string strBlogName)
         {
             // Builds the same fixed post address that GetTitle fetches, under the given blog name.
-            string url = Config.setting.strCnBlogsUrl + strTitle + "/p/" + "33422" + ".html";
+            string url = Config.setting.strCnBlogsUrl + strBlogName + "/p/" + "33422" + ".html";
             return url;
         }
 
@@ -389,9 +389,9 @@ namespace BlogGather
         }
 
 
-        public override string GetTitle(string strTitleParm)
+        public override string GetTitle(string strBlogName)
         {
-            string url = Config.setting.strCnBlogsUrl + strTitleParm + "/p/" + "33422" + ".html";
+            string url = Config.setting.strCnBlogsUrl + strBlogName + "/p/" + "33422" + ".html";
             string strContent = GetPageDefaultUTF8(url);
             HtmlDocument hdo = new HtmlDocument();
             hdo.OptionAddDebuggingAttributes = false;
