@@ -127,10 +127,10 @@ namespace BlogGather
             Match match = Regex.Match(html, pattern, RegexOptions.Singleline);
             // Groups[0] is the whole match, markers included. A failed match gives an empty
             // string, and then the method returns empty.
-            string str5 = match.Groups[0].ToString();
-            if (str5 != "")
+            string strMatch = match.Groups[0].ToString();
+            if (strMatch != "")
             {
-                str = str5;
+                str = strMatch;
                 // String.Replace removes every occurrence of a marker, not only the ones at the
                 // ends: with begin 'A' and end 'B', a match 'AxAyB' becomes 'xyB' and then 'xy'.
                 if (categoryBegin != "")

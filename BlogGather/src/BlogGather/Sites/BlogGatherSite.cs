@@ -312,16 +312,16 @@ namespace BlogGather.Sites
 
             string strTile = "";
 
-            var title1 = htmlDoc.DocumentNode.SelectNodes(IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1228));
+            var titleNodes = htmlDoc.DocumentNode.SelectNodes(IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1228));
 
             // SelectNodes returns null when nothing matches, and then the title stays empty.
-            if (title1 != null)
+            if (titleNodes != null)
 
             {
 
                 // Every matching node is included: their inner texts are joined with a looked-up
                 // separator and then trimmed.
-                strTile = String.Join(IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1246), title1.Select(x => x.InnerText).ToArray()).Trim();
+                strTile = String.Join(IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1246), titleNodes.Select(x => x.InnerText).ToArray()).Trim();
 
             }
 
