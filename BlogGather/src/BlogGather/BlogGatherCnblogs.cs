@@ -92,7 +92,7 @@ namespace BlogGather
             MatchCollection matchs = System.Text.RegularExpressions.Regex.Matches(strPageContent, strTempStart, RegexOptions.Singleline);
             if (matchs.Count > 0)
             {
-                string strMatch = matchs[0].Groups[0].Value.ToString();
+                string strMatch = matchs[0].Groups[0].Value;
                 // When the prefix followed by =' is found, everything before it and the prefix
                 // itself are removed, then the text up to the next single quote is kept and
                 // trimmed; for example cb_blogId='abc' gives abc. Otherwise the result stays
@@ -128,50 +128,49 @@ namespace BlogGather
         #endregion
 
         #region "重写父类方法"
-        protected override string SaveFinalPageContent(string strLayerDateValue, string strLayerCateValue,
-              string strPostContent, string strPostTitle, string strLinkUrl, ref string strFinalLayerCateValue, ref string strFinalPostContent)
+        protected override string SaveFinalPageContent(string strCateCss, string strDateCss,
+              string strContentCss, string strCurrentPageUrl, string strSource, ref string strCate, ref string strContent)
         {
-            string strResultLayerNodeContent = "";
-            string strFinalCateContent = "";  //最终文章内容
-            string strFinalContent = "";      //最终时间值
+            string strBodyHtml = "";  //最终文章内容
+            string strDateHtml = "";  //最终时间值
 
             // Returns "Page NULL" without saving when the post page cannot be loaded.
-            HtmlDocument htmldoc = GetHtmlDocument(strLinkUrl);
+            HtmlDocument htmldoc = GetHtmlDocument(strSource);
             if (htmldoc == null)
             {
                 return "Page NULL";
             }
             //Date Value
-            var NodesCate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
-            if (Enumerable.Count(NodesCate) > 0)
+            var NodesDate = htmldoc.DocumentNode.QuerySelectorAll(GetDateCss());
+            if (Enumerable.Count(NodesDate) > 0)
             {
-                // strFinalContent holds the inner HTML of the first date element (GetDateCss).
-                strFinalContent = Enumerable.ToArray(NodesCate)[0].InnerHtml;
+                // strDateHtml holds the inner HTML of the first date element (GetDateCss).
+                strDateHtml = Enumerable.ToArray(NodesDate)[0].InnerHtml;
             }
             //Post Content
-            var NodesPost = htmldoc.DocumentNode.QuerySelectorAll(strPostContent);
+            var NodesPost = htmldoc.DocumentNode.QuerySelectorAll(strContentCss);
             if (Enumerable.Count(NodesPost) > 0)
             {
-                // Despite its name, strFinalCateContent holds the inner HTML of the first node
-                // matched by the caller's post selector, that is, the body.
-                strFinalCateContent = Enumerable.ToArray(NodesPost)[0].InnerHtml;
+                // strBodyHtml holds the inner HTML of the first node matched by the caller's post
+                // selector, that is, the body.
+                strBodyHtml = Enumerable.ToArray(NodesPost)[0].InnerHtml;
             }
 
             // Date text defaults to today's short date; when a body was found it becomes the date
             // element's HTML with any copy of the body removed.
             string strFinalLayerDateValue =  DateTime.Now.Date.ToShortDateString();
-            if (!string.IsNullOrEmpty(strFinalCateContent))
+            if (!string.IsNullOrEmpty(strBodyHtml))
             {
-                strFinalLayerDateValue = strFinalContent.Replace(strFinalCateContent, "");
+                strFinalLayerDateValue = strDateHtml.Replace(strBodyHtml, "");
             }
 
             //cate
-            CnblogsBlogerInfo blogerInfo = GetCnblogsBlogerInfo(strLinkUrl);
+            CnblogsBlogerInfo blogerInfo = GetCnblogsBlogerInfo(strSource);
 
             //CategoryContent 不能进行压缩 一定要逐行
-            strFinalLayerCateValue = "";
-            // The category comes only from the host's endpoint, never from strLayerCateValue.
-            strFinalLayerCateValue = GetCategoryContent(blogerInfo);
+            strCate = "";
+            // The category comes only from the host's endpoint, never from strCateCss.
+            strCate = GetCategoryContent(blogerInfo);
 
 
             ////Date
@@ -181,7 +180,7 @@ namespace BlogGather
             dtFinalLayerDateValue = GetDateContent(strFinalLayerDateValue);
 
             // The ref output receives the body before any script filtering.
-            strFinalPostContent = strFinalCateContent;
+            strContent = strBodyHtml;
 
 
             //过滤JS
@@ -189,24 +188,22 @@ namespace BlogGather
             {
                 // With auto JS parsing on, the ref output loses only comment openers, while the
                 // copy that goes to the save call also loses closing script tags.
-                strFinalPostContent = strFinalPostContent.Replace("<!--", "");
-                strFinalCateContent = strFinalPostContent.Replace("</script>", "");
+                strContent = strContent.Replace("<!--", "");
+                strBodyHtml = strContent.Replace("</script>", "");
             }
 
-            strResultLayerNodeContent = UpdateLayerNodeToSaveFinalPageContent(strPostTitle, strFinalCateContent, strFinalLayerCateValue, dtFinalLayerDateValue, "");
-            return strResultLayerNodeContent;
+            return UpdateLayerNodeToSaveFinalPageContent(strCurrentPageUrl, strBodyHtml, strCate, dtFinalLayerDateValue, "");
         }
 
-        public static string SendHttpRequest(string strPageId, string postData, string strReferer)
+        public static string SendHttpRequest(string strBlogApp, string strBlogUserGuid, string strPostData)
         {
             try
             {
-                string post = strReferer;
                 // The first two arguments become the blogApp and blogUserGuid query values; the
                 // third is the form body, sent as UTF-8 bytes with a matching Content-Length.
-                string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strPageId, postData);
+                string Url = string.Format("http://www.cnblogs.com/mvc/blog/CategoriesTags.aspx?blogApp={0}&blogUserGuid={1}", strBlogApp, strBlogUserGuid);
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(Url);
-                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(post);
+                byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(strPostData);
                 request.Headers.Add("Accept-Language", "en-us");
                 request.Method = "POST";
                 request.ContentLength = bytes.Length;
@@ -347,16 +344,16 @@ namespace BlogGather
         }
 
 
-        protected override void GatherInitFirstUrls(int strStartUrlIndex)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
             string url = Config.setting.strCnBlogsUrl;
             string allurl = url + m_strTaskName + "/default.html?page={0}";
 
             // Queues page 500 down to the start index inclusive; a start of 498 queues pages 500,
             // 499 and 498, while a start above 500 queues nothing.
-            for (Int32 i = 500; i >= strStartUrlIndex; i--)
+            for (Int32 i = 500; i >= nStartPage; i--)
             {
-                string purl = string.Format(allurl, (Int32)i);
+                string purl = string.Format(allurl, i);
                 m_wd.AddUrlQueue(purl, GetReferer(), "");
             }
         }
@@ -376,10 +373,10 @@ namespace BlogGather
 
 
         #region "URLTip Title"
-        public override string GetUrlTip(string strTitle)
+        public override string GetUrlTip(string strBlogName)
         {
             // Builds the same fixed post address that GetTitle fetches, under the given blog name.
-            string url = Config.setting.strCnBlogsUrl + strTitle + "/p/" + "33422" + ".html";
+            string url = Config.setting.strCnBlogsUrl + strBlogName + "/p/" + "33422" + ".html";
             return url;
         }
 
@@ -392,9 +389,9 @@ namespace BlogGather
         }
 
 
-        public override string GetTitle(string strTitleParm)
+        public override string GetTitle(string strBlogName)
         {
-            string url = Config.setting.strCnBlogsUrl + strTitleParm + "/p/" + "33422" + ".html";
+            string url = Config.setting.strCnBlogsUrl + strBlogName + "/p/" + "33422" + ".html";
             string strContent = GetPageDefaultUTF8(url);
             HtmlDocument hdo = new HtmlDocument();
             hdo.OptionAddDebuggingAttributes = false;
@@ -415,8 +412,8 @@ namespace BlogGather
             strTitle = strTitle.Replace("<stringcode>", "");
             // Removes every whitespace character, including line breaks, so "My Blog" becomes
             // "MyBlog" and the next two steps find nothing left to remove.
-            strTitle = Regex.Replace(strTitle, @"\s", "").ToString();
-            strTitle = Regex.Replace(strTitle, "\r\n", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"\s", "");
+            strTitle = Regex.Replace(strTitle, "\r\n", "");
             strTitle = strTitle.TrimEnd();
             return strTitle;
         }
