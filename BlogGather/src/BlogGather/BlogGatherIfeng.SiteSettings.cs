@@ -51,7 +51,7 @@ namespace BlogGather
         {
         }
         public BlogGatherIfeng(String strWholeDbName, String strSiteName, String strNetService, TaskDelegate logInfoDelegate, TaskDelegate tdReport, BackgroundWorker backgroundWorker, String strAdsComment)
-            : base(strNetService, strSiteName, strWholeDbName, logInfoDelegate, tdReport,backgroundWorker, strAdsComment)
+            : base(strWholeDbName, strSiteName, strNetService, logInfoDelegate, tdReport,backgroundWorker, strAdsComment)
         {
         }//时政文化 , 专业时评
         protected override string GetCategoryCss()
