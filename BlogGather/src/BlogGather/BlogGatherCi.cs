@@ -73,9 +73,9 @@ namespace BlogGather
             return Encoding.GetEncoding("gb2312");
         }
 
-        public override string GetUrlTip(string strUrl)
+        public override string GetUrlTip(string strTaskName)
         {
-            return "http://www.xici.net/" + strUrl + "/";
+            return "http://www.xici.net/" + strTaskName + "/";
         }
 
         public override string GetTip(string strResult)
@@ -83,10 +83,10 @@ namespace BlogGather
             return "分析西祠胡同版块完毕" + strResult;
         }
 
-        public override string GetTitle(string url)
+        public override string GetTitle(string strTaskName)
         {
             // The title of the task's own page, cut at the first "_".
-            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultGB2312(GetUrlTip(url)));
+            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultGB2312(GetUrlTip(strTaskName)));
             HtmlAgilityPack.HtmlNode node = doc.DocumentNode.SelectSingleNode("//title");
             string strTitle = node == null ? "" : node.InnerText.Trim();
             int nIndex = strTitle.IndexOf("_");

@@ -74,9 +74,9 @@ namespace BlogGather
             return Encoding.UTF8;
         }
 
-        public override string GetUrlTip(string strUrl)
+        public override string GetUrlTip(string strTaskName)
         {
-            return "http://www.douban.com/people/" + strUrl + "/notes";
+            return "http://www.douban.com/people/" + strTaskName + "/notes";
         }
 
         public override string GetTip(string strResult)
@@ -84,10 +84,10 @@ namespace BlogGather
             return "分析豆瓣用户日记完毕" + strResult;
         }
 
-        public override string GetTitle(string url)
+        public override string GetTitle(string strTaskName)
         {
             // The title of the task's own page, cut at the first "的日记".
-            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(url)));
+            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(strTaskName)));
             HtmlAgilityPack.HtmlNode node = doc.DocumentNode.SelectSingleNode("//title");
             string strTitle = node == null ? "" : node.InnerText.Trim();
             int nIndex = strTitle.IndexOf("的日记");

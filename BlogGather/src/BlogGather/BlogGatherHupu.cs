@@ -73,9 +73,9 @@ namespace BlogGather
             return Encoding.UTF8;
         }
 
-        public override string GetUrlTip(string strUrl)
+        public override string GetUrlTip(string strTaskName)
         {
-            return "http://my.hupu.com/" + strUrl;
+            return "http://my.hupu.com/" + strTaskName;
         }
 
         public override string GetTip(string strResult)
@@ -83,10 +83,10 @@ namespace BlogGather
             return "分析虎扑用户主题完毕" + strResult;
         }
 
-        public override string GetTitle(string url)
+        public override string GetTitle(string strTaskName)
         {
             // The title of the task's own page, cut at the first "_".
-            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(url)));
+            HtmlAgilityPack.HtmlDocument doc = GetHtmlDocument(GetPageDefaultUTF8(GetUrlTip(strTaskName)));
             HtmlAgilityPack.HtmlNode node = doc.DocumentNode.SelectSingleNode("//title");
             string strTitle = node == null ? "" : node.InnerText.Trim();
             int nIndex = strTitle.IndexOf("_");
