@@ -34,8 +34,7 @@ namespace BlogGather
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override string GetUrlCss()
         {
-            string urlCss = "";
-            return urlCss;
+            return "";
         }
 
         /// <summary>
@@ -60,12 +59,11 @@ namespace BlogGather
         /// whether that page holds m_strAdsComment. For a URL ending in '/a/b' the segment is 'b'.
         /// The 2824 string is removed from it when present, otherwise the 3780 string is, so only
         /// one of the two is ever stripped. A URL ending in '/' gives an empty segment, and a null
-        /// UrlP throws at Split.
+        /// url throws at Split.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override bool CheckAdsComment(string P, string UrlP)
+        protected override bool CheckAdsComment(string P, string url)
         {
-            string url = UrlP;
             string[] aryurl = url.Split('/');
             string endurlcur = aryurl[aryurl.Length - 1];
             if (endurlcur.Contains(HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2824)))
@@ -146,19 +144,19 @@ namespace BlogGather
         }
 
         /// <summary>
-        /// Queues list-page URLs from page 500 down to P inclusive, highest first. With P = 498 it
-        /// queues pages 500, 499 and 498. With P above 500 it queues nothing, and with P of 0 or
+        /// Queues list-page URLs from page 500 down to nMinPage inclusive, highest first. With nMinPage = 498 it
+        /// queues pages 500, 499 and 498. With nMinPage above 500 it queues nothing, and with nMinPage of 0 or
         /// less it queues 501 or more pages. The prefix, task name and suffix together form the
         /// string.Format pattern, with i as its argument, so a brace in the task name can make
         /// string.Format throw FormatException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void GatherInitFirstUrls(int P)
+        protected override void GatherInitFirstUrls(int nMinPage)
         {
             string urlprefix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18258);
             string urlsuffix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18306);
             string url = urlprefix + m_strTaskName + urlsuffix;
-            for (int i = 500; i >= P; i--)
+            for (int i = 500; i >= nMinPage; i--)
             {
                 string tmpurl = string.Format(url, i);
                 // Every queued URL carries the same referer from GetReferer and an empty third
@@ -178,26 +176,24 @@ namespace BlogGather
         }
 
         /// <summary>
-        /// Joins the shared 18258 prefix, P and the 2364 suffix. The front is the same as in
+        /// Joins the shared 18258 prefix, strTaskName and the 2364 suffix. The front is the same as in
         /// GatherInitFirstUrls, but the ending differs from the 1470 suffix that GetTitle uses.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetUrlTip(string P)
+        public override string GetUrlTip(string strTaskName)
         {
             string urlprefix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18258);
-            string urlGet = urlprefix + P + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2364);
-            return urlGet;
+            return urlprefix + strTaskName + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2364);
         }
 
         /// <summary>
-        /// Prepends a fixed lookup to P. P is neither checked nor altered, and string concatenation
-        /// turns a null P into just the prefix.
+        /// Prepends a fixed lookup to strResult. strResult is neither checked nor altered, and string concatenation
+        /// turns a null strResult into just the prefix.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetTip(string P)
+        public override string GetTip(string strResult)
         {
-            string tip = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18386);
-            return tip + P;
+            return HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18386) + strResult;
         }
 
         /// <summary>
@@ -206,17 +202,17 @@ namespace BlogGather
         /// can change the result.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override string ProcessCodeEmbeded(string P)
+        protected override string ProcessCodeEmbeded(string content)
         {
-            string result = P.Replace(HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5464), HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5486));
+            string result = content.Replace(HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5464), HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5486));
             result = result.Replace(HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5552), HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(5578));
             return result;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetTitle(string P)
+        public override string GetTitle(string strTaskName)
         {
-            string url = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18258) + P + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1470);
+            string url = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18258) + strTaskName + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1470);
             string html = GetPageDefaultUTF8(url);
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument() { OptionAddDebuggingAttributes = false, OptionAutoCloseOnEnd = true, OptionFixNestedTags = true, OptionReadEncoding = true };
             doc.LoadHtml(html);
@@ -241,8 +237,8 @@ namespace BlogGather
             }
             // Three numbered patterns are removed in order, each running on the result of the
             // previous one.
-            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "").ToString();
-            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "").ToString();
+            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "");
+            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "");
             title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(368), "");
             // Path-invalid characters are removed before file-name-invalid ones. Trailing
             // whitespace is trimmed last because the removals can leave some at the end.
