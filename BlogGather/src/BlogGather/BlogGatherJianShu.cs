@@ -2,7 +2,7 @@
  * Supplies BlogGatherBase with the rules for a second blog site. These are fixed selectors for
  * links, categories and dates, a fixed URL filter, UTF-8 as the blog encoding, and a run of
  * list-page URLs built around m_strTaskName. GetUrlTip and GetTitle both use the 18742 prefix and
- * the 18852 suffix, so for a given P they address the same page. Neither comment check here looks
+ * the 18852 suffix, so for a given task name they address the same page. Neither comment check here looks
  * at an article page: CheckAdsComment always reports true, and CheckLastAdsComment always leaves
  * m_bHaveAdsCommemt set.
  */
@@ -113,18 +113,18 @@ namespace BlogGather
         }
 
         /// <summary>
-        /// Queues pages 500 down to P inclusive, highest first, using the 18742 prefix and the
-        /// 18804 suffix. P = 499 queues two URLs, and P above 500 queues none. The joined string is
+        /// Queues pages 500 down to nMinPage inclusive, highest first, using the 18742 prefix and the
+        /// 18804 suffix. nMinPage = 499 queues two URLs, and nMinPage above 500 queues none. The joined string is
         /// a string.Format pattern, so a brace in the task name can make string.Format throw
         /// FormatException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void GatherInitFirstUrls(int P)
+        protected override void GatherInitFirstUrls(int nMinPage)
         {
             string urlprefix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18742);
             string urlsuffix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18804);
             string url = urlprefix + m_strTaskName + urlsuffix;
-            for (int i = 500; i >= P; i--)
+            for (int i = 500; i >= nMinPage; i--)
             {
                 string tmpurl = string.Format(url, i);
                 m_wd.AddUrlQueue(tmpurl, GetReferer(), ""); 
@@ -142,29 +142,29 @@ namespace BlogGather
         /// title GetTitle reads.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetUrlTip(string P)
+        public override string GetUrlTip(string strTaskName)
         {
             string urlprefix = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18742);
-            string urlGet = urlprefix + P + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18852);
+            string urlGet = urlprefix + strTaskName + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18852);
             return urlGet;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetTip(string P)
+        public override string GetTip(string strResult)
         {
             string tip = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18888);
-            return tip + P;
+            return tip + strResult;
         }
 
         /// <summary>
-        /// Fetches the page for P as UTF-8 and takes the inner text of the first node matching the
+        /// Fetches the page for strTaskName as UTF-8 and takes the inner text of the first node matching the
         /// 19072 CSS selector through Fizzler. It then removes two numbered patterns and trims both
         /// ends.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string GetTitle(string P)
+        public override string GetTitle(string strTaskName)
         {
-            string url = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18742) + P + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18852);
+            string url = HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18742) + strTaskName + HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(18852);
             string html = GetPageDefaultUTF8(url);
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument() { OptionAddDebuggingAttributes = false, OptionAutoCloseOnEnd = true, OptionFixNestedTags = true, OptionReadEncoding = true };
             doc.LoadHtml(html);
@@ -181,8 +181,8 @@ namespace BlogGather
             }
             // The 2868 pattern is removed first and the 1286 pattern second, the second running on
             // the output of the first.
-            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "").ToString();
-            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "").ToString();
+            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "");
+            title = Regex.Replace(title, HACFBICJAOMMONPJGOIBDOPEDHMIHEANCGNB.IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "");
             title = title.Trim();
             return title;
         }
