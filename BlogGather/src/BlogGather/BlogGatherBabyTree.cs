@@ -114,10 +114,9 @@ namespace BlogGather
             return Url;
         }
 
-        public override string GetTip(string strId)
+        public override string GetTip(string strResult)
         {
-            string Url = IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(26554);
-            return Url + strId;
+            return IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(26554) + strResult;
         }
 
         public override string GetTitle(string strName)
@@ -144,8 +143,8 @@ namespace BlogGather
                 strTile = title1.ToArray()[0].InnerText;
             }
 
-            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "").ToString();
-            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "").ToString();
+            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "");
+            strTile = System.Text.RegularExpressions.Regex.Replace(strTile, IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "");
 
             // Unlike the other site, the title is not cut at a marker and not stripped of
             // file-name characters. It is only trimmed at both ends.
