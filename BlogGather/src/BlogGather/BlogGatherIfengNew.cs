@@ -125,9 +125,9 @@ namespace BlogGather
             return Encoding.UTF8;
         }
 
-        public override string GetUrlTip(string blogTitle)
+        public override string GetUrlTip(string strTaskName)
         {
-            string blogUrl = DG_UiPath.CP("CC") + blogTitle + DG_UiPath.CP("CW");
+            string blogUrl = DG_UiPath.CP("CC") + strTaskName + DG_UiPath.CP("CW");
             return blogUrl;
         }
 
@@ -137,31 +137,30 @@ namespace BlogGather
             return blogTip + blogTitle;
         }
 
-        public override string GetTitle(string blogUrl)
+        public override string GetTitle(string strTaskName)
         {
-            // Uses the same address pattern as GetUrlTip, so blogUrl is the identifier placed
+            // Uses the same address pattern as GetUrlTip, so strTaskName is the identifier placed
             // inside the template, not a full address.
-            string blogUrlTemp = DG_UiPath.CP("CC") + blogUrl + DG_UiPath.CP("CW");
+            string blogUrlTemp = DG_UiPath.CP("CC") + strTaskName + DG_UiPath.CP("CW");
             string result = GetPageDefaultUTF8(blogUrlTemp);
             HtmlAgilityPack.HtmlDocument document = new HtmlAgilityPack.HtmlDocument();
             document.OptionAddDebuggingAttributes = false;
             document.OptionAutoCloseOnEnd = true;
             document.OptionFixNestedTags = true;
             document.OptionReadEncoding = true;
-            HtmlAgilityPack.HtmlDocument doc = document;
-            doc.LoadHtml(result);
+            document.LoadHtml(result);
             string blogTitle = "";
             // Fizzler CSS query; only the first match is used, and with none the title stays
             // empty.
-            var titleNodes = doc.DocumentNode.QuerySelectorAll(DG_UiPath.CP("CL"));
+            var titleNodes = document.DocumentNode.QuerySelectorAll(DG_UiPath.CP("CL"));
             if (titleNodes.Count() > 0)
             {
                 blogTitle = titleNodes.ToArray()[0].InnerText;
             }
-            blogTitle = Regex.Replace(blogTitle, @"(?is)<[^>]*>", "").ToString();
+            blogTitle = Regex.Replace(blogTitle, @"(?is)<[^>]*>", "");
             // Runs of two or more whitespace characters are deleted, not collapsed: "A  B" becomes
             // "AB", while single spaces survive.
-            blogTitle = Regex.Replace(blogTitle, @"[\s]{2,}", "").ToString();
+            blogTitle = Regex.Replace(blogTitle, @"[\s]{2,}", "");
             blogTitle = blogTitle.Trim();
             return blogTitle;
         }
