@@ -45,7 +45,7 @@ namespace BlogGather
             // m_strAdsComment field, not sAdsComment.
             if (Matches.Count > 0)
             {
-                string sMatch = Matches[0].Groups[0].Value.ToString();
+                string sMatch = Matches[0].Groups[0].Value;
                 sMatch = sMatch.Substring(0, sMatch.Length - 1);
                 MatchString = sMatch;
             }
@@ -73,10 +73,9 @@ namespace BlogGather
             document.OptionAutoCloseOnEnd = true;
             document.OptionFixNestedTags = true;
             document.OptionReadEncoding = true;
-            HtmlAgilityPack.HtmlDocument doc = document;
-            doc.LoadHtml(result);
+            document.LoadHtml(result);
             string blogTitle = "";
-            HtmlNodeCollection TitleNodes = doc.DocumentNode.SelectNodes(DG_UiPath.CP("CR"));
+            HtmlNodeCollection TitleNodes = document.DocumentNode.SelectNodes(DG_UiPath.CP("CR"));
             // HtmlAgilityPack's SelectNodes returns null rather than an empty collection when
             // nothing matches, so the title then stays empty.
             if (!object.Equals(TitleNodes, null))
@@ -96,8 +95,8 @@ namespace BlogGather
             }
 
             blogTitle = blogTitle.Replace(DG_UiPath.CP("CU"), "");
-            blogTitle = Regex.Replace(blogTitle, @"(?is)<[^>]*>", "").ToString();
-            blogTitle = Regex.Replace(blogTitle, @"[\s]{2,}", "").ToString();
+            blogTitle = Regex.Replace(blogTitle, @"(?is)<[^>]*>", "");
+            blogTitle = Regex.Replace(blogTitle, @"[\s]{2,}", "");
             // Only trailing whitespace is trimmed here, unlike the newer variant's Trim, so
             // leading spaces stay.
             blogTitle = blogTitle.TrimEnd();
