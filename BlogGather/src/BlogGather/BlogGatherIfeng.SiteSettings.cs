@@ -68,21 +68,20 @@ namespace BlogGather
             string strUrlFilterRule = @"blog.ifeng.com/article/";
             return strUrlFilterRule;
         }
-        protected override void GatherInitFirstUrls(int nPagesInterval)
+        protected override void GatherInitFirstUrls(int nMinPage)
         {
             //http://search.ifeng.com/search/jsp/query_bolg.jsp?word=%E6%98%8E%E8%87%A3&pageno=72
             string strUrlRule = @"http://search.ifeng.com/so/searchall_json.jsp?searchword={0}&ch=undefined&pageno=";//1
-            string strTaskName = m_strTaskName;
             // {0} receives the keyword and {1} the page number, e.g. keyword k and page 3 give
             // ...searchword=k&ch=undefined&pageno=3; the keyword is inserted as is, with no URL
             // encoding.
             string strStartUrl = strUrlRule + "{1}";
  
-            // Pages are queued in descending order from 500 down to nPagesInterval inclusive, so
+            // Pages are queued in descending order from 500 down to nMinPage inclusive, so
             // 498 queues pages 500, 499 and 498, and any value above 500 queues nothing.
-            for (int i = 500; i >= nPagesInterval; i--)
+            for (int i = 500; i >= nMinPage; i--)
             {
-               String strUrl = String.Format(strStartUrl, strTaskName, i);
+               String strUrl = String.Format(strStartUrl, m_strTaskName, i);
                m_wd.AddUrlQueue(strUrl, GetReferer(), "");
             }
         }
@@ -96,9 +95,9 @@ namespace BlogGather
             String strTip = @"http://search.ifeng.com/so/searchall_json.jsp?searchword=" + strTaskName + "&ch=undefined&pageno=";//1
             return strTip;
         }
-        public override String GetTip(String strUrl)
+        public override String GetTip(String strResult)
         {
-            String strTip = "来自凤凰BLOG正文：\n" + strUrl;
+            String strTip = "来自凤凰BLOG正文：\n" + strResult;
             return strTip;
         }
     }
