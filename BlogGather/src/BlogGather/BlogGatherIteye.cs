@@ -93,9 +93,9 @@ namespace BlogGather
         }
 
 
-        public override string GetUrlTip(string strUrl)
+        public override string GetUrlTip(string strTaskName)
         {
-            string strTip = "/blog/" + strUrl + "/trackbacks";
+            string strTip = "/blog/" + strTaskName + "/trackbacks";
             return strTip;
         }
 
@@ -105,11 +105,11 @@ namespace BlogGather
             return strTip + strResult;
         }
 
-        public override string GetTitle(string url)
+        public override string GetTitle(string strTaskName)
         {
             // The title comes from the trackbacks page for the given path segment, not from the
             // post page itself.
-            string fromUrl = "/blog/" + url + "/trackbacks";
+            string fromUrl = "/blog/" + strTaskName + "/trackbacks";
             string strHtml = GetPageDefaultUTF8(fromUrl);
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
             doc.OptionAddDebuggingAttributes = false;
@@ -119,18 +119,18 @@ namespace BlogGather
             doc.LoadHtml(strHtml);
 
             string strTitle = "";
-            HtmlNodeCollection hrefs = doc.DocumentNode.SelectNodes("//div[@id=\"main_head\"]/h1");
-            if (!Equals(hrefs, null))
+            HtmlNodeCollection titleNodes = doc.DocumentNode.SelectNodes("//div[@id=\"main_head\"]/h1");
+            if (!Equals(titleNodes, null))
             {
                 // The texts of all matching h1 headings are joined with spaces; when nothing
                 // matches, the title stays empty.
-                strTitle = string.Join(" ", hrefs.Select(o => o.InnerText).ToArray()).Trim();
+                strTitle = string.Join(" ", titleNodes.Select(o => o.InnerText).ToArray()).Trim();
             }
             strTitle = strTitle.Replace("找引用吧", "");
             // These two replacements remove every tab and space anywhere in the text, not just at
             // the ends, so "  My Title\t" becomes "MyTitle".
-            strTitle = Regex.Replace(strTitle, "	", "").ToString();
-            strTitle = Regex.Replace(strTitle, " ", "").ToString();
+            strTitle = Regex.Replace(strTitle, "	", "");
+            strTitle = Regex.Replace(strTitle, " ", "");
             strTitle = strTitle.TrimEnd();
             return strTitle;
         }
