@@ -22,8 +22,7 @@ namespace BlogGather
     {
         protected override string GetUrlCss() //Url的样式
         {
-            string cssClassList = IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(26272);
-            return cssClassList;
+            return IEIEKKBFKKPOFBMNNFBGDFHGJPNGJHKCBGBC.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(26272);
         }
 
         //读取每个评论的页面进行判断

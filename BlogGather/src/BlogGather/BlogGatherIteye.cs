@@ -21,8 +21,7 @@ namespace BlogGather
         protected override string GetUrlCss()
         {
             // The list that holds the post links (li > a).
-            string strCss = "ul";
-            return strCss;
+            return "ul";
         }
 
         protected override void CheckLastAdsComment()
