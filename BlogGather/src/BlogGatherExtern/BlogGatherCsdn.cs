@@ -33,9 +33,7 @@ internal class BlogGatherCsdn : BlogGatherBase
  [MethodImpl(MethodImplOptions.NoInlining)]
 protected override string GetUrlCss()
 {
-string strCSS = "" ;
-
-return strCSS;
+return "";
 
 }
 
@@ -57,10 +55,8 @@ string strPage = GetPageDefaultUTF8(strUrl);
 }
 
  [MethodImpl(MethodImplOptions.NoInlining)]
-protected override bool CheckAdsComment(string strPage,string strURl)
+protected override bool CheckAdsComment(string strPage,string strUrl)
 {
-string strUrl = strURl;
-
 // The post id is the last path segment: a URL ending in 12345.aspx gives 12345, a last segment of
 // index.htm becomes empty, and a URL ending in '/' also gives an empty id.
 string[] arrParts = strUrl.Split('/');
@@ -174,8 +170,7 @@ protected override Encoding GetBlogEncoding()
  [MethodImpl(MethodImplOptions.NoInlining)]
 public override string GetUrlTip(string strName)
 {
-string GetList_link_url = "http://rss.csdn.net/u/" + strName + "/index.htm";
-return GetList_link_url;
+return "http://rss.csdn.net/u/" + strName + "/index.htm";
 }
 
  [MethodImpl(MethodImplOptions.NoInlining)]
@@ -183,9 +178,7 @@ public override string GetTip(string strPost)
 {
 
 // The base already ends in a slash, so a strPost starting with '/' would produce a double slash.
-string GetContent_link_url = "http://blogdata.csdn.net/cmt/tb_post/CommentViewControl?post_link_url=/";
-
-return GetContent_link_url + strPost ;
+return "http://blogdata.csdn.net/cmt/tb_post/CommentViewControl?post_link_url=/" + strPost ;
 }
 
 
@@ -220,15 +213,14 @@ htmlDoc.OptionAddDebuggingAttributes = false;
 htmlDoc.OptionAutoCloseOnEnd = true;
 htmlDoc.OptionFixNestedTags = true;
 htmlDoc.OptionReadEncoding = true;
-HtmlAgilityPack.HtmlDocument doc = htmlDoc;
-doc.LoadHtml(strPage);
+htmlDoc.LoadHtml(strPage);
 
 string PAGETITLE = "";
 
  // HtmlAgilityPack's SelectNodes returns null rather than an empty list when nothing matches, so
  // the title stays empty. The XPath compares the whole class attribute, so a span with extra
  // classes is skipped.
- var titleNodes = doc.DocumentNode.SelectNodes(".//span[@class='link_title']");
+ var titleNodes = htmlDoc.DocumentNode.SelectNodes(".//span[@class='link_title']");
 
 if (!Object.Equals(titleNodes, null))
     {
@@ -244,9 +236,9 @@ int nIndex = PAGETITLE.IndexOf("最新评论");
   PAGETITLE = PAGETITLE.Substring(0,nIndex);
   }
 
- PAGETITLE = Regex.Replace(PAGETITLE, @"<[^>]*>","" ).ToString();
+ PAGETITLE = Regex.Replace(PAGETITLE, @"<[^>]*>","" );
 
- PAGETITLE = Regex.Replace(PAGETITLE, @"<.*?>","" ).ToString();
+ PAGETITLE = Regex.Replace(PAGETITLE, @"<.*?>","" );
 
  PAGETITLE = Regex.Replace(PAGETITLE, @"<!--//.*?//-->","" );
 
