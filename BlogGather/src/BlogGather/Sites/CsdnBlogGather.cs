@@ -30,7 +30,7 @@ namespace BlogGather.Sites
             string strdivs = "";
             if (mc.Count > 0)
             {
-                strdivs = mc[0].Groups[0].Value.ToString();
+                strdivs = mc[0].Groups[0].Value;
                 strdivs = strdivs.Substring(0, strdivs.Length - 1);
                 strdivs = this.GetPageDefaultGB2312(strdivs); 
             }
@@ -77,8 +77,7 @@ namespace BlogGather.Sites
             string[] jsonTable = pvalue.Select(pp => pp.Value.ToString()).ToArray();
             if (jsonRegionString.Contains("loadYardList"))
             {
-                string result = jsonTable[4].ToString();
-                AddListPageUrls(int.Parse(result));
+                AddListPageUrls(int.Parse(jsonTable[4]));
             }
             JArray jsonObject = (JArray)JsonConvert.DeserializeObject(jsonTable[1]);
             foreach (JToken val in jsonObject)
@@ -113,10 +112,10 @@ namespace BlogGather.Sites
             string urlreal = string.Format(url, 1);
             this.m_wd.AddUrlQueue(urlreal, GetReferer(), "");
         }
-        protected void AddListPageUrls(int x)
+        protected void AddListPageUrls(int nLastPage)
         {
             string url = "http://blog.csdn.net/"+this.m_strTaskName +"/"+"article/list/"+ "{0}";
-            for (int i = x; i > 1; i--)
+            for (int i = nLastPage; i > 1; i--)
             {
                 string urlreal = string.Format(url, i);
                 this.m_wd.AddUrlQueue(urlreal, GetReferer(), "");
@@ -128,18 +127,16 @@ namespace BlogGather.Sites
         }
 
         public override string GetUrlTip(string key) {
-            string strWhat = "http://blog.csdn.net/" + key + "/";
-            return strWhat;
+            return "http://blog.csdn.net/" + key + "/";
         }
 
         public override string GetTip(string key) {
-            string strWhat = "您正在获取 http://blog.csdn.net/ 的相关信息...\r\n";
-            return strWhat + key;
+            return "您正在获取 http://blog.csdn.net/ 的相关信息...\r\n" + key;
         }
 
         public override string GetTitle(string key) {
-            string strWhat = "http://blog.csdn.net/"  + key + "/";
-            string pageContent = GetPageDefaultUTF8(strWhat);
+            string strUrl = "http://blog.csdn.net/"  + key + "/";
+            string pageContent = GetPageDefaultUTF8(strUrl);
             HtmlAgilityPack.HtmlDocument hap = new HtmlAgilityPack.HtmlDocument {
                 OptionAddDebuggingAttributes = false,
                 OptionAutoCloseOnEnd = true,
@@ -151,19 +148,16 @@ namespace BlogGather.Sites
             HtmlNodeCollection allTitleNode = hap.DocumentNode.SelectNodes("//title");
             if (!object.Equals(allTitleNode, null))
             {
-                string spJoin = "";
-                HtmlNodeCollection collection = allTitleNode;
-                
-                strTitle = string.Join(spJoin,
-                                       (collection.Select(o => o.InnerText)).ToArray()).Trim();
+                strTitle = string.Join("",
+                                       (allTitleNode.Select(o => o.InnerText)).ToArray()).Trim();
             }
             int nTitleIndex = strTitle.IndexOf("-_-");
             if (nTitleIndex>0)
             {
                 strTitle = strTitle.Substring(0, nTitleIndex);
             }
-            strTitle = Regex.Replace(strTitle, ConstantValues.ReEmpty, "").ToString();
-            strTitle = Regex.Replace(strTitle, ConstantValues.ReBrEmpty, "").ToString();
+            strTitle = Regex.Replace(strTitle, ConstantValues.ReEmpty, "");
+            strTitle = Regex.Replace(strTitle, ConstantValues.ReBrEmpty, "");
             strTitle = strTitle.TrimEnd();
             return strTitle;
         }
