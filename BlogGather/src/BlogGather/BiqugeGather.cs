@@ -52,19 +52,19 @@ namespace BlogGather
 		protected override bool CheckAdsComment(string pageEngName, string url)
 		{
 			string[] strArray = url.Split(new char[] { '/' });
-			string day = strArray[strArray.Length-1];
-			if (day.Contains("index.shtml"))
+			string chapterId = strArray[strArray.Length-1];
+			if (chapterId.Contains("index.shtml"))
 			{
 				// Removes index.shtml wherever it appears in the segment and leaves whatever text
 				// is left.
-				day = day.Replace("index.shtml","");
+				chapterId = chapterId.Replace("index.shtml","");
 			}
 			else
 			{
-				day = day.Replace(".html","");
+				chapterId = chapterId.Replace(".html","");
 			}
 
-			string blogUrl = @"http://www.biquge.com/" + m_strTaskName +@"/" + day + @".html";
+			string blogUrl = @"http://www.biquge.com/" + m_strTaskName +@"/" + chapterId + @".html";
 
 			string htmlCode = GetPageDefaultUTF8(blogUrl);
 			bool value = false;
@@ -174,7 +174,7 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual int LoadLastPageIndex(string k)
+        protected virtual int LoadLastPageIndex(string taskName)
         {
             string url = "http://www.biquge.com/" + m_strTaskName + "/";
             string htmlCode = GetPageDefaultUTF8(url);
@@ -203,8 +203,8 @@ namespace BlogGather
                         // match wins. For example, /12_345/6789.html">最新章节 gives ret = 345.
                         foreach (Match m in ms)
                         {
-                            int aid = int.Parse(m.Groups[1].Value.ToString());
-                            ret = int.Parse(m.Groups[2].Value.ToString());
+                            int aid = int.Parse(m.Groups[1].Value);
+                            ret = int.Parse(m.Groups[2].Value);
                         }
                     }
                 }
@@ -236,8 +236,7 @@ namespace BlogGather
             HtmlNodeCollection noticeEles = doc.DocumentNode.SelectNodes("//div[@class=\"header\"]/h1");
             if (!Object.Equals(noticeEles, null))
             {
-                string ca = " ";
-                str = string.Join(ca, noticeEles.Select(d => d.InnerText).ToArray()).Trim();
+                str = string.Join(" ", noticeEles.Select(d => d.InnerText).ToArray()).Trim();
             }
 
             int index = str.IndexOf("最新");
@@ -250,9 +249,9 @@ namespace BlogGather
 
             // Removes counts such as 共120章 and 共3部 and literal <p> tags. For example, "Title
             // 共120章" becomes "Title ", and the later TrimEnd removes the trailing space.
-            str = Regex.Replace(str, "共(\\d+)章", "").ToString();
-            str = Regex.Replace(str, "共(\\d+)部", "").ToString();
-            str = Regex.Replace(str, "<p>", "").ToString();
+            str = Regex.Replace(str, "共(\\d+)章", "");
+            str = Regex.Replace(str, "共(\\d+)部", "");
+            str = Regex.Replace(str, "<p>", "");
 
             // Characters that are invalid in paths are removed first, then those invalid in file
             // names, so the result can be used as a single file name.
