@@ -105,10 +105,10 @@ namespace BlogGather
             String strTip = @"来自铁血军事（媒体移动论坛）正文：\n" + strUrl;
             return strTip;
         }
-        public override String GetTitle(String strUrl)
+        public override String GetTitle(String strTaskName)
         {
-            String strUrlTip = "http://blog.tiexue.net/index.php?key=" + strUrl + "/";
-            String strContent = GetPageDefaultGB2312(strUrlTip);
+            String strUrl = "http://blog.tiexue.net/index.php?key=" + strTaskName + "/";
+            String strContent = GetPageDefaultGB2312(strUrl);
             
             HtmlDocument doc = new HtmlDocument();
             doc.OptionAddDebuggingAttributes = false;
@@ -131,14 +131,14 @@ namespace BlogGather
             }
             // Removes this literal text wherever it occurs, not only at the start.
             strFinal = strFinal.Replace("(null) - ", "");
-            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"<.*?>", "").ToString();  //Description,keyword
-            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"[!@<>,;\(\)——…=]*", "").ToString();
+            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"<.*?>", "");  //Description,keyword
+            strFinal = System.Text.RegularExpressions.Regex.Replace(strFinal, @"[!@<>,;\(\)——…=]*", "");
             strFinal = strFinal.TrimEnd();
             return strFinal;
         }
         
         //抓取单个Url网页，解析并返回最终的正文内容。
-        protected override string SaveFinalPageContent(string m_strCategoryFormRule, string m_strDateFormRule, string m_strUrlFormRule, string strUrlFinal, string strPageContent, ref String strCategory, ref String m_strTopicForMatch)
+        protected override string SaveFinalPageContent(string strCategoryFormRule, string strDateFormRule, string strUrlFormRule, string strUrlFinal, string strPageContent, ref String strCategory, ref String strTopicForMatch)
         {
             // A null document ends processing with a fixed not-found message instead of an empty
             // string.
@@ -149,7 +149,7 @@ namespace BlogGather
             }
             // Only the first element matching the URL rule is scanned for links; with no match the
             // harvest is skipped and body extraction below still runs.
-            var nodesNextList = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelectorAll(doc.DocumentNode, m_strUrlFormRule);  //ul class="pages"
+            var nodesNextList = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelectorAll(doc.DocumentNode, strUrlFormRule);  //ul class="pages"
             if (nodesNextList.Count() > 0)
             {
                 String strTopicContent = nodesNextList.ToArray()[0].InnerHtml;
@@ -162,8 +162,7 @@ namespace BlogGather
                 {
                     if (!string.IsNullOrEmpty(strHrefNext))
                     {
-                        string strHrefNextTitle = strHrefNext;
-                        String strUrlNormal = GetNormalizedLink(strParentUrl, strHrefNextTitle);
+                        String strUrlNormal = GetNormalizedLink(strParentUrl, strHrefNext);
                         if (!string.IsNullOrEmpty(strUrlNormal))
                         {
                             // A link is kept only when the filter pattern matches somewhere in the
@@ -204,14 +203,14 @@ namespace BlogGather
                 if (nodesFinalInfo.Count() > 0)
                 {
                     // Only the first #blog_main element is used; its raw inner HTML is passed
-                    // back through m_strTopicForMatch and saved after filtering.
+                    // back through strTopicForMatch and saved after filtering.
                     String strInfoContent = nodesFinalInfo.ToArray()[0].InnerHtml;
-                    m_strTopicForMatch = strInfoContent;
+                    strTopicForMatch = strInfoContent;
                     strInfoContent = Filter.FilterAll(strInfoContent);
                     // Category and date are read from the whole document through the rules passed
                     // in, not from the body block.
-                    strCategory = GetCategoryContent(doc, m_strCategoryFormRule);
-                    DateTime dDateContent = GetDateContent(doc, m_strDateFormRule);
+                    strCategory = GetCategoryContent(doc, strCategoryFormRule);
+                    DateTime dDateContent = GetDateContent(doc, strDateFormRule);
                     strFinal=UpdateLayerNodeToSaveFinalPageContent(strUrlFinal, strInfoContent, strCategory, dDateContent, "");
                 }
                 // Returns the result of UpdateLayerNodeToSaveFinalPageContent, or an empty string
