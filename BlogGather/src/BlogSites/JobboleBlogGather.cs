@@ -52,10 +52,10 @@ namespace BlogSites
                 // comment id "123".
                 strShortUrl = strShortUrl.Replace("?type=preview", "");
             }
-            String strComment = "http://blog.jobbole.com/" + m_strTaskName + "/comment-page-1?comment-id=" + strShortUrl;
+            String strCommentUrl = "http://blog.jobbole.com/" + m_strTaskName + "/comment-page-1?comment-id=" + strShortUrl;
 
 
-            String html = GetPageDefaultUTF8(strComment);
+            String html = GetPageDefaultUTF8(strCommentUrl);
 
             bool bResult = false;
 
@@ -100,14 +100,14 @@ namespace BlogSites
             // segments and one word segment ending in a slash.
             return "^http://[a-z]+[0-9]*\\.?[a-z]+\\.?[a-z]+/[0-9]+/[0-9]+/[0-9]+/\\w+/$";
         }
-        protected override void GatherInitFirstUrls(int nMaxCount)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
             string strPre = "http://blog.jobbole.com/";
             string strLast = @"/?blogger=" + m_strTaskName;
             string strHeadUrl = strPre + m_strTaskName + "/page/{0}" + strLast;
-            // Counts down from 500 to nMaxCount inclusive and queues each page's URL through m_wd
-            // with the base referer; if nMaxCount is above 500, nothing is queued.
-            for (int i = 500; i >= nMaxCount; --i)
+            // Counts down from 500 to nStartPage inclusive and queues each page's URL through m_wd
+            // with the base referer; if nStartPage is above 500, nothing is queued.
+            for (int i = 500; i >= nStartPage; --i)
             {
                 String strUrl = string.Format(strHeadUrl, i);
                 m_wd.AddUrlQueue(strUrl, GetReferer(), "");
@@ -164,8 +164,8 @@ namespace BlogSites
             }
             // Removes surrogate pairs, which are the characters outside the Basic Multilingual
             // Plane such as emoji.
-            strTitle = Regex.Replace(strTitle, "[\xD800-\xDBFF][\xDC00-\xDFFF]", "").ToString();
-            strTitle = Regex.Replace(strTitle, "[\ud800\udc00-\udbff\udfff\ud800-\udfff]", "").ToString();
+            strTitle = Regex.Replace(strTitle, "[\xD800-\xDBFF][\xDC00-\xDFFF]", "");
+            strTitle = Regex.Replace(strTitle, "[\ud800\udc00-\udbff\udfff\ud800-\udfff]", "");
             // Strips every whitespace character except the plain space, such as tabs and line
             // breaks.
             strTitle = Regex.Replace(strTitle, @"[^\S ]", "");
