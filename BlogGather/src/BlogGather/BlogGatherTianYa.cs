@@ -47,14 +47,14 @@ namespace BlogGather
         {
         }
 
-        protected override bool CheckAdsComment(string strComment_, string data_exp)
+        protected override bool CheckAdsComment(string strComment, string data_exp)
 
         {
             bool bAdsComment = false;
 
             // A plain substring test, so the text of m_strAdsComment may appear anywhere in the
             // comment.
-            if (strComment_.Contains(m_strAdsComment))
+            if (strComment.Contains(m_strAdsComment))
             {
                 bAdsComment = true;
             }
@@ -89,19 +89,19 @@ namespace BlogGather
             return strRule;
         }
 
-        protected override void GatherInitFirstUrls(int nGatherInitFirstUrls)
+        protected override void GatherInitFirstUrls(int nStartPage)
         {
             string strUrl_part1 = "http://bbs.tianya.cn/blog/Title.asp?stritemid=101105433&&messageid=";
             string strUrl_part2 = "&Talkshow=on&Posttime=yes&HitShow=on&replyshow=on&catalogshow=on&page={0}";
             string strUrl = strUrl_part1 + m_strTaskName + strUrl_part2;
 
-            // Queues one entry per value of i from 500 down to nGatherInitFirstUrls, each with the
+            // Queues one entry per value of i from 500 down to nStartPage, each with the
             // login referer; an argument of 498 queues three entries and one above 500 queues
             // none.
-            for (int i = 500; i >= nGatherInitFirstUrls; i--)
+            for (int i = 500; i >= nStartPage; i--)
             {
-                string strUrl3 = string.Format(strUrl, i);
-                m_wd.AddUrlQueue(strUrl3, GetReferer(), "");
+                string strPageUrl = string.Format(strUrl, i);
+                m_wd.AddUrlQueue(strPageUrl, GetReferer(), "");
             }
         }
 
@@ -114,27 +114,27 @@ namespace BlogGather
 
 
         /// <summary>
-        /// Builds a Chinese prompt around strBlogID_ and the constant 101105433, which the query
+        /// Builds a Chinese prompt around strBlogId and the constant 101105433, which the query
         /// addresses also use as stritemid.
         /// </summary>
-        public override string GetUrlTip(string strBlogID_)
+        public override string GetUrlTip(string strBlogId)
         {
-            string strBlogUrlTip = "请输入" + "文章地址" + strBlogID_ + "中你要采集的文章编号(" + "101105433" + ")";
+            string strBlogUrlTip = "请输入" + "文章地址" + strBlogId + "中你要采集的文章编号(" + "101105433" + ")";
             return strBlogUrlTip;
         }
 
-        public override string GetTip(string strTipPath_)
+        public override string GetTip(string strTipPath)
         {
-            string strTipMsg = "请输入" + "文章路径信息:" + strTipPath_;
+            string strTipMsg = "请输入" + "文章路径信息:" + strTipPath;
             return strTipMsg;
         }
         /// <summary>
         /// Downloads the same listing page the seed address uses and takes the title from its title
         /// elements; if none are found, the result is an empty string.
         /// </summary>
-        public override string GetTitle(string strBlogId_)
+        public override string GetTitle(string strBlogId)
         {
-            string strUrl = "http://bbs.tianya.cn/blog/Title.asp?stritemid=101105433&&messageid=" + strBlogId_ + "&Talkshow=on&Posttime=yes&HitShow=on&replyshow=on&catalogshow=on&page=1";
+            string strUrl = "http://bbs.tianya.cn/blog/Title.asp?stritemid=101105433&&messageid=" + strBlogId + "&Talkshow=on&Posttime=yes&HitShow=on&replyshow=on&catalogshow=on&page=1";
 
             string strHtml = GetPageDefaultUTF8(strUrl);
 
@@ -163,8 +163,8 @@ namespace BlogGather
 
             strTitle = strTitle.Replace("_博客-天涯博客", "");
 
-            strTitle = Regex.Replace(strTitle, @"[\n\t]", "").ToString();
-            strTitle = Regex.Replace(strTitle, @"[ 　|\n\t]+$", "").ToString();
+            strTitle = Regex.Replace(strTitle, @"[\n\t]", "");
+            strTitle = Regex.Replace(strTitle, @"[ 　|\n\t]+$", "");
 
 
             strTitle = strTitle.TrimEnd();
