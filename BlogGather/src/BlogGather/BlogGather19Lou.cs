@@ -135,16 +135,13 @@ protected override Encoding GetBlogEncoding()
  [MethodImpl(MethodImplOptions.NoInlining)]
 public override string GetUrlTip(string strName)
 {
-string GetList_link_url = "http://www.forum-data.example/data/" + strName + "/index.htm";
-return GetList_link_url;
+return "http://www.forum-data.example/data/" + strName + "/index.htm";
 }
 
  [MethodImpl(MethodImplOptions.NoInlining)]
 public override string GetTip(string strPost)
 {
-string GetContent_link_url = "http://www.forum-data.example/comment/";
-
-return GetContent_link_url + strPost;
+return "http://www.forum-data.example/comment/" + strPost;
 }
 
  [MethodImpl(MethodImplOptions.NoInlining)]
@@ -160,12 +157,11 @@ htmlDoc.OptionAddDebuggingAttributes = false;
 htmlDoc.OptionAutoCloseOnEnd = true;
 htmlDoc.OptionFixNestedTags = true;
 htmlDoc.OptionReadEncoding = true;
-HtmlAgilityPack.HtmlDocument doc = htmlDoc;
-doc.LoadHtml(strPage);
+htmlDoc.LoadHtml(strPage);
 
 string PAGETITLE = "";
 
-IEnumerable<HtmlNode> titleNodes = doc.DocumentNode.QuerySelectorAll("title");
+IEnumerable<HtmlNode> titleNodes = htmlDoc.DocumentNode.QuerySelectorAll("title");
 
 // Fizzler returns an empty sequence when nothing matches, leaving the title empty. Only the first
 // title element is used.
@@ -182,9 +178,9 @@ int nIndex = PAGETITLE.IndexOf("_");
   PAGETITLE = PAGETITLE.Substring(0,nIndex);
   }
 
- PAGETITLE = Regex.Replace(PAGETITLE, @"<[^>]*>","" ).ToString();
+ PAGETITLE = Regex.Replace(PAGETITLE, @"<[^>]*>","" );
 
- PAGETITLE = Regex.Replace(PAGETITLE, @"<.*?>","" ).ToString();
+ PAGETITLE = Regex.Replace(PAGETITLE, @"<.*?>","" );
 
 // Only trailing whitespace is removed, so leading spaces stay.
 PAGETITLE = PAGETITLE.TrimEnd();
