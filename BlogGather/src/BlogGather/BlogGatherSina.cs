@@ -53,7 +53,7 @@ namespace BlogGather
             matches = Regex.Matches(strHtml, strPattern, RegexOptions.Singleline);
             if (matches.Count > 0)
             {
-                strUrl = matches[0].Groups[1].Value.ToString();
+                strUrl = matches[0].Groups[1].Value;
                 strUrl = StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(29010)+strUrl+ StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(29082);
                 strPage = GetPageDefaultUTF8(strUrl);
                 escaped = new EscapedText(strPage);
@@ -144,7 +144,7 @@ namespace BlogGather
                     }
                     if (images.ToArray()[i].Attributes.Contains(StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(29324)))
                     {
-                        var strSrc = images.ToArray()[i].Attributes[StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(29324)].Value.ToString();
+                        var strSrc = images.ToArray()[i].Attributes[StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(29324)].Value;
                         try
                         {
                             var strExt = Path.GetExtension(strSrc);
@@ -257,8 +257,8 @@ namespace BlogGather
                 strTitle = string.Join(strSeparator, nodes.Select(node => node.InnerText).ToArray()).Trim();
             }
             strTitle = strTitle.Replace(StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(21472), "");
-            strTitle = Regex.Replace(strTitle, StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "").ToString();
-            strTitle = Regex.Replace(strTitle, StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "").ToString();
+            strTitle = Regex.Replace(strTitle, StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(2868), "");
+            strTitle = Regex.Replace(strTitle, StringTable.DFFEINGGBMICLKBKKKBAPPAEMALEALFAKKIM(1286), "");
             strTitle = strTitle.TrimEnd();
             return strTitle;
         }
