@@ -34,9 +34,9 @@ namespace BlogGather
 
         #region "Config setting function"
 
-        public abstract string GetTitle(string Site);
-        public abstract string GetTip(string Site);
-        public abstract string GetUrlTip(string Site);
+        public abstract string GetTitle(string strTaskName);
+        public abstract string GetTip(string strResult);
+        public abstract string GetUrlTip(string strTaskName);
         protected abstract Encoding GetBlogEncoding();
         protected abstract string GetUrlFilterRule();
         protected abstract string GetSiteEngName();
@@ -459,7 +459,7 @@ namespace BlogGather
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected bool IsPDForCHMTaskCancel(DoWorkEventArgs e, BackgroundWorker backgroundWorker)
+        protected bool IsTaskCancel(DoWorkEventArgs e, BackgroundWorker backgroundWorker)
         {
             bool bCancel = false;
             if (backgroundWorker != null && backgroundWorker.CancellationPending)
@@ -651,7 +651,7 @@ namespace BlogGather
                 {
                     continue;
                 }
-                if (IsPDForCHMTaskCancel(e, backgroundWorker)) return;
+                if (IsTaskCancel(e, backgroundWorker)) return;
                 try
                 {
                     string ext = Path.GetExtension(link);//获取文件扩展名

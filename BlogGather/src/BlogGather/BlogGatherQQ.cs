@@ -112,7 +112,7 @@ namespace BlogGather
                 {
                     // Checked before each picture, so a cancelled task returns without producing
                     // the final file.
-                    if (IsPDForCHMTaskCancel(e, bgw))
+                    if (IsTaskCancel(e, bgw))
                         return;
 
                     // A failure on one picture is swallowed, so the remaining links are still

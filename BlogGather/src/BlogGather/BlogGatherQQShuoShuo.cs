@@ -99,7 +99,7 @@ namespace BlogGather
 				{
 					// Checked before every link, so a cancelled task returns without producing the
 					// final file.
-					if (this.IsPDForCHMTaskCancel(eventDoWork, bwDownloadPic))
+					if (this.IsTaskCancel(eventDoWork, bwDownloadPic))
 					{
 						return;
 					}

@@ -138,7 +138,7 @@ namespace BlogGather
                 {
                     // Cancellation is checked before each picture. On cancel the method returns at
                     // once, and no final file is written.
-                    if (IsPDForCHMTaskCancel(e,worker))
+                    if (IsTaskCancel(e,worker))
                     {
                         return;
                     }

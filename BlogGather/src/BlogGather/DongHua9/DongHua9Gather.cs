@@ -139,7 +139,7 @@ logInfoDelegate, tdReport, backgroundWorker, strAdsComment)
                 {
                     // Cancellation is checked before each image; returning here skips
                     // ProduceFinalHtmlFile, so a cancelled page produces no final file.
-                    if (IsPDForCHMTaskCancel(e, worker))
+                    if (IsTaskCancel(e, worker))
                     {
                         return;
                     }
